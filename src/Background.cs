@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode so the pivot follows the bounds while editing.
+/// </summary>
+[ExecuteInEditMode]
+public class Background : GameElementTraits
+{
+	public Boundable boundable;
+	public Transform Pivot;
+		
+	protected override void GameEntered(Game game, int moduleIndex)
+	{
+	}
+
+    public override void HandleDrawGizmo()
+	{
+        boundable.DrawGizmos();
+    }
+
+    public override void HandleDrawGizmoSelected()
+	{
+    	boundable.DrawGizmosSelected();
+    }
+
+    public override void Load(SerializerHelper serializer)
+	{
+		boundable.Bounds = serializer.LoadBounds();
+    }
+
+	public override void PrefabCreated()
+	{
+		Refresh();
+	}
+
+	/// <summary>
+	/// Places and scales the Pivot to match the loaded bounds; with no Pivot nothing happens.
+	/// </summary>
+	private void Refresh()
+	{
+		if (Pivot != null)
+		{
+			Vector3 b = boundable.Bounds.center;
+			Pivot.transform.localPosition = new Vector3(b.x, b.y, b.z);
+			Pivot.localScale = boundable.Bounds.size;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BuildingHelper : MonoBehaviour
+{
+	public GameObject[] models;
+}

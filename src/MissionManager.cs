@@ -1,0 +1,464 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MissionManager
+{
+	public delegate void MissionCompleteHandler(MissionManager manager, Mission mission);
+
+	public delegate void MissionCreatedHandler(MissionManager manager, Mission mission);
+
+	public delegate bool MissionEvaluatorHandler(MissionDefinition missionDefinition);
+
+	public delegate IEnumerable<MissionDefinition> CustomAvailableMissionsDelegate();
+
+	public CustomAvailableMissionsDelegate CustomAvailableMissions;
+
+	public MissionEvaluatorHandler MissionEvaluator;
+
+	[JsonSerializable("activeMissions", JsonOption.Container, typeof(Mission))]
+	public List<Mission> ActiveMissions { get; set; }
+
+	[JsonSerializable("completedMissions", JsonOption.Container, typeof(string))]
+	public Dictionary<string, string> CompletedMissions { get; set; }
+
+	private MissionDatabase database;
+
+	private bool enabled;
+
+	private GameEventManager eventManager;
+
+	public bool Enabled
+	{
+		get
+		{
+			return enabled;
+		}
+		set
+		{
+			// Every mission is ended before the flag changes and restarted only when enabling, so
+			// setting true while already true restarts each mission.
+			for (int i = 0; i < ActiveMissions.Count; i++)
+			{
+				ActiveMissions[i].Ended(this);
+			}
+			enabled = value;
+			if (enabled)
+			{
+				for (int j = 0; j < ActiveMissions.Count; j++)
+				{
+					ActiveMissions[j].Started(this);
+				}
+			}
+		}
+	}
+
+	public GameEventManager EventManager
+	{
+		get
+		{
+			return eventManager;
+		}
+	}
+
+	public int MissionProgress
+	{
+		get
+		{
+			List<Mission> list = ActiveMissions;
+			int num = 0;
+			for (int i = 0; i < list.Count; i++)
+			{
+				// Counts only missions both complete and claimed; completed but unclaimed ones are
+				// not progress.
+				if (list[i].IsComplete && list[i].IsClaimed)
+				{
+					num++;
+				}
+			}
+			return num;
+		}
+	}
+
+	public event MissionCompleteHandler MissionComplete;
+
+	public event MissionCreatedHandler MissionCreated;
+
+	public MissionManager()
+	{
+		ActiveMissions = new List<Mission>();
+		CompletedMissions = new Dictionary<string, string>();
+	}
+
+	public void ActivateAllActiveMissions()
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission = ActiveMissions[i];
+			MissionDefinition definition = database.Get(mission.ID);
+			mission.Definition = definition;
+			mission.Started(this);
+			// Unsubscribe before subscribing so repeated activation never attaches the handler
+			// twice.
+			mission.ProgressChanged -= HandleMissionProgressChanged;
+			mission.ProgressChanged += HandleMissionProgressChanged;
+		}
+	}
+
+	public void ActivateAllMissionsDefined()
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission = ActiveMissions[i];
+			MissionDefinition definition = database.Get(mission.ID);
+			if (definition == null)
+			{
+				// Decrement keeps the index on the element that shifted into the removed slot.
+				ActiveMissions.RemoveAt(i--);
+			}
+			else
+			{
+				mission.Definition = definition;
+			}
+		}
+		// Adds every database mission that is neither completed nor already active, ignoring Order
+		// and MissionEvaluator.
+		for (int j = 0; j < database.missions.Count; j++)
+		{
+			MissionDefinition missionDefinition = database.missions[j];
+			if (!CompletedMissions.ContainsKey(missionDefinition.ID) && !IsMissionDefinitionActive(missionDefinition))
+			{
+				Mission mission2 = new Mission();
+				mission2.Definition = missionDefinition;
+				ActiveMissions.Add(mission2);
+			}
+		}
+		for (int k = 0; k < ActiveMissions.Count; k++)
+		{
+			Mission mission3 = ActiveMissions[k];
+			MissionDefinition definition2 = database.Get(mission3.ID);
+			mission3.Definition = definition2;
+			mission3.Started(this);
+			mission3.ProgressChanged -= HandleMissionProgressChanged;
+			mission3.ProgressChanged += HandleMissionProgressChanged;
+		}
+	}
+
+	private void AddMissionCandidates(List<MissionDefinition> availableMissions, IEnumerable<MissionDefinition> database)
+	{
+		using (IEnumerator<MissionDefinition> enumerator = database.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				MissionDefinition current = enumerator.Current;
+				// Order 0 marks a definition that is never picked automatically. A candidate must
+				// not be active by ID or by definition, not completed, and pass MissionEvaluator
+				// when one is set.
+				if (current.Order != 0 && !IsMissionIDActive(current.ID) && !CompletedMissions.ContainsKey(current.ID) && !IsMissionDefinitionActive(current) && (MissionEvaluator == null || MissionEvaluator(current)))
+				{
+					availableMissions.Insert(0, current);
+				}
+			}
+		}
+	}
+
+	private Mission AddMissionOrGetActive(string id)
+	{
+		Mission mission = null;
+		MissionDefinition missionDefinition = database.Get(id);
+		if (missionDefinition == null)
+		{
+			return null;
+		}
+		// Reuses an existing mission with the same ID so repeated IDs never add duplicates;
+		// returns null when the database has no such definition.
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			if (ActiveMissions[i].ID == id)
+			{
+				mission = ActiveMissions[i];
+				break;
+			}
+		}
+		if (mission == null)
+		{
+			mission = new Mission();
+			ActiveMissions.Add(mission);
+		}
+		mission.Definition = missionDefinition;
+		return mission;
+	}
+
+	public bool AnyUnclaimedMissions()
+	{
+		List<Mission> list = ActiveMissions;
+		for (int i = 0; i < list.Count; i++)
+		{
+			if (list[i].IsComplete && !list[i].IsClaimed)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void Begin()
+	{
+		ValidateCurrentMissions();
+		// Keeps three active missions. The first new one is created only when no level-up mission
+		// is active; the rest are moved to the front, so a level-up mission stays last.
+		// CreateMission can return null, and then Remove and Insert(0, null) add a null entry.
+		if (ActiveMissions.Count < 3)
+		{
+			if (!IsLevelUpMissionActive())
+			{
+				CreateMission();
+			}
+			while (ActiveMissions.Count < 3)
+			{
+				Mission mission = CreateMission();
+				ActiveMissions.Remove(mission);
+				ActiveMissions.Insert(0, mission);
+			}
+		}
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission2 = ActiveMissions[i];
+			MissionDefinition definition = database.Get(mission2.ID);
+			mission2.Definition = definition;
+			mission2.Started(this);
+			mission2.ProgressChanged -= HandleMissionProgressChanged;
+			mission2.ProgressChanged += HandleMissionProgressChanged;
+		}
+	}
+
+	public void CompleteMission(Mission mission)
+	{
+		// Unlike ResolveMission, this neither unsubscribes nor ends the mission, and it keys by
+		// mission.ID rather than Definition.ID.
+		ActiveMissions.Remove(mission);
+		if (!CompletedMissions.ContainsKey(mission.ID))
+		{
+			// Key and value are both the ID; the dictionary serves as a set for JSON persistence.
+			CompletedMissions.Add(mission.ID, mission.ID);
+		}
+	}
+
+	public void CompleteOneMission()
+	{
+		Mission mission = null;
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission2 = ActiveMissions[i];
+			if (!mission2.IsComplete)
+			{
+				mission = mission2;
+				break;
+			}
+		}
+		if (mission != null)
+		{
+			// Sets progress straight to the goal of the first incomplete mission, in list order;
+			// does nothing when all are complete.
+			mission.Progress = mission.Definition.Goal;
+		}
+	}
+
+	public Mission CreateMission()
+	{
+		MissionDefinition nextMission = GetNextMission();
+		if (nextMission == null)
+		{
+			return null;
+		}
+		Mission mission = new Mission();
+		mission.Definition = nextMission;
+		ActiveMissions.Add(mission);
+		// New missions are subscribed once here; the handler removes itself when the mission
+		// completes, so MissionComplete fires once per mission.
+		mission.ProgressChanged += HandleMissionProgressChanged;
+		mission.Started(this);
+		if (this.MissionCreated != null)
+		{
+			this.MissionCreated(this, mission);
+		}
+		return mission;
+	}
+
+	public void CreateMissionsWithIDs(List<string> ids)
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			// Removes active missions not in ids, then adds each listed one not already present.
+			// New ones are not started or subscribed here.
+			if (!ids.Contains(ActiveMissions[i].ID))
+			{
+				ActiveMissions.RemoveAt(i--);
+			}
+		}
+		for (int j = 0; j < ids.Count; j++)
+		{
+			AddMissionOrGetActive(ids[j]);
+		}
+	}
+
+	public void End()
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission = ActiveMissions[i];
+			mission.Ended(this);
+			mission.ProgressChanged -= HandleMissionProgressChanged;
+		}
+	}
+
+	public void GameStated(Game game)
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			ActiveMissions[i].GameStarted(game);
+		}
+	}
+
+	private MissionDefinition GetNextMission()
+	{
+		List<MissionDefinition> list = new List<MissionDefinition>();
+		// Loops until candidates exist, clearing completions for every database mission when none
+		// qualify, so a finished cycle starts over. If nothing qualifies even with an empty
+		// completion set (all Order 0, or the evaluator rejects all), this never exits.
+		do
+		{
+			list.Clear();
+			AddMissionCandidates(list, database.missions);
+			if (list.Count <= 0)
+			{
+				foreach (MissionDefinition mission in database.missions)
+				{
+					if (CompletedMissions.ContainsKey(mission.ID))
+					{
+						CompletedMissions.Remove(mission.ID);
+					}
+				}
+			}
+		}
+		while (list.Count <= 0);
+		// Ascending Order after the sort; Insert(0, ...) in AddMissionCandidates reverses database
+		// order, so among equal orders the later database entry wins only if the sort keeps it
+		// first, which List.Sort does not promise.
+		list.Sort(OrderMethod);
+		if (list.Count == 0)
+		{
+			return null;
+		}
+		// Custom candidates are inserted at the front after sorting, so the last one yielded that
+		// passes the filters is returned ahead of any database mission.
+		if (CustomAvailableMissions != null && CustomAvailableMissions.GetInvocationList().Length > 0)
+		{
+			AddMissionCandidates(list, CustomAvailableMissions());
+		}
+		return list[0];
+	}
+
+	private void HandleMissionProgressChanged(Mission obj)
+	{
+		if (obj.IsComplete)
+		{
+			obj.ProgressChanged -= HandleMissionProgressChanged;
+			if (this.MissionComplete != null)
+			{
+				this.MissionComplete(this, obj);
+			}
+		}
+	}
+
+	private bool IsLevelUpMissionActive()
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			if (ActiveMissions[i].Definition.IsLevelUpMission)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private bool IsMissionDefinitionActive(MissionDefinition missionDefinition)
+	{
+		foreach (Mission activeMission in ActiveMissions)
+		{
+			if (activeMission.Definition == missionDefinition)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private bool IsMissionIDActive(string id)
+	{
+		foreach (Mission activeMission in ActiveMissions)
+		{
+			if (activeMission.ID == id)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private int OrderMethod(MissionDefinition x, MissionDefinition y)
+	{
+		return x.Order.CompareTo(y.Order);
+	}
+
+	public void ResolveMission(Mission mission)
+	{
+		ActiveMissions.Remove(mission);
+		mission.ProgressChanged -= HandleMissionProgressChanged;
+		mission.Ended(this);
+		if (!CompletedMissions.ContainsKey(mission.Definition.ID))
+		{
+			CompletedMissions.Add(mission.Definition.ID, mission.Definition.ID);
+		}
+	}
+
+	/// <summary>
+	/// favoriteLevelUpMissions has no effect on selection.
+	/// </summary>
+	public Mission ResolveMissionAndCreateNew(Mission mission, bool favoriteLevelUpMissions)
+	{
+		ActiveMissions.Remove(mission);
+		mission.ProgressChanged -= HandleMissionProgressChanged;
+		mission.Ended(this);
+		if (!CompletedMissions.ContainsKey(mission.Definition.ID))
+		{
+			CompletedMissions.Add(mission.Definition.ID, mission.Definition.ID);
+		}
+		return CreateMission();
+	}
+
+	public void SetDatabaseAndEventManager(MissionDatabase database, GameEventManager eventManager)
+	{
+		this.database = database;
+		this.eventManager = eventManager;
+	}
+
+	public void ValidateCurrentMissions()
+	{
+		for (int i = 0; i < ActiveMissions.Count; i++)
+		{
+			Mission mission = ActiveMissions[i];
+			MissionDefinition definition = database.Get(mission.ID);
+			if (definition == null)
+			{
+				ActiveMissions.RemoveAt(i--);
+			}
+			else
+			{
+				mission.Definition = definition;
+			}
+		}
+	}
+}

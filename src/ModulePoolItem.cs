@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class ModulePoolItem
+{
+	/// <summary>
+	/// Stores the module as a string.
+	/// </summary>
+	public string module;
+}
