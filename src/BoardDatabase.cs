@@ -227,8 +227,8 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 		{
 			list.Sort(delegate(BoardDefinition a, BoardDefinition b)
 			{
-				BoardEntity entityFromDefinition = boardManager.GetEntityFromDefinition(a);
-				BoardEntity entityFromDefinition2 = boardManager.GetEntityFromDefinition(b);
+				Board entityFromDefinition = boardManager.GetEntityFromDefinition(a);
+				Board entityFromDefinition2 = boardManager.GetEntityFromDefinition(b);
 				bool flag = entityFromDefinition != null;
 				bool flag2 = entityFromDefinition2 != null;
 				if (flag == flag2)

@@ -9,7 +9,8 @@ public class BoardDefinition : EntityDefinition<BoardDefinition>, ITokenizable
 	public enum BoardClass
 	{
 		Skateboard,
-		Scooter
+		Scooter,
+		HeadStart
 	}
 	public string Name;
 	public BoardDatabase.BoardType boardType;

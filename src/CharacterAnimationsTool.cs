@@ -152,7 +152,7 @@ public class CharacterAnimationsTool : UnityEngine.MonoBehaviour
 
         // Switching to a board of the other class and back forces a full rebuild. This needs
         // currentBoard to be non-null.
-        CurrentBoard = FindBoardDefinitionWithClass(currentBoard.boardClass == BoardDefinition.BoardClass.Normal ? BoardDefinition.BoardClass.Premium : BoardDefinition.BoardClass.Normal);
+        CurrentBoard = FindBoardDefinitionWithClass(currentBoard.boardClass == BoardDefinition.BoardClass.Skateboard ? BoardDefinition.BoardClass.Scooter : BoardDefinition.BoardClass.Skateboard);
         CurrentBoard = previousBoard;
     }
 

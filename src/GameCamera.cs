@@ -66,7 +66,7 @@ public class GameCamera : MonoBehaviour
     }
   }
   
-  public void AnimateCamera(Camera destCamera, float duration, Transform customYTransform)
+  public void AnimateCamera(Camera destCamera, float duration, Transform customYTransform = null)
   {
     animateFiber.Start(AnimateToCamera(destCamera, ease, duration, null, customYTransform));
   }
@@ -75,7 +75,7 @@ public class GameCamera : MonoBehaviour
   /// When customYTransform is set it wins over customGlobalYPosition, whose adjusted
   /// destLocalPosition is then ignored.
   /// </summary>
-  public IEnumerator AnimateToCamera(Camera destCamera, AnimationCurve curve, float duration, float? customGlobalYPosition, Transform customYTransform)
+  public IEnumerator AnimateToCamera(Camera destCamera, AnimationCurve curve, float duration, float? customGlobalYPosition, Transform customYTransform = null)
   {
     Vector3 destLocalPosition = destCamera.transform.localPosition;
     if (customGlobalYPosition.HasValue)

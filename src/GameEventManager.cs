@@ -30,7 +30,7 @@ public class GameEventManager
         FireEvent(eventType, amount, false, null); 
     }
 
-    public void FireEvent(GameEventType eventType, int amount, bool isAbsolute, string data)
+    public void FireEvent(GameEventType eventType, int amount, bool isAbsolute, string data = null)
     {
         if (OnEvent != null)
             OnEvent(this, eventType, amount, isAbsolute, data); 

@@ -526,12 +526,12 @@ public class GameOverView : View, IGameView
         game.Director.Analytics.LogRunCompleted(moduleID, deathPosition, session.SkateDistance, finalScoreInt, session.TimePlayed, finalCoins, session.DeathType);
 
         // Friend and high-score overlays are only shown for default-class boards.
-        if (game.Director.UserSettings.Boards.Current.Definition.boardClass == UserSettings.BoardSetup.BoardClass.Default)
+        if (game.Director.UserSettings.Boards.Current.Definition.boardClass == BoardDefinition.BoardClass.Skateboard)
         {
             yield return this.BeatFriendLogic(oldScore, finalScoreInt, session.SkateDistanceDisplayValue);
         }
 
-        game.Director.GameEventManager.FireEvent(GameEventType.GetScore, (long)finalScoreInt, true);
+        game.Director.GameEventManager.FireEvent(GameEventType.GetScore, finalScoreInt, true);
 
         this.missionPanel.Initialize(this.game, true, false);
         boardPivot.localScale = Vector3.one;

@@ -725,7 +725,7 @@ public class GameStatePlaying : GameState
       yield return FiberHelper.Wait(0.5f);
 
       // Head-start boards get a shorter final camera move.
-      var additionalTime = game.Director.UserSettings.Boards.Current.Definition.boardClass == BoardClass.HeadStart ? 0 : 0.5f;
+      var additionalTime = game.Director.UserSettings.Boards.Current.Definition.boardClass == BoardDefinition.BoardClass.HeadStart ? 0 : 0.5f;
       game.Helicopter.gameObject.SetActive(true);
       yield return FiberHelper.Compound(
         game.Helicopter.RevealAnimation(game.StartEnvironment.helicopterStartPosition.position, game.StartEnvironment.helicopterEndPosition.position, 1.6f),

@@ -208,7 +208,7 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
         // For an unowned board the level-0 modifier is added below, so the label previews what
         // owning it would give.
         float value = game.Director.UserSettings.Boards.GetModifierValueOfType(game, boardDefinition);				
-        float multiplierValue = game.Director.boardDatabase.GetModifierTotalOfType(game, boardDefinition, ModifierType.ScoreMultiplier);
+        float multiplierValue = game.Director.boardDatabase.GetModifierTotalOfType(game, boardDefinition);
 
         if(board == null)
         {

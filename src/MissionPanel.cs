@@ -174,7 +174,7 @@ public class MissionPanel : MonoBehaviour
 		this.missionShopItem = game.Director.ConfigurationManager.Config.MissionItems.Count > 0 ? game.Director.ConfigurationManager.Config.MissionItems[0] : null;
 
 		// Format the mission price.
-		string formattedPrice = this.missionShopItem != null ? this.missionShopItem.GetFormattedPrice(game.Director.InAppPurchaseManager) : string.Empty;
+		string formattedPrice = this.missionShopItem != null ? this.missionShopItem.GetFormattedPrice(game.Director.InAppPurchaseManager, game) : string.Empty;
 
 		// Check if the ranks are complete.
 		if (game.Director.UserSettings.Travel.IsRankComplete)
@@ -715,7 +715,7 @@ public class MissionPanel : MonoBehaviour
 			else
 			{
 				// Setup display and slide in missions.
-				string price = missionShopItem != null ? missionShopItem.GetFormattedPrice(game.Director.InAppPurchaseManager) : string.Empty;
+				string price = missionShopItem != null ? missionShopItem.GetFormattedPrice(game.Director.InAppPurchaseManager, game) : string.Empty;
 
 				for (int i = 0; i < missions.Length; i++)
 				{
