@@ -1,0 +1,6 @@
+public enum BoardRarity {
+    Common,
+    Rare,
+    Epic,
+    Legendary
+}

@@ -1,0 +1,10 @@
+public enum DailyEventPrize {
+    Coins,
+    Bucks,
+    GearBox,
+    SuperGearBox,
+    FinalBlast,
+    Headstart,
+    Shield,
+    Token
+}

@@ -1,0 +1,20 @@
+public enum ShopItemType {
+    BuyCoins,
+    BuyDiamonds,
+    Collection,
+    FacebookLike,
+    FacebookLogin,
+    FinalBlast,
+    Gearbox,
+    Headstart,
+    LabelSplitter,
+    Link,
+    PowerupLevelup,
+    RemoveAds,
+    Shield,
+    Skateboard,
+    SuperBox,
+    Tab,
+    TwitterFollow,
+    WatchAd
+}

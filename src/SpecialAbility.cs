@@ -1,0 +1,22 @@
+public enum SpecialAbility {
+    None,
+    BoostCloud,
+    BoostMagnet,
+    BoostRocket,
+    BoostScore2x,
+    BoostShield,
+    CoinModifier5,
+    CoinModifier10,
+    ScoreModifier5,
+    ScoreModifier10,
+    FreeHeadStart,
+    FreeShield,
+    FrequentFlyer,
+    FriendX10,
+    GrindBonusExtra,
+    HoverJump,
+    RegenerateShield,
+    StreakBonusDoubler,
+    SuperSkateMagnet,
+    TripleJump
+}
