@@ -1,0 +1,19 @@
+// Stand-in for the Cytaren ad SDK: no ad is shown; a rewarded video reports as watched.
+using System;
+
+public class CytarenSdk {
+    public static readonly CytarenSdk Instance = new CytarenSdk();
+
+    /// <summary>
+    /// How often an interstitial was asked for.
+    /// </summary>
+    public int InterstitialRequests { get; private set; }
+
+    public static void PlayVideo(Action onSuccess) {
+        onSuccess();
+    }
+
+    public void ShowInterstitial() {
+        InterstitialRequests++;
+    }
+}
