@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The world-tour theme being played, kept across starts, and the loading of its assets.
+/// </summary>
+public class ThemeManager {
+
+    private const string PREFS_CURRENT_THEME = "CurrentTheme";
+
+    public const ThemeTypes DefaultTheme = ThemeTypes.NewYork;
+
+    private static ThemeManager instance;
+
+    private ConfigurationManager configurationManager;
+    private ThemeTypes currentTheme;
+
+    private ThemeManager() {
+        this.currentTheme = (ThemeTypes)TactilePlayerPrefs.GetInt(PREFS_CURRENT_THEME, (int)DefaultTheme);
+        this.ThemeDownloader = new ThemeAssetDownloader();
+    }
+
+    public static ThemeManager Instance {
+        get {
+            if (instance == null) {
+                instance = new ThemeManager();
+            }
+            return instance;
+        }
+    }
+
+    public ThemeTypes CurrentTheme {
+        get { return this.currentTheme; }
+        set {
+            this.currentTheme = value;
+            TactilePlayerPrefs.SetInt(PREFS_CURRENT_THEME, (int)value);
+            PlayerPrefs.Save();
+        }
+    }
+
+    public ThemeAssetDownloader ThemeDownloader { get; private set; }
+
+    public void SetConfigurationManager(ConfigurationManager configurationManager) {
+        this.configurationManager = configurationManager;
+    }
+
+    /// <summary>
+    /// The current theme's version of the asset (under "CurrentTheme/path"), or else the shared one.
+    /// </summary>
+    public UnityEngine.Object LoadAsset(string path, Type type) {
+        UnityEngine.Object asset = Resources.Load(this.currentTheme + "/" + path, type);
+        if (asset == null) {
+            asset = Resources.Load(path, type);
+        }
+        return asset;
+    }
+}
