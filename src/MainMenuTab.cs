@@ -29,6 +29,7 @@ public abstract class MainMenuTab : MonoBehaviour
 
     public void InvokeMainMenuExit()
     {
+        MainMenuExit();
     }
 
     protected virtual void MainMenuEnter()
