@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Does what the engine's player did with the game's scene: creates the root objects from their
+/// prefabs in Resources/Scene, links them as the scene linked them, runs frames, feeds taps to
+/// buttons and prints what the screen shows. It holds no game logic.
+/// </summary>
+public static class HostScene {
+    public const float FrameTime = 1f / 30f;
+
+    public static Game Game { get; private set; }
+
+    /// <summary>
+    /// Builds the scene. The input manager comes first: views look it up from their Awake on.
+    /// </summary>
+    public static Game Load() {
+        EngineLoop.Reset();
+        Spawn("ControllerInputManager");
+        Spawn("UI Root");
+        GameMenu menu = Spawn("GameMenu").GetComponent<GameMenu>();
+        GameCamera camera = Spawn("GameCamera").GetComponent<GameCamera>();
+        GameStartEnvironment environment = Spawn("StartEnvironment").GetComponent<GameStartEnvironment>();
+        Game = Spawn("Game").GetComponent<Game>();
+        Game.gameMenu = menu;
+        Game.gameCamera = camera;
+        Game.startEnvironment = environment;
+        return Game;
+    }
+
+    public static void RunFrames(int count) {
+        for (int i = 0; i < count; i++) {
+            EngineLoop.RunFrame(FrameTime);
+        }
+    }
+
+    /// <summary>
+    /// Sends OnClick to the active object of that name in the top view, searching the
+    /// notification, overlay and main views in that order, as the UI camera's tap would.
+    /// </summary>
+    public static bool Press(string name) {
+        foreach (ViewDirector director in Directors()) {
+            View view = director.ActiveView;
+            if (view == null || !view.gameObject.activeInHierarchy) {
+                continue;
+            }
+            foreach (UIButton button in view.GetComponentsInChildren<UIButton>()) {
+                if (button.gameObject.name == name) {
+                    button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The renderer's stand-in: the game state, each director's top view with the text of its
+    /// active labels, and the player's currencies.
+    /// </summary>
+    public static string Screen() {
+        var text = new StringBuilder();
+        text.AppendLine("state: " + Game.CurrentState);
+        foreach (ViewDirector director in Directors()) {
+            View view = director.ActiveView;
+            text.Append(director.name + ": ");
+            if (view == null) {
+                text.AppendLine("-");
+                continue;
+            }
+            text.AppendLine(view.GetType().Name);
+            foreach (UILabel label in view.GetComponentsInChildren<UILabel>()) {
+                if (!string.IsNullOrEmpty(label.text)) {
+                    text.AppendLine("  " + label.gameObject.name + ": " + label.text.Replace("\n", " "));
+                }
+            }
+        }
+        CurrencyManager currency = Game.Director.UserSettings.Currency;
+        text.AppendLine("coins: " + currency.Coins + "  diamonds: " + currency.Diamonds);
+        return text.ToString();
+    }
+
+    static IEnumerable<ViewDirector> Directors() {
+        yield return Game.GameMenu.Notification;
+        yield return Game.GameMenu.OverlayViews;
+        yield return Game.GameMenu.MainViews;
+    }
+
+    static GameObject Spawn(string name) {
+        GameObject prefab = Resources.Load<GameObject>("Scene/" + name);
+        if (prefab == null) {
+            throw new InvalidOperationException("Resources/Scene/" + name + ".json is missing");
+        }
+        GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        instance.name = name;
+        return instance;
+    }
+}
