@@ -14,10 +14,15 @@ public static class HostScene {
     public static Game Game { get; private set; }
 
     /// <summary>
-    /// Builds the scene. The input manager comes first: views look it up from their Awake on.
+    /// Builds the scene as a new start of the app does: the engine, the platform's listeners and the
+    /// game's cached settings and level elements start afresh. The input manager comes first: views
+    /// look it up from their Awake on.
     /// </summary>
     public static Game Load() {
         EngineLoop.Reset();
+        ActivityManager.Reset();
+        GameSettings.ResetSettings();
+        GameElementDatabase.ResetDatabase();
         Spawn("ControllerInputManager");
         Spawn("UI Root");
         GameMenu menu = Spawn("GameMenu").GetComponent<GameMenu>();

@@ -35,8 +35,12 @@ public static class Program {
                     HostScene.RunFrames(1);
                     break;
                 case "pause":
+                    EngineLoop.SendApplicationPause(true);
+                    break;
                 case "resume":
-                    EngineLoop.SendApplicationPause(words[0] == "pause");
+                    // The engine reports the resume, and the platform's activity raises its own.
+                    EngineLoop.SendApplicationPause(false);
+                    ActivityManager.RaiseResume();
                     break;
                 case "screen":
                     Console.Write(HostScene.Screen());

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The main menu screen: tab pages under a row of tab buttons, and the play buttons that start a
-/// run. It is the base screen of the menu, so it never finishes by itself.
+/// The main menu screen: tab pages under a row of tab buttons, the currency bar, and the play
+/// buttons that start a run. It is the base screen of the menu, so it never finishes by itself.
 /// </summary>
 public class MainMenuView : View, IGameView {
     /// <summary>
@@ -73,6 +73,7 @@ public class MainMenuView : View, IGameView {
     }
 
     public TabGroup tabs;
+    public CurrencyBar currencyBar;
     private Game game;
 
     public bool Finished {
@@ -82,6 +83,7 @@ public class MainMenuView : View, IGameView {
     public void Initialize(GameMenu gameMenu) {
         this.game = gameMenu.Game;
         this.tabs.Initialize(this.game);
+        this.currencyBar.Initialize(this.game, this.game.Director.UserSettings.Currency, gameMenu.OverlayViews);
         foreach (PlayButton playButton in GetComponentsInChildren<PlayButton>(true)) {
             playButton.Initialize(this.game);
             playButton.PlayClicked += PlayClicked;

@@ -6,6 +6,15 @@ public static class ActivityManager {
     public static event Action onNewIntentEvent;
     public static event Action<string> onOpenUrlEvent;
 
+    /// <summary>
+    /// Forgets every listener, as a new start of the app does.
+    /// </summary>
+    public static void Reset() {
+        onResumeEvent = null;
+        onNewIntentEvent = null;
+        onOpenUrlEvent = null;
+    }
+
     public static void RaiseResume() {
         if (onResumeEvent != null) {
             onResumeEvent();

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The start, the main menu and the cloud sync (J1, J2, J19), each test with its own save file and
+/// server store, booted through the host's scene set-up.
+/// </summary>
+public class StartTests : IDisposable {
+    readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+    readonly string serverFile = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json");
+
+    Game Start(int frames = 30) {
+        PlayerPrefs.FilePath = this.prefsFile;
+        Environment.SetEnvironmentVariable("GAME_SERVER_FILE", this.serverFile);
+        LocalNotificationManager.Scheduled.Clear();
+        Game game = HostScene.Load();
+        HostScene.RunFrames(frames);
+        return game;
+    }
+
+    /// <summary>
+    /// The typed command "press NAME": the tap, then a frame.
+    /// </summary>
+    static bool Press(string name) {
+        bool pressed = HostScene.Press(name);
+        HostScene.RunFrames(1);
+        return pressed;
+    }
+
+    /// <summary>
+    /// Puts a configuration on the server: the bundled one with one daily event of that prize and
+    /// a live version.
+    /// </summary>
+    void ServerConfiguration(int liveVersion, string prize = "Bucks") {
+        JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
+        config["dailyEvents"] = JsonNode.Parse("[{\"day\": 1, \"month\": 1, \"year\": 2015, \"missionIDs\": [\"d_runs\"], \"prize\": \"" + prize + "\", \"prizeAmount\": 5}]");
+        config["liveVersion"] = JsonNode.Parse("{\"versionNumber\": " + liveVersion + "}");
+        JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
+        server["configuration"] = config;
+        File.WriteAllText(this.serverFile, server.ToJsonString());
+    }
+
+    JsonNode SavedSettings() {
+        return JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(this.prefsFile))["UserSettings"]);
+    }
+
+    JsonNode Server() {
+        return JsonNode.Parse(File.ReadAllText(this.serverFile));
+    }
+
+    public void Dispose() {
+        File.Delete(this.prefsFile);
+        File.Delete(this.serverFile);
+    }
+
+    [Fact]
+    public void J1_FirstStartShowsTheMainMenuWithANewProfile() {
+        Game game = Start();
+
+        Assert.Equal(Game.State.MainMenu, game.CurrentState);
+        Assert.IsType<MainMenuView>(game.GameMenu.MainViews.ActiveView);
+        Assert.True(game.Director.IsFullyInitialized);
+        string screen = HostScene.Screen();
+        Assert.Contains("MainViews: MainMenuView", screen);
+        Assert.Contains("Coins: 1,000", screen);
+        Assert.Contains("Diamonds: 5", screen);
+        Assert.Contains("Name: FENG", screen);
+        Assert.Contains("Play: Play", screen);
+        JsonNode saved = SavedSettings();
+        Assert.Equal(1000, (int)saved["currency"]["coins"]);
+        Assert.Equal(5, (int)saved["currency"]["diamonds"]);
+        Assert.True((bool)saved["tutorialActive"]);
+        Assert.Equal("feng", (string)Assert.Single(saved["characters"]["entities"].AsArray())["id"]);
+        Assert.Equal("classic", (string)Assert.Single(saved["boards"]["entities"].AsArray())["id"]);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void J2_ProgressPersistsAcrossStarts() {
+        Game game = Start();
+        List<string> missions = game.Director.UserSettings.Missions.ActiveMissions.ConvertAll(m => m.ID);
+        BillingStore.ApproveForTest(Constants.IAP_IDENTIFIER_PREFIX + "bucks_small");
+        Assert.True(Press("BuyCurrency"));
+        Assert.True(Press("Item(Clone)"));
+        HostScene.RunFrames(2);
+        Assert.Equal(15, game.Director.UserSettings.Currency.Diamonds);
+
+        game = Start();
+
+        UserSettingsManager settings = game.Director.UserSettings;
+        Assert.Equal(1000, settings.Currency.Coins);
+        Assert.Equal(15, settings.Currency.Diamonds);
+        Assert.Single(settings.Characters.Entities);
+        Assert.Single(settings.Boards.Entities);
+        Assert.Equal(missions, settings.Missions.ActiveMissions.ConvertAll(m => m.ID));
+        Assert.Contains("Diamonds: 15", HostScene.Screen());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void J19_CloudSyncOfflineThenSignedIn() {
+        ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion) + 1);
+        Game game = Start();
+        GameDirector director = game.Director;
+
+        // Offline: the device registers, no player does, and the server's configuration arrives.
+        Assert.Single(Server()["devices"].AsArray());
+        Assert.Null(Server()["players"]);
+        Assert.Equal(DailyEventPrize.Bucks, director.UserSettings.DailyEvent.CurrentEvent.Prize);
+        Assert.Equal("d_runs", director.UserSettings.DailyEvent.Missions.ActiveMissions[0].ID);
+        double end = director.LeagueManager.ActiveLeague.UtcEndTime.ToUtcEpoch();
+        Assert.Equal(end - 12 * 3600, LocalNotificationManager.Scheduled["leagueEndsIn12Hours"].WhenEpochSeconds, 3);
+        Assert.Equal(end - 3600, LocalNotificationManager.Scheduled["leagueEndsIn1Hour"].WhenEpochSeconds, 3);
+        Assert.True(director.ShowNotLatestVersion());
+        Assert.False(director.ShowNotLatestVersion());
+
+        // Signed in, a resume runs a full sync that loads the configuration again and rearms the
+        // version check.
+        Assert.True(Press("FacebookLogin"));
+        HostScene.RunFrames(5);
+        Assert.Equal("Player", (string)Server()["players"][0]["name"]);
+        ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion) + 1, "GearBox");
+        EngineLoop.SendApplicationPause(true);
+        EngineLoop.SendApplicationPause(false);
+        ActivityManager.RaiseResume();
+        HostScene.RunFrames(5);
+        Assert.Contains("UserRegistered(False, fb-Player)", director.Analytics.Events);
+        Assert.Equal(DailyEventPrize.GearBox, director.UserSettings.DailyEvent.CurrentEvent.Prize);
+        Assert.True(director.ShowNotLatestVersion());
+
+        // The store link opens the buy-currency view over the menu.
+        ActivityManager.RaiseOpenUrl(Constants.GAME_URL_SCHEME + "://store");
+        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void J19_SyncWaitsWhileARunIsPlayed() {
+        Game game = Start();
+        ServerConfiguration(1, "GearBox");
+
+        Assert.True(Press("Play"));
+        ActivityManager.RaiseResume();
+        HostScene.RunFrames(10);
+        Assert.Equal(Game.State.Playing, game.CurrentState);
+        Assert.Equal(DailyEventPrize.Coins, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
+
+        // Back at the menu, as the game-over view's Next button leaves the run.
+        game.CurrentState = Game.State.MainMenu;
+        HostScene.RunFrames(2);
+        Assert.Equal(DailyEventPrize.GearBox, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
+    }
+
+    [Fact]
+    public void NoNewerVersionNoNotice() {
+        ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion));
+        Game game = Start();
+
+        Assert.Equal(1, game.Director.ConfigurationManager.Config.LiveVersionConfig.VersionNumber);
+        Assert.False(game.Director.ShowNotLatestVersion());
+    }
+
+    [Fact]
+    public void LeagueRemindersOnlyWhenMoreThan12HoursRemain() {
+        // The store's league started 162 of its 168 hours ago, so 6 hours remain.
+        File.WriteAllText(this.serverFile, "{\"startTime\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 162 * 3600) + ", \"periodHours\": 168}");
+        Game game = Start();
+
+        Assert.InRange(game.Director.LeagueManager.ActiveLeague.UtcEndTime - DateTime.UtcNow, TimeSpan.FromHours(5), TimeSpan.FromHours(6));
+        Assert.Empty(new List<string>(LocalNotificationManager.Scheduled.Keys).FindAll(k => k.StartsWith("league")));
+    }
+
+    [Fact]
+    public void DailyLoginBonusOncePerNewDay() {
+        PlayerPrefs.FilePath = this.prefsFile;
+        EngineLoop.Reset();
+        LocalNotificationManager.Scheduled.Clear();
+
+        // The first session stamps today, so it gets no bonus.
+        Assert.False(new DailyLoginManager().MarkLogin());
+        TactilePlayerPrefs.SetInt("DailyLoginManagerDayID", DateHelper.GetDayID() - 1);
+        DailyLoginManager manager = new DailyLoginManager();
+
+        Assert.True(manager.MarkLogin());
+        Assert.False(manager.MarkLogin());
+        DateTime nineTomorrow = DateHelper.GetLocalTimeFromDayID(DateHelper.GetDayID() + 1).AddHours(9).ToUniversalTime();
+        Assert.Equal(nineTomorrow.ToUtcEpoch(), LocalNotificationManager.Scheduled["dailyLoginBonusReady"].WhenEpochSeconds, 3);
+    }
+}
