@@ -6,31 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start, the main menu and the cloud sync (J1, J2, J19), each test with its own save file and
-/// server store, booted through the host's scene set-up.
+/// The start, the main menu and the cloud sync (J1, J2, J19).
 /// </summary>
-public class StartTests : IDisposable {
-    readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
-    readonly string serverFile = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json");
-
-    Game Start(int frames = 30) {
-        PlayerPrefs.FilePath = this.prefsFile;
-        Environment.SetEnvironmentVariable("GAME_SERVER_FILE", this.serverFile);
-        LocalNotificationManager.Scheduled.Clear();
-        Game game = HostScene.Load();
-        HostScene.RunFrames(frames);
-        return game;
-    }
-
-    /// <summary>
-    /// The typed command "press NAME": the tap, then a frame.
-    /// </summary>
-    static bool Press(string name) {
-        bool pressed = HostScene.Press(name);
-        HostScene.RunFrames(1);
-        return pressed;
-    }
-
+public class StartTests : GameTest {
     /// <summary>
     /// Puts a configuration on the server: the bundled one with one daily event of that prize and
     /// a live version.
@@ -42,19 +20,6 @@ public class StartTests : IDisposable {
         JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
         server["configuration"] = config;
         File.WriteAllText(this.serverFile, server.ToJsonString());
-    }
-
-    JsonNode SavedSettings() {
-        return JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(this.prefsFile))["UserSettings"]);
-    }
-
-    JsonNode Server() {
-        return JsonNode.Parse(File.ReadAllText(this.serverFile));
-    }
-
-    public void Dispose() {
-        File.Delete(this.prefsFile);
-        File.Delete(this.serverFile);
     }
 
     [Fact]
