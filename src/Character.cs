@@ -9,6 +9,7 @@ public class Character : Entity<Character, CharacterDefinition>
     public Character()
     {
         this.ClaimedOutfits = new List<int>();
+        this.BoughtOutfits = new List<int>();
     }
 
     [JsonSerializable("rank")]
@@ -24,10 +25,16 @@ public class Character : Entity<Character, CharacterDefinition>
     public int CurrentOutfitID { get; set; }
 
     /// <summary>
-    /// IDs of the outfits unlocked by rank or bought.
+    /// IDs of the outfits whose rank unlock was claimed.
     /// </summary>
     [JsonSerializable("outfits", JsonOption.Container, typeof(int))]
     internal List<int> ClaimedOutfits { get; private set; }
+
+    /// <summary>
+    /// IDs of the outfits with a price that were bought.
+    /// </summary>
+    [JsonSerializable("boughtOutfits", JsonOption.Container, typeof(int))]
+    internal List<int> BoughtOutfits { get; private set; }
 
     public bool IsRankMaxedOut { get; private set; }
 

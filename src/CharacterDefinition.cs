@@ -25,9 +25,15 @@ public class CharacterDefinition : EntityDefinition<CharacterDefinition>, IToken
             get { return new PriceDefinition { NormalCoinPrice = this.coinPrice, NormalBucksPrice = this.bucksPrice }; }
         }
 
+        /// <summary>
+        /// A free outfit is worn once its rank unlock is claimed; one with a price once it is bought.
+        /// </summary>
         public bool CanBeEquipped(Character character, RankDatabase rankDatabase, Configuration configuration)
         {
-            return this.MinimumRank == 0 || character.ClaimedOutfits.Contains(this.ID);
+            if (this.MinimumRank == 0) {
+                return true;
+            }
+            return (this.coinPrice > 0 || this.bucksPrice > 0) ? character.BoughtOutfits.Contains(this.ID) : character.ClaimedOutfits.Contains(this.ID);
         }
 
         /// <summary>
@@ -43,9 +49,12 @@ public class CharacterDefinition : EntityDefinition<CharacterDefinition>, IToken
             return Resources.Load<Texture2D>("Outfits/" + this.Visual + "_thumb");
         }
 
+        /// <summary>
+        /// MinimumRank counts ranks as shown, from 1.
+        /// </summary>
         public bool IsUnlocked(Character character, RankDatabase rankDatabase, Configuration configuration)
         {
-            return character.GetRank(rankDatabase) >= this.MinimumRank;
+            return character.GetRank(rankDatabase) + 1 >= this.MinimumRank;
         }
     }
 

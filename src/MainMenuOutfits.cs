@@ -68,12 +68,11 @@ public class MainMenuOutfits : MonoBehaviour {
     /// The bought outfit is the character's from now on and is worn at once.
     /// </summary>
     public void OutfitPurchased(Character character, CharacterDefinition.Outfit outfit) {
-        character.ClaimOutfit(outfit.ID);
-        game.SaveUserSettings();
-        if (OutfitChanged != null) {
-            OutfitChanged(character, outfit);
+        if (!character.BoughtOutfits.Contains(outfit.ID)) {
+            character.BoughtOutfits.Add(outfit.ID);
         }
-        UpdateUI(this.character, characterDefinition);
+        game.SaveUserSettings();
+        Wear(character, outfit);
     }
 
     public void CloseClicked() {
@@ -83,9 +82,18 @@ public class MainMenuOutfits : MonoBehaviour {
     }
 
     private void HandleEquipClicked(MainMenuOutfitItem item) {
+        Wear(item.CurrentCharacter, item.CurrentOutfit);
+    }
+
+    /// <summary>
+    /// The cards show the new outfit as worn at once; the listener dresses the character.
+    /// </summary>
+    private void Wear(Character character, CharacterDefinition.Outfit outfit) {
+        character.CurrentOutfitID = outfit.ID;
         if (OutfitChanged != null) {
-            OutfitChanged(item.CurrentCharacter, item.CurrentOutfit);
+            OutfitChanged(character, outfit);
         }
+        UpdateUI(this.character, characterDefinition);
     }
 
     /// <summary>
