@@ -162,7 +162,8 @@ public class Game : MonoBehaviour {
     }
 
     /// <summary>
-    /// Switches to the theme and rebuilds the level from its settings, elements and modules.
+    /// Switches to the theme, rebuilds the level from its settings, elements and modules, and
+    /// enters the main menu again so it shows the new theme.
     /// </summary>
     public void TravelToTheme(ThemeTypes theme) {
         ThemeManager.Instance.CurrentTheme = theme;
@@ -170,6 +171,7 @@ public class Game : MonoBehaviour {
         DestroyLevel();
         CreateLevel();
         SaveUserSettings();
+        CurrentState = State.MainMenu;
     }
 
     /// <summary>

@@ -288,6 +288,13 @@ public class MainMenuShop : MainMenuTab
         }
     }
 
+    private void OnDestroy()
+    {
+        // The event is static: a shop destroyed by a new start in the same process stops hearing
+        // it.
+        ShopItem.ShopItemTypePurchased -= HandleShopItemTypePurchased;
+    }
+
     private void LateUpdate()
     {
         // Runs every frame, but only builds items once while none exist.

@@ -13,10 +13,8 @@ public class ThemeManager {
     private static ThemeManager instance;
 
     private ConfigurationManager configurationManager;
-    private ThemeTypes currentTheme;
 
     private ThemeManager() {
-        this.currentTheme = (ThemeTypes)TactilePlayerPrefs.GetInt(PREFS_CURRENT_THEME, (int)DefaultTheme);
         this.ThemeDownloader = new ThemeAssetDownloader();
     }
 
@@ -29,10 +27,12 @@ public class ThemeManager {
         }
     }
 
+    /// <summary>
+    /// Read from the saved preferences each time, so it follows the save file in use.
+    /// </summary>
     public ThemeTypes CurrentTheme {
-        get { return this.currentTheme; }
+        get { return (ThemeTypes)TactilePlayerPrefs.GetInt(PREFS_CURRENT_THEME, (int)DefaultTheme); }
         set {
-            this.currentTheme = value;
             TactilePlayerPrefs.SetInt(PREFS_CURRENT_THEME, (int)value);
             PlayerPrefs.Save();
         }
@@ -48,7 +48,7 @@ public class ThemeManager {
     /// The current theme's version of the asset (under "CurrentTheme/path"), or else the shared one.
     /// </summary>
     public UnityEngine.Object LoadAsset(string path, Type type) {
-        UnityEngine.Object asset = Resources.Load(this.currentTheme + "/" + path, type);
+        UnityEngine.Object asset = Resources.Load(this.CurrentTheme + "/" + path, type);
         if (asset == null) {
             asset = Resources.Load(path, type);
         }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class TokenManager
 {
+    private ConfigurationManager configurationManager;
     private CharacterManager characterManager;
     private BoardManager boardManager;
 
@@ -45,9 +46,15 @@ public class TokenManager
         }
     }
 
+    /// <summary>
+    /// The token a run offers: the first of the configuration that is not unlocked yet, or null.
+    /// </summary>
+    public TokenDefinition RunToken { get; private set; }
+
     public void BeginRun(Game game)
     {
         this.TokenPickedUp = null;
+        this.RunToken = this.configurationManager.Config.Tokens.Find(t => !IsTokenUnlocked(t));
     }
 
     /// <summary>
@@ -65,6 +72,7 @@ public class TokenManager
 
     public void Initialize(ConfigurationManager configurationManager, CharacterManager characterManager, BoardManager boardManager)
     {
+        this.configurationManager = configurationManager;
         this.characterManager = characterManager;
         this.boardManager = boardManager;
     }
