@@ -21,6 +21,7 @@ public class Configuration {
         this.PowerupDurations = new PowerupDurations();
         this.LeagueParticipationRewards = new List<ParticipationReward>();
         this.TournamentParticipationRewards = new List<ParticipationReward>();
+        this.TournamentPlacementPrizes = new List<CompetitionPlacementPrize>();
     }
 
     #region Shop
@@ -70,6 +71,12 @@ public class Configuration {
 
     [JsonSerializable("tournamentParticipationRewards", JsonOption.Container, typeof(ParticipationReward))]
     public List<ParticipationReward> TournamentParticipationRewards { get; set; }
+
+    /// <summary>
+    /// The prize of each placement on the friends' score board, first place first.
+    /// </summary>
+    [JsonSerializable("tournamentPlacementPrizes", JsonOption.Container, typeof(CompetitionPlacementPrize))]
+    public List<CompetitionPlacementPrize> TournamentPlacementPrizes { get; set; }
 
     #endregion
 

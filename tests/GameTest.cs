@@ -29,6 +29,16 @@ public abstract class GameTest : IDisposable {
         return pressed;
     }
 
+    /// <summary>
+    /// Runs frames until done holds, at most 2000.
+    /// </summary>
+    protected static void RunUntil(Func<bool> done) {
+        for (int i = 0; i < 2000 && !done(); i++) {
+            HostScene.RunFrames(1);
+        }
+        Xunit.Assert.True(done());
+    }
+
     protected JsonNode SavedSettings() {
         return JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(this.prefsFile))["UserSettings"]);
     }
