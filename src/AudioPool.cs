@@ -62,6 +62,8 @@ public class AudioPool : MonoBehaviour
 
     public static void InitializePool(int maxSounds)
     {
+        // A new pool replaces the sources of an earlier one.
+        sounds.Clear();
         GameObject soundManager = new GameObject("_SoundManager");
         for (int i = 0; i < maxSounds; ++i)
         {

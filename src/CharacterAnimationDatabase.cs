@@ -70,6 +70,8 @@ public class CharacterAnimationDatabase : UnityEngine.MonoBehaviour
                     UnityEngine.Resources.UnloadAsset(entry.clip);
                 }
                 menuAnimationDatabase.animations.Clear();
+                // Unloaded too, so a later load reads it afresh instead of this emptied copy.
+                UnityEngine.Resources.UnloadAsset(menuAnimationDatabase);
 
                 menuAnimationDatabase = null;
             }
@@ -101,6 +103,7 @@ public class CharacterAnimationDatabase : UnityEngine.MonoBehaviour
             UnityEngine.Resources.UnloadAsset(parentGameObject.clip);
         }
         gameAnimationDatabase.animations.Clear();
+        UnityEngine.Resources.UnloadAsset(gameAnimationDatabase);
         gameAnimationDatabase = null;
     }
 }

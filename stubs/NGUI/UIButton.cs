@@ -59,6 +59,11 @@ public static class UIGlobalEvents {
 
     public static event ObjectDelegate OnPress;
 
+    // A new start of the app has no listeners.
+    internal static void Reset() {
+        OnPress = null;
+    }
+
     public static void RaiseOnPress(GameObject go, object value) {
         if (OnPress != null) {
             OnPress(go, value);

@@ -96,10 +96,18 @@ namespace UnityEngine {
             cache[key] = asset;
         }
 
+        // Unity reads an unloaded asset again from its file when it is next used, into the same
+        // object, so every reference sees the saved state again; this reads it at once. A prefab
+        // only leaves the cache.
         public static void UnloadAsset(Object assetToUnload) {
             foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(cache)) {
                 if (ReferenceEquals(kv.Value, assetToUnload)) {
                     cache.Remove(kv.Key);
+                    if (!(assetToUnload is GameObject)) {
+                        Object saved = Find(kv.Key.Split('|')[0], assetToUnload.GetType());
+                        Serial.CopyFields(saved, assetToUnload, o => ReferenceEquals(o, saved) ? assetToUnload : o);
+                        cache[kv.Key] = assetToUnload;
+                    }
                 }
             }
         }

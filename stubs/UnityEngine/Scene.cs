@@ -36,6 +36,7 @@ namespace UnityEngine {
             PlayerPrefs.ClearCache();
             Random.InitState(Random.DefaultSeed());
             Fibers.Fiber.ClearBuckets();
+            UIGlobalEvents.Reset();
             Exceptions.Clear();
         }
 
