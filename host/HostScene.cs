@@ -44,15 +44,23 @@ public static class HostScene {
     /// <summary>
     /// Sends OnClick to the active object of that name in the top view, searching the
     /// notification, overlay and main views in that order, as the UI camera's tap would.
+    /// "NAME N" taps the Nth of several buttons of that name (list items), counted from 1.
     /// </summary>
     public static bool Press(string name) {
+        int index;
+        int space = name.LastIndexOf(' ');
+        if (space < 0 || !int.TryParse(name.Substring(space + 1), out index)) {
+            index = 1;
+        } else {
+            name = name.Substring(0, space);
+        }
         foreach (ViewDirector director in Directors()) {
             View view = director.ActiveView;
             if (view == null || !view.gameObject.activeInHierarchy) {
                 continue;
             }
             foreach (UIButton button in view.GetComponentsInChildren<UIButton>()) {
-                if (button.gameObject.name == name) {
+                if (button.gameObject.name == name && --index == 0) {
                     button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     return true;
                 }
