@@ -9,31 +9,8 @@ using Xunit;
 /// Missions, characters, boards and the spin wheel (J10-J13), and the rules they rest on.
 /// </summary>
 public class CharacterBoardTests : GameTest {
-    static string Screen() {
-        return HostScene.Screen();
-    }
-
-    /// <summary>
-    /// Changes the saved profile, as if earlier sessions had got there.
-    /// </summary>
-    void EditSave(Action<JsonNode> edit) {
-        JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
-        JsonNode settings = SavedSettings();
-        edit(settings);
-        prefs["UserSettings"] = settings.ToJsonString();
-        File.WriteAllText(this.prefsFile, prefs.ToJsonString());
-    }
-
-    /// <summary>
-    /// Plays a run after the tutorial, without input, to the game-over results.
-    /// </summary>
     static void PlayRun(Game game) {
-        game.Director.UserSettings.TutorialActive = false;
-        Assert.True(Press("Play"));
-        RunUntil(() => HostScene.Press("Go"));
-        RunUntil(() => game.GameMenu.OverlayViews.ActiveView is ContinueView);
-        Press("Close");
-        RunUntil(() => HostScene.Press("SkipResults"));
+        PlayRunToResults(game);
         HostScene.RunFrames(30);
     }
 

@@ -30,13 +30,54 @@ public abstract class GameTest : IDisposable {
     }
 
     /// <summary>
-    /// Runs frames until done holds, at most 2000.
+    /// Runs frames until done holds; fails when it does not within that many frames.
     /// </summary>
-    protected static void RunUntil(Func<bool> done) {
-        for (int i = 0; i < 2000 && !done(); i++) {
+    protected static void RunUntil(Func<bool> done, int frames = 2000) {
+        for (int i = 0; !done(); i++) {
+            Xunit.Assert.True(i < frames, "not reached in " + frames + " frames");
             HostScene.RunFrames(1);
         }
-        Xunit.Assert.True(done());
+    }
+
+    /// <summary>
+    /// Plays a run after the tutorial, without input, into the gap, declines the continue offer
+    /// and skips to the game-over results.
+    /// </summary>
+    protected static void PlayRunToResults(Game game) {
+        game.Director.UserSettings.TutorialActive = false;
+        Xunit.Assert.True(Press("Characters"));
+        Xunit.Assert.True(Press("Play"));
+        RunUntil(() => HostScene.Press("Go"));
+        RunUntil(() => game.GameMenu.OverlayViews.ActiveView is ContinueView);
+        Xunit.Assert.True(Press("Close"));
+        RunUntil(() => HostScene.Press("SkipResults"));
+    }
+
+    /// <summary>
+    /// Changes the saved profile, as if earlier sessions had got there.
+    /// </summary>
+    protected void EditSave(Action<JsonNode> edit) {
+        JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
+        JsonNode settings = SavedSettings();
+        edit(settings);
+        prefs["UserSettings"] = settings.ToJsonString();
+        File.WriteAllText(this.prefsFile, prefs.ToJsonString());
+    }
+
+    /// <summary>
+    /// Puts the bundled configuration, changed by edit, on the server store; it arrives with the
+    /// next cloud sync.
+    /// </summary>
+    protected void ServerConfiguration(Action<JsonNode> edit) {
+        JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
+        edit(config);
+        JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
+        server["configuration"] = config;
+        File.WriteAllText(this.serverFile, server.ToJsonString());
+    }
+
+    protected static string Screen() {
+        return HostScene.Screen();
     }
 
     protected JsonNode SavedSettings() {

@@ -47,13 +47,6 @@ public class RunTests : GameTest, IDisposable {
         }
     }
 
-    static void RunUntil(Func<bool> condition, int frames = 900) {
-        for (int i = 0; !condition(); i++) {
-            Assert.True(i < frames, "not reached in " + frames + " frames");
-            HostScene.RunFrames(1);
-        }
-    }
-
     void TapAt(float x) {
         RunUntil(() => X >= x);
         Input.TapKey(KeyCode.Space);

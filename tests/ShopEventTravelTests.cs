@@ -10,34 +10,10 @@ using Xunit;
 /// attention hints (J8, J14-J17, J22), and the rules they rest on.
 /// </summary>
 public class ShopEventTravelTests : GameTest {
-    static string Screen() {
-        return HostScene.Screen();
-    }
-
-    /// <summary>
-    /// Changes the saved profile, as if earlier sessions had got there.
-    /// </summary>
-    void EditSave(Action<JsonNode> edit) {
-        JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
-        JsonNode settings = SavedSettings();
-        edit(settings);
-        prefs["UserSettings"] = settings.ToJsonString();
-        File.WriteAllText(this.prefsFile, prefs.ToJsonString());
-    }
-
     void SetPref(string key, int value) {
         JsonObject prefs = File.Exists(this.prefsFile) ? JsonNode.Parse(File.ReadAllText(this.prefsFile)).AsObject() : new JsonObject();
         prefs[key] = value;
         File.WriteAllText(this.prefsFile, prefs.ToJsonString());
-    }
-
-    /// <summary>
-    /// Puts the bundled configuration, changed by edit, on the server; it arrives at the next start.
-    /// </summary>
-    void ServerConfiguration(Action<JsonNode> edit) {
-        JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
-        edit(config);
-        File.WriteAllText(this.serverFile, new JsonObject { ["configuration"] = config }.ToJsonString());
     }
 
     static JsonNode Event(DateTime day, string mission, string prize, int amount) {
@@ -61,13 +37,7 @@ public class ShopEventTravelTests : GameTest {
     /// Plays a run after the tutorial, without input, back to the main menu.
     /// </summary>
     static void PlayRun(Game game) {
-        game.Director.UserSettings.TutorialActive = false;
-        Assert.True(Press("Characters"));
-        Assert.True(Press("Play"));
-        RunUntil(() => HostScene.Press("Go"));
-        RunUntil(() => game.GameMenu.OverlayViews.ActiveView is ContinueView);
-        Assert.True(Press("Close"));
-        RunUntil(() => HostScene.Press("SkipResults"));
+        PlayRunToResults(game);
         // Missions the run completed are claimed before Next shows.
         RunUntil(() => {
             HostScene.Press("Claim");

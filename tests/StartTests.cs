@@ -10,16 +10,14 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest {
     /// <summary>
-    /// Puts a configuration on the server: the bundled one with one daily event of that prize and
-    /// a live version.
+    /// Puts the bundled configuration on the server with one daily event of that prize and a live
+    /// version.
     /// </summary>
     void ServerConfiguration(int liveVersion, string prize = "Bucks") {
-        JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
-        config["dailyEvents"] = JsonNode.Parse("[{\"day\": 1, \"month\": 1, \"year\": 2015, \"missionIDs\": [\"d_runs\"], \"prize\": \"" + prize + "\", \"prizeAmount\": 5}]");
-        config["liveVersion"] = JsonNode.Parse("{\"versionNumber\": " + liveVersion + "}");
-        JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
-        server["configuration"] = config;
-        File.WriteAllText(this.serverFile, server.ToJsonString());
+        ServerConfiguration(config => {
+            config["dailyEvents"] = JsonNode.Parse("[{\"day\": 1, \"month\": 1, \"year\": 2015, \"missionIDs\": [\"d_runs\"], \"prize\": \"" + prize + "\", \"prizeAmount\": 5}]");
+            config["liveVersion"] = JsonNode.Parse("{\"versionNumber\": " + liveVersion + "}");
+        });
     }
 
     [Fact]
