@@ -20,14 +20,14 @@ public class CharacterBoardTests : GameTest {
         UserSettingsManager settings = game.Director.UserSettings;
 
         PlayRun(game);
-        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Claim: Claim", Screen());
+        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Claim: Claim", ScreenText());
         Assert.True(Press("Claim"));
         HostScene.RunFrames(30);
         Assert.True(Press("Next"));
         HostScene.RunFrames(30);
         Assert.Equal(Game.State.MainMenu, game.CurrentState);
-        Assert.Contains("Description: Play 3 runs\n  Progress: 1/3\n  Price: 250", Screen());
-        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Outfits", Screen());
+        Assert.Contains("Description: Play 3 runs\n  Progress: 1/3\n  Price: 250", ScreenText());
+        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Outfits", ScreenText());
         Assert.Equal(1, settings.Missions.MissionProgress);
         int coins = settings.Currency.Coins;
 
@@ -38,10 +38,10 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(30);
         Assert.Equal(coins - 500, settings.Currency.Coins);
         Assert.IsType<MessageBoxView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Message: Feng reached rank 2!", Screen());
+        Assert.Contains("Message: Feng reached rank 2!", ScreenText());
         Assert.True(Press("Button0"));
         HostScene.RunFrames(40);
-        Assert.Contains("Rank: 2\n  Description: Collect the daily login bonus", Screen());
+        Assert.Contains("Rank: 2\n  Description: Collect the daily login bonus", ScreenText());
 
         game = Start();
         Assert.Equal(1, game.Director.UserSettings.Characters.Current.Rank);
@@ -57,28 +57,28 @@ public class CharacterBoardTests : GameTest {
         UserSettingsManager settings = game.Director.UserSettings;
 
         Assert.True(Press("Next"));
-        Assert.Contains("Name: MILA", Screen());
-        Assert.DoesNotContain("Play: Play", Screen());
+        Assert.Contains("Name: MILA", ScreenText());
+        Assert.DoesNotContain("Play: Play", ScreenText());
         Assert.True(Press("Buy"));
         HostScene.RunFrames(2);
         Assert.IsType<CharacterBoughtView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Name: Mila", Screen());
+        Assert.Contains("Name: Mila", ScreenText());
         Assert.Equal(500, settings.Currency.Coins);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Play: Play", Screen());
+        Assert.Contains("Play: Play", ScreenText());
         Assert.Equal("Mila", settings.Characters.Current.Definition.Name);
 
         // Back to Feng: wear the free Sport outfit, then buy the Gold one, which is worn at once.
         Assert.True(Press("Prev"));
         Assert.True(Press("Outfits"));
-        Assert.Contains("Name: Gold\n  Coins: 300", Screen());
+        Assert.Contains("Name: Gold\n  Coins: 300", ScreenText());
         Assert.True(Press("Equip"));
-        Assert.Contains("Name: Sport\n  Equipped: Equipped", Screen());
+        Assert.Contains("Name: Sport\n  Equipped: Equipped", ScreenText());
         Assert.True(Press("BuyButton"));
         HostScene.RunFrames(15);
-        Assert.Contains("Name: Gold\n  Equipped: Equipped", Screen());
+        Assert.Contains("Name: Gold\n  Equipped: Equipped", ScreenText());
         Assert.Equal(200, settings.Currency.Coins);
 
         game = Start();
@@ -95,16 +95,16 @@ public class CharacterBoardTests : GameTest {
         Start();
         Press("Outfits");
         // Pro needs rank 2: buying it is refused with the rank message.
-        Assert.Contains("Name: Pro\n  Level: 2", Screen());
+        Assert.Contains("Name: Pro\n  Level: 2", ScreenText());
         Assert.True(Press("BuyButton 2"));
         Assert.IsType<MessageBoxView>(HostScene.Game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Message: Reach rank 2 to buy this outfit.", Screen());
+        Assert.Contains("Message: Reach rank 2 to buy this outfit.", ScreenText());
         Assert.Equal(1000, HostScene.Game.Director.UserSettings.Currency.Coins);
 
         EditSave(s => s["characters"]["entities"][0]["rank"] = 1);
         Start();
         Press("Outfits");
-        Assert.Contains("Name: Pro\n  Equip: Equip", Screen());
+        Assert.Contains("Name: Pro\n  Equip: Equip", ScreenText());
         Assert.Equal("[0,1,2,3]", SavedSettings()["characters"]["entities"][0]["outfits"].ToJsonString());
     }
 
@@ -114,10 +114,10 @@ public class CharacterBoardTests : GameTest {
         BoardManager boards = game.Director.UserSettings.Boards;
 
         Assert.True(Press("Boards"));
-        Assert.Contains("Category(Clone): Newbie 1/2\n  Category(Clone): Social 0/1", Screen());
-        Assert.Contains("Name: Classic", Screen());
+        Assert.Contains("Category(Clone): Newbie 1/2\n  Category(Clone): Social 0/1", ScreenText());
+        Assert.Contains("Name: Classic", ScreenText());
         Assert.True(Press("Board(Clone) 2"));
-        Assert.Contains("Name: Street Pro", Screen());
+        Assert.Contains("Name: Street Pro", ScreenText());
         Assert.True(Press("Buy"));
         HostScene.RunFrames(2);
         Assert.IsType<BoardBoughtView>(game.GameMenu.OverlayViews.ActiveView);
@@ -125,7 +125,7 @@ public class CharacterBoardTests : GameTest {
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Equal("Street Pro", boards.Current.Definition.Name);
-        Assert.Contains("Title: Newbie Boards 2/2", Screen());
+        Assert.Contains("Title: Newbie Boards 2/2", ScreenText());
 
         // Equip the starter again and upgrade it: the level-up view counts its bonus up.
         Assert.True(Press("Board(Clone) 1"));
@@ -134,12 +134,12 @@ public class CharacterBoardTests : GameTest {
         Assert.True(Press("Upgrade"));
         HostScene.RunFrames(45);
         Assert.IsType<BoardLevelUpView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Level: 2\n  Name: Classic", Screen());
-        Assert.Contains("BoardValue: 10%", Screen());
+        Assert.Contains("Level: 2\n  Name: Classic", ScreenText());
+        Assert.Contains("BoardValue: 10%", ScreenText());
         Assert.Equal(400, game.Director.UserSettings.Currency.Coins);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
-        Assert.Contains("Bonus: 20% SCORE\n  Level: 2", Screen());
+        Assert.Contains("Bonus: 20% SCORE\n  Level: 2", ScreenText());
 
         // Logging in gives the Social Blast board, once.
         Assert.True(Press("Category(Clone) 2"));
@@ -147,7 +147,7 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(5);
         Assert.True(Press("Login"));
         HostScene.RunFrames(5);
-        Assert.Contains("Category(Clone): Social 1/1", Screen());
+        Assert.Contains("Category(Clone): Social 1/1", ScreenText());
         Assert.Equal(3, boards.Entities.Count);
 
         game = Start();
@@ -158,7 +158,7 @@ public class CharacterBoardTests : GameTest {
 
         // The next run counts the upgraded starter (10%) and the other score board (10%).
         PlayRun(game);
-        Assert.Contains("Bonus: +20% Score\n  Board: Newbie", Screen());
+        Assert.Contains("Bonus: +20% Score\n  Board: Newbie", ScreenText());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -180,16 +180,16 @@ public class CharacterBoardTests : GameTest {
     public void J13_TheFirstSpinOfTheNewbieWheelWinsANewBoard() {
         Game game = Start();
         Press("Boards");
-        Assert.Contains("Label: Win a board!\n  Coins: 200", Screen());
+        Assert.Contains("Label: Win a board!\n  Coins: 200", ScreenText());
         Assert.True(Press("Spin"));
         SpinAndStop(game);
         Assert.Equal(800, game.Director.UserSettings.Currency.Coins);
-        Assert.Contains("Prize: Street Pro", Screen());
+        Assert.Contains("Prize: Street Pro", ScreenText());
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Name: Street Pro", Screen());
-        Assert.Contains("Label: Try your luck!", Screen());
+        Assert.Contains("Name: Street Pro", ScreenText());
+        Assert.Contains("Label: Try your luck!", ScreenText());
 
         game = Start();
         Assert.Equal("Street Pro", game.Director.UserSettings.Boards.Current.Definition.Name);
@@ -233,8 +233,8 @@ public class CharacterBoardTests : GameTest {
         Start();
         EditSave(s => s["characters"]["entities"][0]["rank"] = 25);
         Game game = Start();
-        Assert.Contains("Rank: 26", Screen());
-        Assert.Contains("Description: Unlock 25 more ranks to keep ranking up.\n  Count: +25\n  UnlockCoins: 1K\n  Or: or\n  UnlockBucks: 10", Screen());
+        Assert.Contains("Rank: 26", ScreenText());
+        Assert.Contains("Description: Unlock 25 more ranks to keep ranking up.\n  Count: +25\n  UnlockCoins: 1K\n  Or: or\n  UnlockBucks: 10", ScreenText());
 
         // 10 diamonds are more than the 5 owned: refused, nothing spent.
         Assert.True(Press("UnlockBucks"));
@@ -246,7 +246,7 @@ public class CharacterBoardTests : GameTest {
 
         Assert.True(Press("UnlockCoins"));
         Assert.Equal(0, game.Director.UserSettings.Currency.Coins);
-        Assert.DoesNotContain("UnlockCoins", Screen());
+        Assert.DoesNotContain("UnlockCoins", ScreenText());
         Assert.Equal(50, (int)SavedSettings()["characters"]["entities"][0]["maxRank"]);
     }
 
@@ -255,11 +255,11 @@ public class CharacterBoardTests : GameTest {
         Game game = Start();
         Press("Boards");
         // The starter is common: 100 coins, then 200, then it is maxed out.
-        Assert.Contains("Next: +5%\n  Coins: 100", Screen());
+        Assert.Contains("Next: +5%\n  Coins: 100", ScreenText());
         Press("Upgrade");
         HostScene.RunFrames(2);
         Press("Close");
-        Assert.Contains("Next: +5%\n  Coins: 200", Screen());
+        Assert.Contains("Next: +5%\n  Coins: 200", ScreenText());
         Press("Upgrade");
         HostScene.RunFrames(2);
         Press("Close");
@@ -268,8 +268,8 @@ public class CharacterBoardTests : GameTest {
         Assert.Equal(0, game.Director.boardDatabase.GetUpgradePrice(BoardRarity.Common, 2));
 
         Press("Board(Clone) 2");
-        Assert.Contains("Name: Street Pro", Screen());
-        Assert.Contains("Coins: 500", Screen());
+        Assert.Contains("Name: Street Pro", ScreenText());
+        Assert.Contains("Coins: 500", ScreenText());
 
         // The login board is rare: its first upgrade costs 200.
         Press("Category(Clone) 2");
@@ -277,9 +277,9 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(5);
         Press("Category(Clone) 2");
         Press("Equip");
-        Assert.Contains("Name: Social Blast", Screen());
-        Assert.Contains("Level: 1", Screen());
-        Assert.Contains("Next: +5%\n  Coins: 200", Screen());
+        Assert.Contains("Name: Social Blast", ScreenText());
+        Assert.Contains("Level: 1", ScreenText());
+        Assert.Contains("Next: +5%\n  Coins: 200", ScreenText());
     }
 
     [Fact]
@@ -312,7 +312,7 @@ public class CharacterBoardTests : GameTest {
         // The panel takes the new price when the tab is shown again.
         Press("Boards");
         Press("Characters");
-        Assert.Contains("Price: 10", Screen());
+        Assert.Contains("Price: 10", ScreenText());
         Assert.True(Press("Skip"));
         HostScene.RunFrames(2);
         Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);

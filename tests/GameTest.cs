@@ -76,7 +76,7 @@ public abstract class GameTest : IDisposable {
         File.WriteAllText(this.serverFile, server.ToJsonString());
     }
 
-    protected static string Screen() {
+    protected static string ScreenText() {
         return HostScene.Screen();
     }
 
