@@ -36,24 +36,7 @@ public static class FiberAnimations {
     }
 
     static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
-        if (t >= 1f) {
-            return b;
-        }
-        t = Mathf.Max(t, 0f);
-        float dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        float sign = dot < 0f ? -1f : 1f;
-        dot *= sign;
-        float wa = 1f - t;
-        float wb = t * sign;
-        if (dot < 0.9995f) {
-            double theta = Math.Acos(dot);
-            double sin = Math.Sin(theta);
-            wa = (float)(Math.Sin((1f - t) * theta) / sin);
-            wb = (float)(Math.Sin(t * theta) / sin) * sign;
-        }
-        float x = wa * a.x + wb * b.x, y = wa * a.y + wb * b.y, z = wa * a.z + wb * b.z, w = wa * a.w + wb * b.w;
-        float length = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
-        return new Quaternion(x / length, y / length, z / length, w / length);
+        return t >= 1f ? b : Quaternion.Slerp(a, b, t);
     }
 
     public static IEnumerator MoveTransform(Transform transform, Vector3 from, Vector3 to, AnimationCurve curve, float duration) {

@@ -72,10 +72,7 @@ namespace InControl {
 
     public class UnityInputDevice : InputDevice {
         public UnityInputDevice(UnityInputDeviceProfile profile) {
-            Profile = profile;
         }
-
-        public UnityInputDeviceProfile Profile { get; private set; }
     }
 
     public static class InputManager {

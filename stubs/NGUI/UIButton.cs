@@ -39,12 +39,8 @@ public class EventDelegate {
 
 public class UIButton : UIButtonColor {
     public List<EventDelegate> onClick = new List<EventDelegate>();
-    public bool isEnabled = true;
 
     void OnClick() {
-        if (!isEnabled) {
-            return;
-        }
         UIGlobalEvents.RaiseOnPress(gameObject, true);
         foreach (EventDelegate handler in onClick) {
             if (handler.target != null) {

@@ -41,17 +41,9 @@ public class UICamera : MonoBehaviour {
     }
 }
 
-// Lays out the active children in cells once each time it is enabled, then disables itself.
+// Lays out the active children in a row of cells once each time it is enabled, then disables itself.
 public class UIGrid : MonoBehaviour {
-    public enum Arrangement {
-        Horizontal,
-        Vertical
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
 
     void Update() {
         Reposition();
@@ -64,12 +56,7 @@ public class UIGrid : MonoBehaviour {
             if (!child.gameObject.activeSelf) {
                 continue;
             }
-            int line = maxPerLine > 0 ? index / maxPerLine : 0;
-            int cell = maxPerLine > 0 ? index % maxPerLine : index;
-            Vector3 position = arrangement == Arrangement.Horizontal
-                ? new Vector3(cell * cellWidth, -line * cellHeight, child.localPosition.z)
-                : new Vector3(line * cellWidth, -cell * cellHeight, child.localPosition.z);
-            child.localPosition = position;
+            child.localPosition = new Vector3(index * cellWidth, 0f, child.localPosition.z);
             index++;
         }
     }
@@ -78,8 +65,7 @@ public class UIGrid : MonoBehaviour {
 public class UIScrollView : MonoBehaviour {
     public enum Movement {
         Horizontal,
-        Vertical,
-        Unrestricted
+        Vertical
     }
 
     public Movement movement = Movement.Horizontal;

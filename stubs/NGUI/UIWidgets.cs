@@ -95,8 +95,7 @@ public class UIPanel : UIRect {
 
 public class UIDrawCall : MonoBehaviour {
     public enum Clipping {
-        None,
-        SoftClip
+        None
     }
 }
 

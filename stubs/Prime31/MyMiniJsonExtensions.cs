@@ -47,17 +47,9 @@ public static class MyMiniJsonExtensions {
     }
 
     public static string toJson(this Hashtable table) {
-        return Serialize(table);
-    }
-
-    public static string toJson(this ArrayList list) {
-        return Serialize(list);
-    }
-
-    static string Serialize(object value) {
         using (MemoryStream stream = new MemoryStream()) {
             using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) {
-                Write(writer, value);
+                Write(writer, table);
             }
             return Encoding.UTF8.GetString(stream.ToArray());
         }

@@ -4,10 +4,7 @@ using System.Globalization;
 using UnityEngine;
 
 public class Analytics {
-    private readonly Game game;
-
     public Analytics(Game game) {
-        this.game = game;
         this.Events = new List<string>();
     }
 

@@ -11,11 +11,9 @@ public class CloudClient {
     private const string CloudIdKey = "CloudClient.CloudId";
 
     private readonly FacebookClient facebookClient;
-    private readonly OneSignalManager oneSignalManager;
 
     public CloudClient(FacebookClient facebookClient, OneSignalManager oneSignalManager) {
         this.facebookClient = facebookClient;
-        this.oneSignalManager = oneSignalManager;
         this.CachedFriends = new List<CloudUser>();
         if (PlayerPrefs.HasKey(DeviceIdKey)) {
             this.CachedDevice = PlayerPrefs.GetString(DeviceIdKey);

@@ -4,16 +4,10 @@ using System;
 public class CytarenSdk {
     public static readonly CytarenSdk Instance = new CytarenSdk();
 
-    /// <summary>
-    /// How often an interstitial was asked for.
-    /// </summary>
-    public int InterstitialRequests { get; private set; }
-
     public static void PlayVideo(Action onSuccess) {
         onSuccess();
     }
 
     public void ShowInterstitial() {
-        InterstitialRequests++;
     }
 }

@@ -4,12 +4,9 @@ using System;
 using System.Collections;
 
 public class FacebookClient {
-    private readonly string appId;
-
     public event Action FacebookLogin;
 
     public FacebookClient(string appId, string appNamespace, string urlSuffix, string redirectUrl, string openGraphVersion) {
-        this.appId = appId;
     }
 
     public bool IsSessionValid { get; private set; }
@@ -28,11 +25,6 @@ public class FacebookClient {
         if (FacebookLogin != null) {
             FacebookLogin();
         }
-    }
-
-    public void Logout() {
-        IsSessionValid = false;
-        CachedMe = null;
     }
 
     /// <summary>

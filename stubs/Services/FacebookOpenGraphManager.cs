@@ -1,9 +1,6 @@
 // Stand-in for Facebook Open Graph story posting: created by the director; stories go through
 // SocialSharingHelper, which reports them as not posted.
 public class FacebookOpenGraphManager {
-    private readonly GameDirector director;
-
     public FacebookOpenGraphManager(GameDirector director) {
-        this.director = director;
     }
 }

@@ -1,8 +1,5 @@
 // Stand-in for the OneSignal push SDK: created with the app id; no push is sent.
 public class OneSignalManager {
     public OneSignalManager(string appId) {
-        this.AppId = appId;
     }
-
-    public string AppId { get; private set; }
 }

@@ -1,8 +1,6 @@
 // Stand-in for the SimpleJSON library: a read-only JSON tree with string-typed leaves.
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace SimpleJSON {
@@ -18,14 +16,6 @@ namespace SimpleJSON {
 
         public virtual int Count {
             get { return 0; }
-        }
-
-        public virtual IEnumerable<string> Keys {
-            get { return Enumerable.Empty<string>(); }
-        }
-
-        public virtual IEnumerable<JSONNode> Children {
-            get { return Enumerable.Empty<JSONNode>(); }
         }
 
         public virtual string Value {
@@ -76,14 +66,10 @@ namespace SimpleJSON {
                     }
                     return array;
                 case JsonValueKind.String:
-                    return new JSONData(element.GetString(), true);
+                    return new JSONData(element.GetString());
                 default:
-                    return new JSONData(element.GetRawText(), false);
+                    return new JSONData(element.GetRawText());
             }
-        }
-
-        protected static string Quote(string text) {
-            return "\"" + JsonEncodedText.Encode(text, JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value + "\"";
         }
     }
 
@@ -97,24 +83,8 @@ namespace SimpleJSON {
             }
         }
 
-        public override JSONNode this[int index] {
-            get { return index >= 0 && index < children.Count ? children.Values.ElementAt(index) : null; }
-        }
-
         public override int Count {
             get { return children.Count; }
-        }
-
-        public override IEnumerable<string> Keys {
-            get { return children.Keys; }
-        }
-
-        public override IEnumerable<JSONNode> Children {
-            get { return children.Values; }
-        }
-
-        public override string ToString() {
-            return "{" + string.Join(",", children.Select(pair => Quote(pair.Key) + ":" + pair.Value)) + "}";
         }
     }
 
@@ -128,32 +98,18 @@ namespace SimpleJSON {
         public override int Count {
             get { return children.Count; }
         }
-
-        public override IEnumerable<JSONNode> Children {
-            get { return children; }
-        }
-
-        public override string ToString() {
-            return "[" + string.Join(",", children) + "]";
-        }
     }
 
     // A string, number, boolean or null; numbers and literals keep their JSON text.
     public class JSONData : JSONNode {
         readonly string value;
-        readonly bool isString;
 
-        public JSONData(string value, bool isString) {
+        public JSONData(string value) {
             this.value = value;
-            this.isString = isString;
         }
 
         public override string Value {
             get { return value; }
-        }
-
-        public override string ToString() {
-            return isString ? Quote(value) : value;
         }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine {
         int m_CullingMask = -1;
         [SerializeField]
         CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-        float fixedAspect;
 
         public float fieldOfView { get { return this.m_FieldOfView; } set { this.m_FieldOfView = value; } }
         public float nearClipPlane { get { return this.m_NearClipPlane; } set { this.m_NearClipPlane = value; } }
@@ -29,10 +28,9 @@ namespace UnityEngine {
         public int cullingMask { get { return this.m_CullingMask; } set { this.m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return this.m_ClearFlags; } set { this.m_ClearFlags = value; } }
 
-        // The screen's aspect unless set.
+        // The screen's aspect.
         public float aspect {
-            get { return this.fixedAspect > 0f ? this.fixedAspect : (float)Screen.width / Screen.height; }
-            set { this.fixedAspect = value; }
+            get { return (float)Screen.width / Screen.height; }
         }
 
         public static Camera[] allCameras {

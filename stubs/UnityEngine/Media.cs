@@ -6,25 +6,17 @@ namespace UnityEngine {
     public class AnimationClip : Object {
         [SerializeField]
         float m_Length;
-        [SerializeField]
-        WrapMode m_WrapMode;
 
         public float length { get { return this.m_Length; } }
-        public WrapMode wrapMode { get { return this.m_WrapMode; } set { this.m_WrapMode = value; } }
     }
 
     public sealed class Animation : Behaviour {
-        [SerializeField]
-        AnimationClip m_Animation;
         [SerializeField]
         AnimationClip[] m_Animations = new AnimationClip[0];
         [SerializeField]
         AnimationCullingType m_CullingType;
         Dictionary<string, AnimationClip> clips;
-        string playing;
-        float playStart;
 
-        public AnimationClip clip { get { return this.m_Animation; } set { this.m_Animation = value; } }
         public AnimationCullingType cullingType { get { return this.m_CullingType; } set { this.m_CullingType = value; } }
 
         // Clips by name: the serialized ones under their own names, then those added.
@@ -48,35 +40,15 @@ namespace UnityEngine {
 
         public void RemoveClip(string clipName) {
             this.Clips.Remove(clipName);
-            if (this.playing == clipName) {
-                this.playing = null;
-            }
         }
 
         public AnimationClip GetClip(string name) {
             return this.Clips.TryGetValue(name, out AnimationClip c) ? c : null;
         }
 
+        // Nothing is animated; a clip of that name plays.
         public bool Play(string animation) {
-            if (this.GetClip(animation) == null) {
-                return false;
-            }
-            this.playing = animation;
-            this.playStart = Time.time;
-            return true;
-        }
-
-        public void Stop() {
-            this.playing = null;
-        }
-
-        public bool IsPlaying(string name) {
-            AnimationClip c = this.playing == name ? this.GetClip(name) : null;
-            return c != null && (c.wrapMode == WrapMode.Loop || c.wrapMode == WrapMode.PingPong || Time.time - this.playStart < c.length);
-        }
-
-        public bool isPlaying {
-            get { return this.playing != null && this.IsPlaying(this.playing); }
+            return this.GetClip(animation) != null;
         }
     }
 
@@ -140,10 +112,6 @@ namespace UnityEngine {
         public int playCount;
 
         public float time { get; set; }
-
-        public bool isPlaying {
-            get { return this.playing && !this.paused; }
-        }
 
         public bool isPaused {
             get { return this.paused; }

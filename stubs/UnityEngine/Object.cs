@@ -27,10 +27,6 @@ namespace UnityEngine {
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o) {
-            return (object)o != null && !o.destroyed;
-        }
-
         public override bool Equals(object other) {
             return other is Object o ? this == o : other == null && this.destroyed;
         }

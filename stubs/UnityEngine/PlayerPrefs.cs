@@ -56,10 +56,6 @@ namespace UnityEngine {
             Values.Remove(key);
         }
 
-        public static void DeleteAll() {
-            Values.Clear();
-        }
-
         public static string GetString(string key, string defaultValue = "") {
             return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         }
@@ -68,19 +64,11 @@ namespace UnityEngine {
             return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f) {
-            return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        }
-
         public static void SetString(string key, string value) {
             Values[key] = value;
         }
 
         public static void SetInt(string key, int value) {
-            Values[key] = value;
-        }
-
-        public static void SetFloat(string key, float value) {
             Values[key] = value;
         }
 

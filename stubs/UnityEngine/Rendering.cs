@@ -188,7 +188,6 @@ namespace UnityEngine {
         [SerializeField]
         Vector3 m_Size = Vector3.one;
 
-        public Vector3 center { get { return this.m_Center; } set { this.m_Center = value; } }
         public Vector3 size { get { return this.m_Size; } set { this.m_Size = value; } }
 
         public override Bounds bounds {

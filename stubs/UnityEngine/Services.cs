@@ -60,88 +60,44 @@ namespace UnityEngine {
         }
     }
 
-    // Fed by the host: SetKey/SetMouseButton hold or release; TapKey/TapMouseButton hold for
-    // exactly the next frame. GetKeyDown/GetMouseButtonDown are true in the first frame held.
+    // Fed by the host: TapKey/TapMouseButton hold a key or button for exactly the next frame, so
+    // it is also pressed down in that frame.
     public static class Input {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> tapped = new HashSet<KeyCode>();
-        static readonly bool[] mouse = new bool[3];
-        static readonly bool[] mouseLastFrame = new bool[3];
         static readonly bool[] mouseTapped = new bool[3];
 
-        public static Vector3 mousePosition { get; set; }
-
-        public static void SetKey(KeyCode key, bool down) {
-            if (down) {
-                held.Add(key);
-            } else {
-                held.Remove(key);
-            }
-        }
-
         public static void TapKey(KeyCode key) {
-            held.Add(key);
             tapped.Add(key);
         }
 
-        public static void SetMouseButton(int button, bool down) {
-            mouse[button] = down;
-        }
-
         public static void TapMouseButton(int button) {
-            mouse[button] = true;
             mouseTapped[button] = true;
         }
 
         public static bool GetKey(KeyCode key) {
-            return held.Contains(key);
+            return tapped.Contains(key);
         }
 
         public static bool GetKeyDown(KeyCode key) {
-            return held.Contains(key) && !heldLastFrame.Contains(key);
+            return tapped.Contains(key);
         }
 
         public static bool GetMouseButton(int button) {
-            return mouse[button];
+            return mouseTapped[button];
         }
 
         public static bool GetMouseButtonDown(int button) {
-            return mouse[button] && !mouseLastFrame[button];
+            return mouseTapped[button];
         }
 
         public static bool anyKeyDown {
-            get {
-                foreach (KeyCode k in held) {
-                    if (!heldLastFrame.Contains(k)) {
-                        return true;
-                    }
-                }
-                return GetMouseButtonDown(0) || GetMouseButtonDown(1) || GetMouseButtonDown(2);
-            }
+            get { return tapped.Count > 0 || Array.IndexOf(mouseTapped, true) >= 0; }
         }
 
-        // Taps end with the frame; what is held now is "last frame" for the next one.
+        // Taps end with the frame.
         internal static void EndFrame() {
-            held.ExceptWith(tapped);
             tapped.Clear();
-            heldLastFrame.Clear();
-            heldLastFrame.UnionWith(held);
-            for (int i = 0; i < 3; i++) {
-                mouse[i] = mouse[i] && !mouseTapped[i];
-                mouseTapped[i] = false;
-                mouseLastFrame[i] = mouse[i];
-            }
-        }
-
-        internal static void Reset() {
-            held.Clear();
-            tapped.Clear();
-            heldLastFrame.Clear();
-            Array.Clear(mouse, 0, 3);
-            Array.Clear(mouseLastFrame, 0, 3);
             Array.Clear(mouseTapped, 0, 3);
-            mousePosition = Vector3.zero;
         }
     }
 
@@ -189,9 +145,7 @@ namespace UnityEngine {
 
     [Flags]
     public enum HideFlags {
-        None = 0,
         HideInHierarchy = 1,
-        HideInInspector = 2,
         DontSaveInEditor = 4,
         NotEditable = 8
     }
@@ -208,21 +162,16 @@ namespace UnityEngine {
 
     public enum ScreenOrientation {
         Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4
+        LandscapeLeft = 3
     }
 
     public enum CameraClearFlags {
         Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        Depth = 3
     }
 
     public enum AnimationCullingType {
-        AlwaysAnimate = 0,
-        BasedOnRenderers = 1
+        AlwaysAnimate = 0
     }
 
     public enum KeyCode {

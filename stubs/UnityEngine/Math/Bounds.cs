@@ -50,16 +50,6 @@ namespace UnityEngine {
             this.Encapsulate(bounds.center + bounds.extents);
         }
 
-        public bool Contains(Vector3 point) {
-            Vector3 lo = this.min, hi = this.max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds other) {
-            Vector3 lo = this.min, hi = this.max, olo = other.min, ohi = other.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
         public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", this.m_Center, this.m_Extents);
         }

@@ -4,26 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
     public struct LayerMask {
-        private static readonly string[] layerNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-        private static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
-        private static readonly string[] names = new string[32];
+        private static readonly Dictionary<string, int> layers = new Dictionary<string, int> {
+            { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 }
+        };
         private static int nextUserLayer = 8;
 
         private int mask;
-
-        static LayerMask() {
-            for (int i = 0; i < layerNames.Length; i++) {
-                if (layerNames[i] != null) {
-                    layers[layerNames[i]] = i;
-                    names[i] = layerNames[i];
-                }
-            }
-        }
-
-        public int value {
-            get { return this.mask; }
-            set { this.mask = value; }
-        }
 
         public static implicit operator int(LayerMask mask) {
             return mask.mask;
@@ -39,25 +25,16 @@ namespace UnityEngine {
             if (string.IsNullOrEmpty(layerName)) {
                 return -1;
             }
-            lock (layers) {
-                int layer;
-                if (layers.TryGetValue(layerName, out layer)) {
-                    return layer;
-                }
-                if (nextUserLayer > 31) {
-                    return -1;
-                }
-                layer = nextUserLayer++;
-                layers[layerName] = layer;
-                names[layer] = layerName;
+            int layer;
+            if (layers.TryGetValue(layerName, out layer)) {
                 return layer;
             }
-        }
-
-        public static string LayerToName(int layer) {
-            lock (layers) {
-                return layer >= 0 && layer < 32 ? (names[layer] ?? "") : "";
+            if (nextUserLayer > 31) {
+                return -1;
             }
+            layer = nextUserLayer++;
+            layers[layerName] = layer;
+            return layer;
         }
     }
 }

@@ -4,19 +4,11 @@ namespace UnityEngine {
         private Vector3 m_Normal;
         private float m_Distance;
 
-        public Plane(Vector3 inNormal, Vector3 inPoint) {
-            this.m_Normal = inNormal.normalized;
-            this.m_Distance = -Vector3.Dot(this.m_Normal, inPoint);
-        }
-
         // The normal follows the winding a, b, c: (b - a) x (c - a).
         public Plane(Vector3 a, Vector3 b, Vector3 c) {
             this.m_Normal = Vector3.Cross(b - a, c - a).normalized;
             this.m_Distance = -Vector3.Dot(this.m_Normal, a);
         }
-
-        public Vector3 normal { get { return this.m_Normal; } }
-        public float distance { get { return this.m_Distance; } }
 
         // False when the ray runs parallel to the plane or the plane lies behind its origin.
         public bool Raycast(Ray ray, out float enter) {

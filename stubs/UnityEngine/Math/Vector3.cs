@@ -23,10 +23,8 @@ namespace UnityEngine {
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
         public float sqrMagnitude { get { return this.x * this.x + this.y * this.y + this.z * this.z; } }
         public float magnitude { get { return (float)Math.Sqrt(this.sqrMagnitude); } }
@@ -61,10 +59,6 @@ namespace UnityEngine {
 
         public static float SqrMagnitude(Vector3 v) {
             return v.sqrMagnitude;
-        }
-
-        public static float Distance(Vector3 a, Vector3 b) {
-            return (a - b).magnitude;
         }
 
         public static float Dot(Vector3 a, Vector3 b) {

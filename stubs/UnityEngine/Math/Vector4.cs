@@ -16,8 +16,6 @@ namespace UnityEngine {
             this.w = w;
         }
 
-        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-
         public static bool operator ==(Vector4 a, Vector4 b) {
             float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z, dw = a.w - b.w;
             return dx * dx + dy * dy + dz * dz + dw * dw < Vector3.kEpsilon * Vector3.kEpsilon;
@@ -25,14 +23,6 @@ namespace UnityEngine {
 
         public static bool operator !=(Vector4 a, Vector4 b) {
             return !(a == b);
-        }
-
-        public static implicit operator Vector4(Vector3 v) {
-            return new Vector4(v.x, v.y, v.z, 0f);
-        }
-
-        public static implicit operator Vector3(Vector4 v) {
-            return new Vector3(v.x, v.y, v.z);
         }
 
         public bool Equals(Vector4 other) {
