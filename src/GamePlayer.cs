@@ -262,7 +262,7 @@ public class GamePlayer : MonoBehaviour
         for (int i = 0; i < ActivePowerups.Count; ++i)
         {
             ActivePowerups[i].End();
-            game.Powerups.DestroyPowerup(ActivePowerups[i]);
+            ActivePowerups[i].Destroy();
         }
         ActivePowerups.Clear();
     }
@@ -357,7 +357,7 @@ public class GamePlayer : MonoBehaviour
             {
                 powerup.End();
                 ActivePowerups.RemoveAt(i--);
-                game.Powerups.DestroyPowerup(powerup);
+                powerup.Destroy();
             }
         }
     }

@@ -15,7 +15,7 @@ public class GameTutorial {
 
     public void Start(Game game) {
         this.game = game;
-        this.levels = game.Settings.TutorialLevels ?? new Level[0];
+        this.levels = game.Settings.TutorialLevels;
         // Pushed from the last, so that the first tutorial level is fed first; each is popped once
         // it has fed one pass of its pools.
         for (int i = this.levels.Length - 1; i >= 0; --i) {

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Glow over a camera's image: a quad just past the near plane drawn with a material made from
-/// glowQuadShader and the glow material; the glow is blurred iterations times with blurMaterial.
+/// glowQuadShader and the glow material. The blur settings are kept for the renderer, which this
+/// headless build has not.
 /// </summary>
 public class GlowEffect : MonoBehaviour {
     public Shader glowQuadShader;
@@ -10,19 +11,14 @@ public class GlowEffect : MonoBehaviour {
     public Material blurMaterial;
     public int iterations = 2;
 
-    private GameObject glowQuad;
-
     public void Initialize() {
-        if (this.glowQuad != null) {
-            return;
-        }
         Material quadMaterial = new Material(this.glowQuadShader);
         quadMaterial.CopyPropertiesFromMaterial(this.glowMaterial);
 
-        this.glowQuad = new GameObject("GlowQuad");
-        this.glowQuad.transform.parent = this.transform;
-        this.glowQuad.transform.localPosition = new Vector3(0f, 0f, this.GetComponent<Camera>().nearClipPlane * 1.01f);
-        this.glowQuad.transform.localRotation = Quaternion.identity;
-        this.glowQuad.AddComponent<MeshRenderer>().sharedMaterial = quadMaterial;
+        GameObject glowQuad = new GameObject("GlowQuad");
+        glowQuad.transform.parent = this.transform;
+        glowQuad.transform.localPosition = new Vector3(0f, 0f, this.GetComponent<Camera>().nearClipPlane * 1.01f);
+        glowQuad.transform.localRotation = Quaternion.identity;
+        glowQuad.AddComponent<MeshRenderer>().sharedMaterial = quadMaterial;
     }
 }

@@ -72,10 +72,6 @@ public class InGameUI : View, IGameView
     private void UpdateLabels()
     {
         GameSession session = game.Session;
-        if (session == null)
-        {
-            return;
-        }
         scoreLabel.text = Language.FormatNumber(session.ScoreDisplayValue);
         coinsLabel.text = Language.FormatNumber(session.Coins);
         distanceLabel.text = session.SkateDistanceDisplay;

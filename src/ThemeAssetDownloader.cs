@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 
 /// <summary>
-/// Theme assets ship with the game in Resources/, so every theme counts as downloaded and a
-/// download that is started finishes at once.
+/// Theme assets ship with the game in Resources/, so every theme counts as downloaded and none is
+/// ever being downloaded.
 /// </summary>
 public class ThemeAssetDownloader {
-
-    private readonly Dictionary<ThemeTypes, DownloadingTheme> downloads = new Dictionary<ThemeTypes, DownloadingTheme>();
 
     public bool IsThemeDownloaded(ThemeTypes theme) {
         return true;
@@ -17,14 +14,14 @@ public class ThemeAssetDownloader {
     /// The download of the theme that is still running, if any.
     /// </summary>
     public bool TryGetDownloadingTheme(ThemeTypes theme, out DownloadingTheme downloadingTheme) {
-        return this.downloads.TryGetValue(theme, out downloadingTheme);
+        downloadingTheme = null;
+        return false;
     }
 
+    /// <summary>
+    /// Every theme is already there, so there is nothing to fetch.
+    /// </summary>
     public void StartDownload(ThemeTypes theme) {
-        DownloadingTheme download = new DownloadingTheme();
-        this.downloads[theme] = download;
-        download.Finish();
-        this.downloads.Remove(theme);
     }
 
     public class DownloadingTheme {
@@ -32,15 +29,5 @@ public class ThemeAssetDownloader {
         public bool isFinished;
         public Action OnFinished;
         public Action<float> OnProgress;
-
-        public void Finish() {
-            this.isFinished = true;
-            if (this.OnProgress != null) {
-                this.OnProgress(1f);
-            }
-            if (this.OnFinished != null) {
-                this.OnFinished();
-            }
-        }
     }
 }
