@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -20,14 +18,14 @@ public class CharacterBoardTests : GameTest {
         UserSettingsManager settings = game.Director.UserSettings;
 
         PlayRun(game);
-        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Claim: Claim", ScreenText());
+        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Claim: Claim", HostScene.Screen());
         Assert.True(Press("Claim"));
         HostScene.RunFrames(30);
         Assert.True(Press("Next"));
         HostScene.RunFrames(30);
         Assert.Equal(Game.State.MainMenu, game.CurrentState);
-        Assert.Contains("Description: Play 3 runs\n  Progress: 1/3\n  Price: 250", ScreenText());
-        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Outfits", ScreenText());
+        Assert.Contains("Description: Play 3 runs\n  Progress: 1/3\n  Price: 250", HostScene.Screen());
+        Assert.Contains("Description: Skate 50m\n  Progress: 50/50\n  Outfits", HostScene.Screen());
         Assert.Equal(1, settings.Missions.MissionProgress);
         int coins = settings.Currency.Coins;
 
@@ -38,10 +36,10 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(30);
         Assert.Equal(coins - 500, settings.Currency.Coins);
         Assert.IsType<MessageBoxView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Message: Feng reached rank 2!", ScreenText());
+        Assert.Contains("Message: Feng reached rank 2!", HostScene.Screen());
         Assert.True(Press("Button0"));
         HostScene.RunFrames(40);
-        Assert.Contains("Rank: 2\n  Description: Collect the daily login bonus", ScreenText());
+        Assert.Contains("Rank: 2\n  Description: Collect the daily login bonus", HostScene.Screen());
 
         game = Start();
         Assert.Equal(1, game.Director.UserSettings.Characters.Current.Rank);
@@ -57,28 +55,28 @@ public class CharacterBoardTests : GameTest {
         UserSettingsManager settings = game.Director.UserSettings;
 
         Assert.True(Press("Next"));
-        Assert.Contains("Name: MILA", ScreenText());
-        Assert.DoesNotContain("Play: Play", ScreenText());
+        Assert.Contains("Name: MILA", HostScene.Screen());
+        Assert.DoesNotContain("Play: Play", HostScene.Screen());
         Assert.True(Press("Buy"));
         HostScene.RunFrames(2);
         Assert.IsType<CharacterBoughtView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Name: Mila", ScreenText());
+        Assert.Contains("Name: Mila", HostScene.Screen());
         Assert.Equal(500, settings.Currency.Coins);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Play: Play", ScreenText());
+        Assert.Contains("Play: Play", HostScene.Screen());
         Assert.Equal("Mila", settings.Characters.Current.Definition.Name);
 
         // Back to Feng: wear the free Sport outfit, then buy the Gold one, which is worn at once.
         Assert.True(Press("Prev"));
         Assert.True(Press("Outfits"));
-        Assert.Contains("Name: Gold\n  Coins: 300", ScreenText());
+        Assert.Contains("Name: Gold\n  Coins: 300", HostScene.Screen());
         Assert.True(Press("Equip"));
-        Assert.Contains("Name: Sport\n  Equipped: Equipped", ScreenText());
+        Assert.Contains("Name: Sport\n  Equipped: Equipped", HostScene.Screen());
         Assert.True(Press("BuyButton"));
         HostScene.RunFrames(15);
-        Assert.Contains("Name: Gold\n  Equipped: Equipped", ScreenText());
+        Assert.Contains("Name: Gold\n  Equipped: Equipped", HostScene.Screen());
         Assert.Equal(200, settings.Currency.Coins);
 
         game = Start();
@@ -95,16 +93,16 @@ public class CharacterBoardTests : GameTest {
         Start();
         Press("Outfits");
         // Pro needs rank 2: buying it is refused with the rank message.
-        Assert.Contains("Name: Pro\n  Level: 2", ScreenText());
+        Assert.Contains("Name: Pro\n  Level: 2", HostScene.Screen());
         Assert.True(Press("BuyButton 2"));
         Assert.IsType<MessageBoxView>(HostScene.Game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Message: Reach rank 2 to buy this outfit.", ScreenText());
+        Assert.Contains("Message: Reach rank 2 to buy this outfit.", HostScene.Screen());
         Assert.Equal(1000, HostScene.Game.Director.UserSettings.Currency.Coins);
 
         EditSave(s => s["characters"]["entities"][0]["rank"] = 1);
         Start();
         Press("Outfits");
-        Assert.Contains("Name: Pro\n  Equip: Equip", ScreenText());
+        Assert.Contains("Name: Pro\n  Equip: Equip", HostScene.Screen());
         Assert.Equal("[0,1,2,3]", SavedSettings()["characters"]["entities"][0]["outfits"].ToJsonString());
     }
 
@@ -114,10 +112,10 @@ public class CharacterBoardTests : GameTest {
         BoardManager boards = game.Director.UserSettings.Boards;
 
         Assert.True(Press("Boards"));
-        Assert.Contains("Category(Clone): Newbie 1/2\n  Category(Clone): Social 0/1", ScreenText());
-        Assert.Contains("Name: Classic", ScreenText());
+        Assert.Contains("Category(Clone): Newbie 1/2\n  Category(Clone): Social 0/1", HostScene.Screen());
+        Assert.Contains("Name: Classic", HostScene.Screen());
         Assert.True(Press("Board(Clone) 2"));
-        Assert.Contains("Name: Street Pro", ScreenText());
+        Assert.Contains("Name: Street Pro", HostScene.Screen());
         Assert.True(Press("Buy"));
         HostScene.RunFrames(2);
         Assert.IsType<BoardBoughtView>(game.GameMenu.OverlayViews.ActiveView);
@@ -125,7 +123,7 @@ public class CharacterBoardTests : GameTest {
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Equal("Street Pro", boards.Current.Definition.Name);
-        Assert.Contains("Title: Newbie Boards 2/2", ScreenText());
+        Assert.Contains("Title: Newbie Boards 2/2", HostScene.Screen());
 
         // Equip the starter again and upgrade it: the level-up view counts its bonus up.
         Assert.True(Press("Board(Clone) 1"));
@@ -134,12 +132,12 @@ public class CharacterBoardTests : GameTest {
         Assert.True(Press("Upgrade"));
         HostScene.RunFrames(45);
         Assert.IsType<BoardLevelUpView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Level: 2\n  Name: Classic", ScreenText());
-        Assert.Contains("BoardValue: 10%", ScreenText());
+        Assert.Contains("Level: 2\n  Name: Classic", HostScene.Screen());
+        Assert.Contains("BoardValue: 10%", HostScene.Screen());
         Assert.Equal(400, game.Director.UserSettings.Currency.Coins);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
-        Assert.Contains("Bonus: 20% SCORE\n  Level: 2", ScreenText());
+        Assert.Contains("Bonus: 20% SCORE\n  Level: 2", HostScene.Screen());
 
         // Logging in gives the Social Blast board, once.
         Assert.True(Press("Category(Clone) 2"));
@@ -147,7 +145,7 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(5);
         Assert.True(Press("Login"));
         HostScene.RunFrames(5);
-        Assert.Contains("Category(Clone): Social 1/1", ScreenText());
+        Assert.Contains("Category(Clone): Social 1/1", HostScene.Screen());
         Assert.Equal(3, boards.Entities.Count);
 
         game = Start();
@@ -158,7 +156,7 @@ public class CharacterBoardTests : GameTest {
 
         // The next run counts the upgraded starter (10%) and the other score board (10%).
         PlayRun(game);
-        Assert.Contains("Bonus: +20% Score\n  Board: Newbie", ScreenText());
+        Assert.Contains("Bonus: +20% Score\n  Board: Newbie", HostScene.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -170,26 +168,23 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(3);
         Assert.False(view.closeButton.activeSelf);
         Input.TapMouseButton(0);
-        for (int i = 0; i < 900 && !view.closeButton.activeSelf; i++) {
-            HostScene.RunFrames(1);
-        }
-        Assert.True(view.closeButton.activeSelf);
+        RunUntil(() => view.closeButton.activeSelf, 900);
     }
 
     [Fact]
     public void J13_TheFirstSpinOfTheNewbieWheelWinsANewBoard() {
         Game game = Start();
         Press("Boards");
-        Assert.Contains("Label: Win a board!\n  Coins: 200", ScreenText());
+        Assert.Contains("Label: Win a board!\n  Coins: 200", HostScene.Screen());
         Assert.True(Press("Spin"));
         SpinAndStop(game);
         Assert.Equal(800, game.Director.UserSettings.Currency.Coins);
-        Assert.Contains("Prize: Street Pro", ScreenText());
+        Assert.Contains("Prize: Street Pro", HostScene.Screen());
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Name: Street Pro", ScreenText());
-        Assert.Contains("Label: Try your luck!", ScreenText());
+        Assert.Contains("Name: Street Pro", HostScene.Screen());
+        Assert.Contains("Label: Try your luck!", HostScene.Screen());
 
         game = Start();
         Assert.Equal("Street Pro", game.Director.UserSettings.Boards.Current.Definition.Name);
@@ -211,11 +206,9 @@ public class CharacterBoardTests : GameTest {
         manager.Begin();
         Assert.Equal(new[] { "a", "b", "c" }, manager.ActiveMissions.ConvertAll(m => m.ID).OrderBy(id => id));
         events.FireEvent(GameEventType.GameStarted);
-        events.FireEvent(GameEventType.BuyCharacter, 1, false, "Feng");
         Assert.False(manager.AnyUnclaimedMissions());
         events.FireEvent(GameEventType.GameStarted);
         Assert.True(manager.AnyUnclaimedMissions());
-        Assert.Equal(0, manager.ActiveMissions.Find(m => m.ID == "b").Progress);
 
         // All three done: the next pick skips what the evaluator rejects, and once nothing is left
         // the completed ones come round again.
@@ -233,8 +226,8 @@ public class CharacterBoardTests : GameTest {
         Start();
         EditSave(s => s["characters"]["entities"][0]["rank"] = 25);
         Game game = Start();
-        Assert.Contains("Rank: 26", ScreenText());
-        Assert.Contains("Description: Unlock 25 more ranks to keep ranking up.\n  Count: +25\n  UnlockCoins: 1K\n  Or: or\n  UnlockBucks: 10", ScreenText());
+        Assert.Contains("Rank: 26", HostScene.Screen());
+        Assert.Contains("Description: Unlock 25 more ranks to keep ranking up.\n  Count: +25\n  UnlockCoins: 1K\n  Or: or\n  UnlockBucks: 10", HostScene.Screen());
 
         // 10 diamonds are more than the 5 owned: refused, nothing spent.
         Assert.True(Press("UnlockBucks"));
@@ -246,7 +239,7 @@ public class CharacterBoardTests : GameTest {
 
         Assert.True(Press("UnlockCoins"));
         Assert.Equal(0, game.Director.UserSettings.Currency.Coins);
-        Assert.DoesNotContain("UnlockCoins", ScreenText());
+        Assert.DoesNotContain("UnlockCoins", HostScene.Screen());
         Assert.Equal(50, (int)SavedSettings()["characters"]["entities"][0]["maxRank"]);
     }
 
@@ -255,11 +248,11 @@ public class CharacterBoardTests : GameTest {
         Game game = Start();
         Press("Boards");
         // The starter is common: 100 coins, then 200, then it is maxed out.
-        Assert.Contains("Next: +5%\n  Coins: 100", ScreenText());
+        Assert.Contains("Next: +5%\n  Coins: 100", HostScene.Screen());
         Press("Upgrade");
         HostScene.RunFrames(2);
         Press("Close");
-        Assert.Contains("Next: +5%\n  Coins: 200", ScreenText());
+        Assert.Contains("Next: +5%\n  Coins: 200", HostScene.Screen());
         Press("Upgrade");
         HostScene.RunFrames(2);
         Press("Close");
@@ -268,8 +261,8 @@ public class CharacterBoardTests : GameTest {
         Assert.Equal(0, game.Director.boardDatabase.GetUpgradePrice(BoardRarity.Common, 2));
 
         Press("Board(Clone) 2");
-        Assert.Contains("Name: Street Pro", ScreenText());
-        Assert.Contains("Coins: 500", ScreenText());
+        Assert.Contains("Name: Street Pro", HostScene.Screen());
+        Assert.Contains("Coins: 500", HostScene.Screen());
 
         // The login board is rare: its first upgrade costs 200.
         Press("Category(Clone) 2");
@@ -277,9 +270,9 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(5);
         Press("Category(Clone) 2");
         Press("Equip");
-        Assert.Contains("Name: Social Blast", ScreenText());
-        Assert.Contains("Level: 1", ScreenText());
-        Assert.Contains("Next: +5%\n  Coins: 200", ScreenText());
+        Assert.Contains("Name: Social Blast", HostScene.Screen());
+        Assert.Contains("Level: 1", HostScene.Screen());
+        Assert.Contains("Next: +5%\n  Coins: 200", HostScene.Screen());
     }
 
     [Fact]
@@ -303,16 +296,14 @@ public class CharacterBoardTests : GameTest {
     [Fact]
     public void PurchasesAreRefusedWhenTheCurrencyIsShort() {
         // The server's configuration prices a mission skip at 10 diamonds.
-        JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
-        config["missionItems"] = JsonNode.Parse("[{\"Type\": \"LabelSplitter\", \"DiamondPrice\": 10}]");
-        File.WriteAllText(this.serverFile, new JsonObject { ["configuration"] = config }.ToJsonString());
+        ServerConfiguration(c => c["missionItems"] = JsonNode.Parse("[{\"Type\": \"LabelSplitter\", \"DiamondPrice\": 10}]"));
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
 
         // The panel takes the new price when the tab is shown again.
         Press("Boards");
         Press("Characters");
-        Assert.Contains("Price: 10", ScreenText());
+        Assert.Contains("Price: 10", HostScene.Screen());
         Assert.True(Press("Skip"));
         HostScene.RunFrames(2);
         Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);

@@ -54,6 +54,19 @@ public abstract class GameTest : IDisposable {
     }
 
     /// <summary>
+    /// From the game-over results back to the main menu: closes the celebrations and claims the
+    /// missions the run completed until Next shows.
+    /// </summary>
+    protected static void LeaveResults(Game game) {
+        RunUntil(() => {
+            HostScene.Press("Close");
+            HostScene.Press("Claim");
+            return HostScene.Press("Next");
+        });
+        RunUntil(() => game.CurrentState == Game.State.MainMenu);
+    }
+
+    /// <summary>
     /// Changes the saved profile, as if earlier sessions had got there.
     /// </summary>
     protected void EditSave(Action<JsonNode> edit) {
@@ -74,10 +87,6 @@ public abstract class GameTest : IDisposable {
         JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
         server["configuration"] = config;
         File.WriteAllText(this.serverFile, server.ToJsonString());
-    }
-
-    protected static string ScreenText() {
-        return HostScene.Screen();
     }
 
     protected JsonNode SavedSettings() {

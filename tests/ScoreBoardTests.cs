@@ -49,12 +49,7 @@ public class ScoreBoardTests : GameTest {
         Assert.True(Press("Play"));
         RunUntil(() => game.GameMenu.OverlayViews.ActiveView is ContinueView);
         Press("Close");
-        RunUntil(() => {
-            HostScene.Press("Close");
-            HostScene.Press("Claim");
-            return HostScene.Press("Next");
-        });
-        RunUntil(() => game.CurrentState == Game.State.MainMenu);
+        LeaveResults(game);
         return overlays;
     }
 
@@ -83,7 +78,7 @@ public class ScoreBoardTests : GameTest {
         RunUntil(() => game.GameMenu.OverlayViews.ActiveView is BeatFriendsView);
         int score = (int)Server()["tournaments"]["0-0"]["player"];
         HostScene.RunFrames(60);
-        Assert.Contains("Title: You passed a friend!\n  Rank: 2\n  Name: Player\n  Score: " + Language.FormatNumber(score) + "\n  Rank: 3\n  Name: Bob", HostScene.Screen().Replace("\r", ""));
+        Assert.Contains("Title: You passed a friend!\n  Rank: 2\n  Name: Player\n  Score: " + Language.FormatNumber(score) + "\n  Rank: 3\n  Name: Bob", HostScene.Screen());
 
         // Sharing shows the story; posting it answers "not posted", so the reward stays unpaid.
         int coins = game.Director.UserSettings.Currency.Coins;
@@ -98,14 +93,9 @@ public class ScoreBoardTests : GameTest {
 
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
-        Assert.Contains("OverlayViews: NewHighScoreView\n  Title: New high score!\n  Score: " + Language.FormatNumber(score), HostScene.Screen().Replace("\r", ""));
+        Assert.Contains("OverlayViews: NewHighScoreView\n  Title: New high score!\n  Score: " + Language.FormatNumber(score), HostScene.Screen());
         Assert.True(Press("Close"));
-        // Next shows once the results are through and the missions the run completed are claimed.
-        RunUntil(() => {
-            HostScene.Press("Claim");
-            return HostScene.Press("Next");
-        });
-        RunUntil(() => game.CurrentState == Game.State.MainMenu);
+        LeaveResults(game);
         Press("ScoreBoard");
         Assert.Equal(new[] { "1 Anna 100,000 +5 bucks", "2 Player " + Language.FormatNumber(score) + " you +2,000 coins", "3 Bob 20 +1,000 coins" }, Rows());
         Assert.Empty(UnityEngine.EngineLoop.Exceptions);
@@ -144,7 +134,7 @@ public class ScoreBoardTests : GameTest {
         // Scoreless players count 0; equal scores go by name. Only the first three places win a prize.
         Assert.Equal(new[] { "1 Anna 1,200 +5 bucks", "2 Player 500 you +2,000 coins", "3 Bob 300 +1,000 coins", "4 Cat 0", "5 Dan 0" }, Rows());
         string screen = HostScene.Screen();
-        Assert.Contains("NextToBeat: Anna\n  Score: 1,200", screen.Replace("\r", ""));
+        Assert.Contains("NextToBeat: Anna\n  Score: 1,200", screen);
         Assert.Contains("EndTimer: Ends in 7 days", screen);
 
         // On top, nobody is left to beat.

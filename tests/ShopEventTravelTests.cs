@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 public class ShopEventTravelTests : GameTest {
     void SetPref(string key, int value) {
-        JsonObject prefs = File.Exists(this.prefsFile) ? JsonNode.Parse(File.ReadAllText(this.prefsFile)).AsObject() : new JsonObject();
+        JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
         prefs[key] = value;
         File.WriteAllText(this.prefsFile, prefs.ToJsonString());
     }
@@ -33,19 +33,6 @@ public class ShopEventTravelTests : GameTest {
         return false;
     }
 
-    /// <summary>
-    /// Plays a run after the tutorial, without input, back to the main menu.
-    /// </summary>
-    static void PlayRun(Game game) {
-        PlayRunToResults(game);
-        // Missions the run completed are claimed before Next shows.
-        RunUntil(() => {
-            HostScene.Press("Claim");
-            return HostScene.Press("Next");
-        });
-        RunUntil(() => game.CurrentState == Game.State.MainMenu);
-    }
-
     [Fact]
     public void J14_ShopBoxesUpgradeStoreVideoAndLink() {
         ServerConfiguration(c => c["shopItems"][2]["collection"] = JsonNode.Parse("[{\"Type\": \"BuyDiamonds\", \"Amount\": 2, \"probability\": 1}]"));
@@ -54,13 +41,13 @@ public class ShopEventTravelTests : GameTest {
         BillingStore.Requests.Clear();
         EtceteraAndroid.ShownWebViews.Clear();
         Assert.True(Press("Shop"));
-        Assert.Contains("Title: Gear Box\n  Description: A random prize: coins, bucks, boosts or a board.\n  Price: 300", ScreenText());
+        Assert.Contains("Title: Gear Box\n  Description: A random prize: coins, bucks, boosts or a board.\n  Price: 300", HostScene.Screen());
 
         // The gear box costs coins and gives its prize in the gear-box view.
         Assert.True(PressShopItem(game, "Gear Box"));
         HostScene.RunFrames(2);
         Assert.IsType<GearBoxView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Prize: 2 bucks", ScreenText());
+        Assert.Contains("Prize: 2 bucks", HostScene.Screen());
         Assert.Equal(700, settings.Currency.Coins);
         Assert.Equal(7, settings.Currency.Diamonds);
         Assert.True(Press("Close"));
@@ -75,13 +62,13 @@ public class ShopEventTravelTests : GameTest {
         // A magnet upgrade: the level-up view fills the new slot; it closes once its flow is done.
         Assert.True(PressShopItem(game, "Magnet"));
         HostScene.RunFrames(2);
-        Assert.Contains("Title: MAGNET upgraded!", ScreenText());
+        Assert.Contains("Title: MAGNET upgraded!", HostScene.Screen());
         Assert.Equal(500, settings.Currency.Coins);
         HostScene.RunFrames(60);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Title: Magnet\n  Price: 400", ScreenText());
+        Assert.Contains("Title: Magnet\n  Price: 400", HostScene.Screen());
 
         // The store answers unpaid: nothing is credited.
         Assert.True(PressShopItem(game, "Handful of bucks"));
@@ -93,7 +80,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(PressShopItem(game, "Free coins"));
         HostScene.RunFrames(2);
         Assert.Equal(5600, settings.Currency.Coins);
-        Assert.DoesNotContain("Free coins", ScreenText());
+        Assert.DoesNotContain("Free coins", HostScene.Screen());
         Assert.True(PressShopItem(game, "More games"));
         HostScene.RunFrames(2);
         Assert.Equal(new[] { "https://skaterunner.example/games" }, EtceteraAndroid.ShownWebViews);
@@ -104,7 +91,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.Equal(20f, game.Director.characterDatabase.GetPowerupValue(PowerupType.Magnet, game));
         Assert.Equal(5600, settings.Currency.Coins);
         Assert.True(Press("Shop"));
-        Assert.DoesNotContain("Free coins", ScreenText());
+        Assert.DoesNotContain("Free coins", HostScene.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -117,7 +104,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(Press("Shop"));
 
         // At level 6 the gate costs 5 diamonds and no coins; passing it is the next level.
-        Assert.Contains("Title: Magnet\n  Price: 5", ScreenText());
+        Assert.Contains("Title: Magnet\n  Price: 5", HostScene.Screen());
         Assert.True(PressShopItem(game, "Magnet"));
         HostScene.RunFrames(2);
         Assert.Equal(0, settings.Currency.Diamonds);
@@ -155,11 +142,11 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(PressShopItem(game, "Remove ads"));
         HostScene.RunFrames(2);
         Assert.True(settings.PayingUser);
-        Assert.DoesNotContain("Remove ads", ScreenText());
+        Assert.DoesNotContain("Remove ads", HostScene.Screen());
 
         // The shop lists no like or follow item; bought through their shop items they open their
         // pages and pay their coins.
-        Assert.DoesNotContain("Like us", ScreenText());
+        Assert.DoesNotContain("Like us", HostScene.Screen());
         Configuration config = game.Director.ConfigurationManager.Config;
         FiberCtrl.Pool.Run(config.FindShopItem(ShopItemType.FacebookLike).Purchase(game));
         FiberCtrl.Pool.Run(config.FindShopItem(ShopItemType.TwitterFollow).Purchase(game));
@@ -172,18 +159,22 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(game.Director.UserSettings.LikedOnFacebook);
         Assert.True(game.Director.UserSettings.FollowedOnTwitter);
         Assert.True(Press("Shop"));
-        Assert.DoesNotContain("Remove ads", ScreenText());
+        Assert.DoesNotContain("Remove ads", HostScene.Screen());
     }
 
     [Fact]
     public void J16_DailyLoginBonusOnANewDayOnce() {
-        SetPref("DailyLoginManagerDayID", DateHelper.GetDayID() - 1);
+        // The first session stamps today, so it gets no bonus.
         Game game = Start();
+        Assert.Null(game.GameMenu.OverlayViews.ActiveView);
 
+        SetPref("DailyLoginManagerDayID", DateHelper.GetDayID() - 1);
+        game = Start();
         Assert.IsType<DailyLoginBonusView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Amount: 1", ScreenText());
+        Assert.Contains("Amount: 1", HostScene.Screen());
         Assert.Equal(6, game.Director.UserSettings.Currency.Diamonds);
-        Assert.True(LocalNotificationManager.Scheduled.ContainsKey("dailyLoginBonusReady"));
+        DateTime nineTomorrow = DateHelper.GetLocalTimeFromDayID(DateHelper.GetDayID() + 1).AddHours(9).ToUniversalTime();
+        Assert.Equal(nineTomorrow.ToUtcEpoch(), LocalNotificationManager.Scheduled["dailyLoginBonusReady"].WhenEpochSeconds, 3);
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
@@ -205,18 +196,18 @@ public class ShopEventTravelTests : GameTest {
         Game game = Start();
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
-        Assert.Contains("Name: Feng\n  Bucks: 3\n  Locked: Locked\n  Name: Mila\n  Locked: Locked\n  Here: You are here", ScreenText());
+        Assert.Contains("Name: Feng\n  Bucks: 3\n  Locked: Locked\n  Name: Mila\n  Locked: Locked\n  Here: You are here", HostScene.Screen());
 
         Assert.True(Press("BuyTheme"));
         HostScene.RunFrames(2);
         Assert.IsType<ThemeUnlockedView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Name: Rio", ScreenText());
+        Assert.Contains("Name: Rio", HostScene.Screen());
         Assert.Equal(2, game.Director.UserSettings.Currency.Diamonds);
         Assert.True(Press("Close"));
         Assert.True(Press("TravelTo"));
         HostScene.RunFrames(2);
         Assert.Equal(ThemeTypes.Rio, ThemeManager.Instance.CurrentTheme);
-        Assert.Contains("Here: You are here\n  Locked: Locked\n  Name: Mila\n  Locked: Locked\n  TravelHome: Travel home", ScreenText());
+        Assert.Contains("Here: You are here\n  Locked: Locked\n  Name: Mila\n  Locked: Locked\n  TravelHome: Travel home", HostScene.Screen());
 
         game = Start();
         Assert.Equal(ThemeTypes.Rio, ThemeManager.Instance.CurrentTheme);
@@ -235,14 +226,14 @@ public class ShopEventTravelTests : GameTest {
         Game game = Start();
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
-        Assert.Contains("Name: Feng\n  Bucks: 3\n  Locked: Locked\n  Name: Mila\n  Locked: Locked", ScreenText());
+        Assert.Contains("Name: Feng\n  Bucks: 3\n  Locked: Locked\n  Name: Mila\n  Locked: Locked", HostScene.Screen());
 
         // One step on, SF opens at the price of a theme the configuration does not price.
         EditSave(s => s["travel"]["progress"] = 3);
         game = Start();
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
-        Assert.Contains("Name: Feng\n  Bucks: 3\n  Bucks: 25\n  Name: Mila\n  Locked: Locked", ScreenText());
+        Assert.Contains("Name: Feng\n  Bucks: 3\n  Bucks: 25\n  Name: Mila\n  Locked: Locked", HostScene.Screen());
         Assert.True(Press("BuyTheme 2"));
         HostScene.RunFrames(2);
         Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
@@ -256,8 +247,8 @@ public class ShopEventTravelTests : GameTest {
         HostScene.RunFrames(40);
         Assert.True(Press("BuyCharacter"));
         HostScene.RunFrames(30);
-        Assert.Contains("Name: MILA", ScreenText());
-        Assert.Contains("Coins: 500", ScreenText());
+        Assert.Contains("Name: MILA", HostScene.Screen());
+        Assert.Contains("Coins: 500", HostScene.Screen());
     }
 
     [Fact]
@@ -267,11 +258,11 @@ public class ShopEventTravelTests : GameTest {
         settings.TutorialActive = false;
         Assert.True(Press("Play"));
         RunUntil(() => game.GameMenu.OverlayViews.ActiveView is BoostView);
-        Assert.Contains("Name: Head Start\n  Amount: 0\n  CoinPrice: 250", ScreenText());
+        Assert.Contains("Name: Head Start\n  Amount: 0\n  CoinPrice: 250", HostScene.Screen());
 
         Assert.True(Press("Boost(Clone)"));
         HostScene.RunFrames(2);
-        Assert.Contains("Name: Head Start\n  Amount: 1", ScreenText());
+        Assert.Contains("Name: Head Start\n  Amount: 1", HostScene.Screen());
         Assert.Equal(750, settings.Currency.Coins);
 
         // The free video boost gives one more of a boost that is not on yet.
@@ -297,10 +288,10 @@ public class ShopEventTravelTests : GameTest {
         Game game = Start();
 
         // After a run with no powerup upgraded, the shop wants attention; opening it marks it.
-        Assert.Contains("Shop: Shop\n  Badge: !", ScreenText());
+        Assert.Contains("Shop: Shop\n  Badge: !", HostScene.Screen());
         Assert.True(Press("Shop"));
-        Assert.DoesNotContain("Shop: Shop\n  Badge: !", ScreenText());
-        Assert.Contains("Message: Upgrade your powerups in the shop to make them last longer!", ScreenText());
+        Assert.DoesNotContain("Shop: Shop\n  Badge: !", HostScene.Screen());
+        Assert.Contains("Message: Upgrade your powerups in the shop to make them last longer!", HostScene.Screen());
         Assert.True(Press("Button0"));
         Assert.Equal(1, (int)SavedSettings()["attention"]["attentionData"]["Powerups"]["runs"]);
 
@@ -313,15 +304,15 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(Press("Close"));
         Assert.True(Press("Characters"));
         HostScene.RunFrames(100);
-        Assert.DoesNotContain("Hint: tap here", ScreenText());
+        Assert.DoesNotContain("Hint: tap here", HostScene.Screen());
         HostScene.RunFrames(100);
-        Assert.Contains("Claim: Claim\n  Description: Play 3 runs\n  Progress: 0/3\n  Description: Skate 50m\n  Progress: 0/50\n  Hint: tap here", ScreenText());
+        Assert.Contains("Claim: Claim\n  Description: Play 3 runs\n  Progress: 0/3\n  Description: Skate 50m\n  Progress: 0/50\n  Hint: tap here", HostScene.Screen());
         Assert.True(Press("Claim"));
         HostScene.RunFrames(30);
-        Assert.DoesNotContain("Hint: tap here", ScreenText());
+        Assert.DoesNotContain("Hint: tap here", HostScene.Screen());
 
         game = Start();
-        Assert.DoesNotContain("Badge: !", ScreenText());
+        Assert.DoesNotContain("Badge: !", HostScene.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -343,7 +334,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.False(daily.PrizeClaimed);
         Assert.Equal("d_coins", Assert.Single(daily.Missions.ActiveMissions).ID);
         Assert.True(Press("Daily"));
-        Assert.Contains("Amount: Gear Box x 1\n  Description: Pick up 100 coins\n  Progress: 0/100", ScreenText());
+        Assert.Contains("Amount: Gear Box x 1\n  Description: Pick up 100 coins\n  Progress: 0/100", HostScene.Screen());
 
         // Today's event claimed stays claimed the same day; a list that starts later wraps round.
         EditSave(s => {
@@ -363,8 +354,8 @@ public class ShopEventTravelTests : GameTest {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
         Assert.True(Press("Daily"));
-        Assert.Contains("Amount: 2 tokens for Mila\n  Description: Spend 300 coins\n  Progress: 0/300", ScreenText());
-        Assert.DoesNotContain("ClaimPrize", ScreenText());
+        Assert.Contains("Amount: 2 tokens for Mila\n  Description: Spend 300 coins\n  Progress: 0/300", HostScene.Screen());
+        Assert.DoesNotContain("ClaimPrize", HostScene.Screen());
 
         // Spending 300 coins completes the event's mission.
         Assert.True(Press("Shop"));
@@ -374,25 +365,26 @@ public class ShopEventTravelTests : GameTest {
 
         // A run picks up one of the tokens the prize is made of; back in the menu the daily tab
         // shows its badge and, once, a message.
-        PlayRun(game);
+        PlayRunToResults(game);
+        LeaveResults(game);
         TokenDefinition mila = game.Director.ConfigurationManager.Config.Tokens[0];
         Assert.Same(mila, settings.Tokens.TokenPickedUp);
-        Assert.Contains("Daily: Daily\n  Badge: !", ScreenText());
+        Assert.Contains("Daily: Daily\n  Badge: !", HostScene.Screen());
         Assert.True(Press("Daily"));
         Assert.IsType<MessageBoxView>(game.GameMenu.OverlayViews.ActiveView);
         Assert.True(Press("Button0"));
-        Assert.Contains("ClaimPrize: Claim", ScreenText());
+        Assert.Contains("ClaimPrize: Claim", HostScene.Screen());
 
         // The prize: two more tokens make three, which unlock Mila.
         Assert.True(Press("ClaimPrize"));
         HostScene.RunFrames(2);
         Assert.IsType<GearBoxView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Contains("Prize: 2 tokens for Mila", ScreenText());
+        Assert.Contains("Prize: 2 tokens for Mila", HostScene.Screen());
         Assert.True(Press("Close"));
         HostScene.RunFrames(2);
-        Assert.Contains("Claimed: Prize claimed", ScreenText());
-        Assert.DoesNotContain("ClaimPrize", ScreenText());
-        Assert.DoesNotContain("Daily: Daily\n  Badge: !", ScreenText());
+        Assert.Contains("Claimed: Prize claimed", HostScene.Screen());
+        Assert.DoesNotContain("ClaimPrize", HostScene.Screen());
+        Assert.DoesNotContain("Daily: Daily\n  Badge: !", HostScene.Screen());
 
         game = Start();
         settings = game.Director.UserSettings;
@@ -400,8 +392,8 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(settings.Tokens.IsTokenUnlocked(mila));
         Assert.Equal(2, settings.Characters.Entities.Count);
         Assert.True(Press("Daily"));
-        Assert.Contains("Claimed: Prize claimed", ScreenText());
-        Assert.DoesNotContain("ClaimPrize", ScreenText());
+        Assert.Contains("Claimed: Prize claimed", HostScene.Screen());
+        Assert.DoesNotContain("ClaimPrize", HostScene.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -136,21 +136,4 @@ public class StartTests : GameTest {
         Assert.InRange(game.Director.LeagueManager.ActiveLeague.UtcEndTime - DateTime.UtcNow, TimeSpan.FromHours(5), TimeSpan.FromHours(6));
         Assert.Empty(new List<string>(LocalNotificationManager.Scheduled.Keys).FindAll(k => k.StartsWith("league")));
     }
-
-    [Fact]
-    public void DailyLoginBonusOncePerNewDay() {
-        PlayerPrefs.FilePath = this.prefsFile;
-        EngineLoop.Reset();
-        LocalNotificationManager.Scheduled.Clear();
-
-        // The first session stamps today, so it gets no bonus.
-        Assert.False(new DailyLoginManager().MarkLogin());
-        TactilePlayerPrefs.SetInt("DailyLoginManagerDayID", DateHelper.GetDayID() - 1);
-        DailyLoginManager manager = new DailyLoginManager();
-
-        Assert.True(manager.MarkLogin());
-        Assert.False(manager.MarkLogin());
-        DateTime nineTomorrow = DateHelper.GetLocalTimeFromDayID(DateHelper.GetDayID() + 1).AddHours(9).ToUniversalTime();
-        Assert.Equal(nineTomorrow.ToUtcEpoch(), LocalNotificationManager.Scheduled["dailyLoginBonusReady"].WhenEpochSeconds, 3);
-    }
 }

@@ -72,8 +72,8 @@ tutorial.AddRange(new[] { Building(0, 8), Building(9.5f, 10.5f) });
 tutorial.AddRange(Coins(2, 6, 0.8f).Concat(Coins(12, 16, 0.8f)));
 
 using var writer = new BinaryWriter(File.Create(args.Length > 0 ? args[0] : "Resources/ModuleDatabase.bytes"));
-writer.Write((byte)13);
-for (byte pool = 0; pool < 13; pool++) {
+writer.Write((byte)(Token + 1));
+for (byte pool = 0; pool <= Token; pool++) {
     writer.Write(pool);
     writer.Write((byte)(boxPools.Contains(pool) ? 6 : 0));
 }
