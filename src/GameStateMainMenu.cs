@@ -15,6 +15,7 @@ public class GameStateMainMenu : GameState {
     private List<CharacterDefinition> definitions;
     private MainMenuCharacter[] characters;
     private int selected;
+    private Vector3 gameCameraStartPosition;
     private Fiber moveFiber = new Fiber(FiberBucket.Manual);
 
     public event Action CharactersUpdated;
@@ -91,9 +92,13 @@ public class GameStateMainMenu : GameState {
         this.definitions = game.Director.characterDatabase.entities;
         this.characters = new MainMenuCharacter[this.definitions.Count];
         this.selected = Mathf.Max(0, this.definitions.IndexOf(game.Director.UserSettings.Characters.Current.Definition));
+        this.gameCameraStartPosition = game.gameCamera.transform.position;
     }
 
     protected override void OnEnabled() {
+        // A run starts its camera blend from where the game camera stands, so it goes back to
+        // where the start put it.
+        game.gameCamera.transform.position = this.gameCameraStartPosition;
         game.gameCamera.SetEnabled(false);
         GameStartEnvironment environment = game.StartEnvironment;
         environment.camera.enabled = true;

@@ -83,7 +83,7 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J3_TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGap() {
+    public void J3_TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGapAndTheNextRunPlaysToo() {
         StartRun();
         RunUntil(() => X > 16);
         Assert.Equal(8, this.game.Session.Coins);
@@ -102,6 +102,13 @@ public class RunTests : GameTest, IDisposable {
         Assert.Contains("Coins: " + this.game.Session.Coins, screen);
         Assert.Contains("Distance: " + this.game.Session.SkateDistanceDisplay, screen);
         Assert.True(this.game.Session.Score > this.game.Session.SkateDistanceDisplayValue);
+        // A second run of the same start skates past its Start module too.
+        Die();
+        EndRun();
+        Assert.True(Press("Play"));
+        RunUntil(() => HostScene.Press("Go"));
+        RunUntil(() => X > 45 || this.game.CurrentState != Game.State.Playing);
+        Assert.Equal(Game.State.Playing, this.game.CurrentState);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
