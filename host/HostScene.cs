@@ -70,8 +70,31 @@ public static class HostScene {
     }
 
     /// <summary>
+    /// The typed command "pad": plugs a pad in; "pad Up" (Down, Left, Right) pushes its stick and
+    /// "pad Action1" (to Action4) presses that button, for the next frame.
+    /// </summary>
+    public static void Pad(string input) {
+        switch (input) {
+            case null:
+                Input.AttachJoystick("Pad");
+                break;
+            case "Up":
+            case "Down":
+                Input.MoveAxis("Vertical", input == "Up" ? 1f : -1f);
+                break;
+            case "Left":
+            case "Right":
+                Input.MoveAxis("Horizontal", input == "Right" ? 1f : -1f);
+                break;
+            default:
+                Input.TapKey(KeyCode.JoystickButton0 + int.Parse(input.Substring("Action".Length)) - 1);
+                break;
+        }
+    }
+
+    /// <summary>
     /// The renderer's stand-in: the game state, each director's top view with the text of its
-    /// active labels, and the player's currencies.
+    /// active labels and the button a pad has selected (it blinks), and the player's currencies.
     /// </summary>
     public static string Screen() {
         var text = new StringBuilder();
@@ -87,6 +110,11 @@ public static class HostScene {
             foreach (UILabel label in view.GetComponentsInChildren<UILabel>()) {
                 if (!string.IsNullOrEmpty(label.text)) {
                     text.AppendLine("  " + label.gameObject.name + ": " + label.text.Replace("\n", " "));
+                }
+            }
+            foreach (AbstractGroup group in view.GetComponentsInChildren<AbstractGroup>()) {
+                if (group.IsInGroup && group.LastSelected != null) {
+                    text.AppendLine("  selected: " + group.LastSelected.name);
                 }
             }
         }

@@ -4,13 +4,13 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads typed commands from stdin, or from the file given as argument:
-/// frames N, tap, key NAME, press NAME, pause, resume, screen, quit.
+/// frames N, tap, key NAME, press NAME, pad [INPUT], pause, resume, screen, quit.
 /// </summary>
 public static class Program {
     public static int Main(string[] args) {
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         HostScene.Load();
-        HostScene.RunFrames(1);
+        bool started = false;
         string line;
         while ((line = input.ReadLine()) != null) {
             string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -18,6 +18,11 @@ public static class Program {
                 continue;
             }
             string argument = words.Length > 1 ? words[1] : null;
+            // The first frame starts the game; a pad plugged in before it is there at the start.
+            if (!started && line.Trim() != "pad") {
+                HostScene.RunFrames(1);
+                started = true;
+            }
             switch (words[0]) {
                 case "frames":
                     HostScene.RunFrames(int.Parse(argument));
@@ -33,6 +38,9 @@ public static class Program {
                         Console.WriteLine("no button " + argument);
                     }
                     HostScene.RunFrames(1);
+                    break;
+                case "pad":
+                    HostScene.Pad(argument);
                     break;
                 case "pause":
                     EngineLoop.SendApplicationPause(true);

@@ -170,6 +170,13 @@ public class ButtonGroup : AbstractGroup
 			{
 				camera = transform.gameObject.GetComponentInChildren<Camera>();
 			}
+			if (transform != null)
+			{
+				foreach (UIButton button in transform.GetComponentsInChildren<UIButton>())
+				{
+					this.activeSelectables.Add(button.transform);
+				}
+			}
 		}
 		if (camera != null)
 		{

@@ -54,9 +54,7 @@ public class ControllerInputManager : MonoBehaviour
     {
         get
         {
-            // Always false, so Start deactivates this object and every joystick branch below stays
-            // inactive.
-            return false;
+            return Input.GetJoystickNames().Length > 0;
         }
     }
 

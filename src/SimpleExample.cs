@@ -26,16 +26,16 @@ public class SimpleExample : MonoBehaviour
 
 		var device = InputManager.ActiveDevice;
 
-		if (device.Action1 != null)
+		if (device.Action1.IsPressed)
 			target.renderer.material.color = Color.green;
 		else
-			if (device.Action2 != null)
+			if (device.Action2.IsPressed)
 				target.renderer.material.color = Color.red;
 			else
-				if (device.Action3 != null)
+				if (device.Action3.IsPressed)
 					target.renderer.material.color = Color.blue;
 				else
-					if (device.Action4 != null)
+					if (device.Action4.IsPressed)
 						target.renderer.material.color = Color.yellow;
 					else target.renderer.material.color = Color.white;
 

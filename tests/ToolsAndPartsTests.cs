@@ -130,41 +130,53 @@ public class ToolsAndPartsTests : GameTest {
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void J21_WithoutAJoystickTheControllerStaysOff() {
-        Game game = Start();
-        CreditsView credits = ShowCredits(game);
-        var device = new InputDevice { Direction = new Vector2(0, -1) };
-        device.Action1.UpdateWithValue(1);
-        InputManager.ActiveDevice = device;
-        float y = credits.messageContainer.transform.position.y;
-        HostScene.RunFrames(10);
-
-        // IsJoystickPresent is false as written: the manager turned itself off at Start, view
-        // changes and the credits' RefreshGroups pass over the groups, and the device is never read.
-        Assert.False(ControllerInputManager.Instance.gameObject.activeSelf);
-        Assert.Same(credits, game.GameMenu.OverlayViews.ActiveView);
-        Assert.Equal(y, credits.messageContainer.transform.position.y);
-        ButtonGroup group = credits.GetComponentsInChildren<ButtonGroup>()[0];
-        Assert.True(!group.IsInGroup && group.LastSelected == null);
-        // Refresh clears the selectables and never fills them from the selection roots.
-        group.Refresh();
-        Assert.False(group.HasActiveSelectables);
-        // The controller hint turned itself off.
-        Assert.DoesNotContain("ControllerHint", HostScene.Screen());
+    /// <summary>
+    /// The typed command "pad INPUT", then a frame with the stick back in the middle.
+    /// </summary>
+    static void Pad(string input) {
+        HostScene.Pad(input);
+        HostScene.RunFrames(2);
     }
 
     [Fact]
-    public void J21_SimpleExampleFollowsItsDevice() {
+    public void J21_APadPluggedInAtTheStartMovesThroughTheMenuAndPressesTheSelection() {
+        Game game = Start(0);
+        HostScene.Pad(null);
+        HostScene.RunFrames(30);
+        Pad("Down");
+        Assert.Contains("selected: ScoreBoard", HostScene.Screen());
+        Pad("Up");
+        Pad("Up");
+        Assert.Contains("selected: Shop", HostScene.Screen());
+        Pad("Action1");
+        Assert.Contains("Title: Gear Box", HostScene.Screen());
+        ShowCredits(game);
+        Assert.Contains("ControllerHint: (A) Select", HostScene.Screen());
+
+        // Without a pad the manager turns itself off and so does the hint.
+        game = Start();
+        Assert.False(ControllerInputManager.Instance.gameObject.activeSelf);
+        ShowCredits(game);
+        Assert.DoesNotContain("ControllerHint", HostScene.Screen());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void J21_SimpleExampleFollowsItsPad() {
         Transform target = Build("Examples/SimpleExample").transform.Find("Cube");
-        var device = (UnityInputDevice)InputManager.ActiveDevice;
-        device.Direction = new Vector2(1, 0);
+        InputDevice device = InputManager.ActiveDevice;
         device.GetControl(InputControlType.ScrollWheel).UpdateWithValue(1);
         device.LeftTrigger.UpdateWithValue(0.5f);
-        HostScene.RunFrames(30);
+        HostScene.Pad("Action2");
+        HostScene.RunFrames(1);
+        Assert.Equal(Color.red, target.GetComponent<Renderer>().material.color);
+        for (int i = 0; i < 30; i++) {
+            HostScene.Pad("Right");
+            HostScene.RunFrames(1);
+        }
 
         Assert.InRange(Math.Abs(Quaternion.Dot(target.rotation, Quaternion.AngleAxis(500, Vector3.down))), 0.9999f, 1f);
-        Assert.Equal(Color.green, target.GetComponent<Renderer>().material.color);
+        Assert.Equal(Color.white, target.GetComponent<Renderer>().material.color);
         Assert.InRange(target.position.z, 24.9f, 25f);
         Assert.Equal(0.5f, device.LeftMotor);
         Assert.Empty(EngineLoop.Exceptions);

@@ -1,4 +1,5 @@
-// Stand-in for the InControl input library: one active device whose controls the host or tests set.
+// Stand-in for the InControl input library: one active device; a Unity device reads the engine's
+// joystick, as a pad plugged in through the host feeds it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,7 +36,7 @@ namespace InControl {
     public class InputDevice {
         readonly Dictionary<InputControlType, InputControl> controls = new Dictionary<InputControlType, InputControl>();
 
-        public Vector2 Direction { get; set; }
+        public Vector2 Direction { get; protected set; }
 
         public float LeftMotor { get; private set; }
         public float RightMotor { get; private set; }
@@ -62,6 +63,9 @@ namespace InControl {
             LeftMotor = leftMotor;
             RightMotor = rightMotor;
         }
+
+        internal virtual void Update() {
+        }
     }
 
     public class UnityInputDeviceProfile {
@@ -73,27 +77,36 @@ namespace InControl {
     public class UnityInputDevice : InputDevice {
         public UnityInputDevice(UnityInputDeviceProfile profile) {
         }
+
+        // The stick and the first four buttons of the engine's joystick.
+        internal override void Update() {
+            Direction = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+            for (int i = 0; i < 4; i++) {
+                GetControl(InputControlType.Action1 + i).UpdateWithValue(Input.GetKey(KeyCode.JoystickButton0 + i) ? 1f : 0f);
+            }
+        }
     }
 
     public static class InputManager {
         static InputDevice activeDevice = new InputDevice();
 
-        // Never null; the host or a test may put its own device here.
         public static InputDevice ActiveDevice {
             get { return activeDevice; }
-            set { activeDevice = value ?? new InputDevice(); }
         }
 
-        // Devices are attached by hand headless, so there is nothing to detect.
+        // A joystick that the engine reports becomes the active device.
         public static void Setup() {
+            if (Input.GetJoystickNames().Length > 0) {
+                activeDevice = new UnityInputDevice(new UnityInputDeviceProfile());
+            }
         }
 
-        // Control values are set directly, so there is nothing to poll.
         public static void Update() {
+            activeDevice.Update();
         }
 
         public static void AttachDevice(InputDevice device) {
-            ActiveDevice = device;
+            activeDevice = device;
         }
     }
 }

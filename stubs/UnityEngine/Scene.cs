@@ -30,7 +30,7 @@ namespace UnityEngine {
             Scene.Clear();
             Resources.ClearCache();
             Time.Reset();
-            Input.EndFrame();
+            Input.Reset();
             Screen.Reset();
             Application.OpenedUrls.Clear();
             PlayerPrefs.ClearCache();

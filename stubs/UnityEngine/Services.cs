@@ -61,10 +61,14 @@ namespace UnityEngine {
     }
 
     // Fed by the host: TapKey/TapMouseButton hold a key or button for exactly the next frame, so
-    // it is also pressed down in that frame.
+    // it is also pressed down in that frame. A joystick stays plugged in until the engine resets;
+    // its buttons are the JoystickButton keys and its stick the "Horizontal" and "Vertical" axes,
+    // held like taps.
     public static class Input {
         static readonly HashSet<KeyCode> tapped = new HashSet<KeyCode>();
         static readonly bool[] mouseTapped = new bool[3];
+        static readonly List<string> joysticks = new List<string>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static void TapKey(KeyCode key) {
             tapped.Add(key);
@@ -72,6 +76,23 @@ namespace UnityEngine {
 
         public static void TapMouseButton(int button) {
             mouseTapped[button] = true;
+        }
+
+        public static void AttachJoystick(string name) {
+            joysticks.Add(name);
+        }
+
+        public static void MoveAxis(string axis, float value) {
+            axes[axis] = value;
+        }
+
+        public static string[] GetJoystickNames() {
+            return joysticks.ToArray();
+        }
+
+        public static float GetAxisRaw(string axis) {
+            float value;
+            return axes.TryGetValue(axis, out value) ? value : 0f;
         }
 
         public static bool GetKey(KeyCode key) {
@@ -98,6 +119,12 @@ namespace UnityEngine {
         internal static void EndFrame() {
             tapped.Clear();
             Array.Clear(mouseTapped, 0, 3);
+            axes.Clear();
+        }
+
+        internal static void Reset() {
+            EndFrame();
+            joysticks.Clear();
         }
     }
 
@@ -178,7 +205,8 @@ namespace UnityEngine {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
     }
 
     [AttributeUsage(AttributeTargets.Field)]
