@@ -165,14 +165,6 @@ public class MainMenuShop : MainMenuTab
                 continue;
             }
 
-            // Every type listed here is always skipped, so the earlier Facebook and Twitter checks
-            // and the Collection pack check below never let these through.
-            if (shopItem.Type == ShopItemType.FacebookLogin || shopItem.Type == ShopItemType.FacebookLike || shopItem.Type == ShopItemType.TwitterFollow || shopItem.Type == ShopItemType.Collection)
-            {
-                continue;
-            }
-
-
             if (shopItem.Type == ShopItemType.Collection)
             {
                 currentPack++;

@@ -172,8 +172,7 @@ public class MoreGames : MonoBehaviour {
 	// 从moregame界面 关闭  moregame
 	public void CloseMoreGames()
 	{
-		// This hides the parent, not this object, and turns the screen back to landscape.
-		transform.parent.gameObject.SetActive (false);
+		gameObject.SetActive (false);
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 	}
 

@@ -139,11 +139,10 @@ public class CharacterBoardTests : GameTest {
         HostScene.RunFrames(2);
         Assert.Contains("Bonus: 20% SCORE\n  Level: 2", HostScene.Screen());
 
-        // Logging in gives the Social Blast board, once.
+        // The info box offers no login of its own; logging in gives the Social Blast board, once.
         Assert.True(Press("Category(Clone) 2"));
-        Assert.True(Press("Login"));
-        HostScene.RunFrames(5);
-        Assert.True(Press("Login"));
+        Assert.DoesNotContain("Log in for a free board", HostScene.Screen());
+        Assert.True(Press("FacebookLogin"));
         HostScene.RunFrames(5);
         Assert.Contains("Category(Clone): Social 1/1", HostScene.Screen());
         Assert.Equal(3, boards.Entities.Count);
@@ -265,8 +264,7 @@ public class CharacterBoardTests : GameTest {
         Assert.Contains("Coins: 500", HostScene.Screen());
 
         // The login board is rare: its first upgrade costs 200.
-        Press("Category(Clone) 2");
-        Press("Login");
+        Press("FacebookLogin");
         HostScene.RunFrames(5);
         Press("Category(Clone) 2");
         Press("Equip");

@@ -85,13 +85,21 @@ public class ShopEventTravelTests : GameTest {
         HostScene.RunFrames(2);
         Assert.Equal(new[] { "https://skaterunner.example/games" }, EtceteraAndroid.ShownWebViews);
 
+        // The like item opens its page, pays its coins and is gone from then on.
+        Assert.True(PressShopItem(game, "Like us"));
+        HostScene.RunFrames(2);
+        Assert.Equal(game.Director.ConfigurationManager.Config.FacebookLikeNormalUrl, EtceteraAndroid.ShownWebViews[1]);
+        Assert.Equal(6100, settings.Currency.Coins);
+
         game = Start();
         settings = game.Director.UserSettings;
         Assert.Equal(2, settings.Powerups.GetPowerupLevel(PowerupType.Magnet));
         Assert.Equal(20f, game.Director.characterDatabase.GetPowerupValue(PowerupType.Magnet, game));
-        Assert.Equal(5600, settings.Currency.Coins);
+        Assert.Equal(6100, settings.Currency.Coins);
         Assert.True(Press("Shop"));
         Assert.DoesNotContain("Free coins", HostScene.Screen());
+        Assert.DoesNotContain("Like us", HostScene.Screen());
+        Assert.Contains("Follow us", HostScene.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -129,10 +137,9 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void StoreItemsCreditOnlyWhenPaidAndSocialItemsOpenTheirLinks() {
+    public void StoreItemsCreditOnlyWhenPaid() {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
-        EtceteraAndroid.ShownWebViews.Clear();
         Assert.True(Press("Shop"));
 
         Assert.True(PressShopItem(game, "Remove ads"));
@@ -144,20 +151,8 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(settings.PayingUser);
         Assert.DoesNotContain("Remove ads", HostScene.Screen());
 
-        // The shop lists no like or follow item; bought through their shop items they open their
-        // pages and pay their coins.
-        Assert.DoesNotContain("Like us", HostScene.Screen());
-        Configuration config = game.Director.ConfigurationManager.Config;
-        FiberCtrl.Pool.Run(config.FindShopItem(ShopItemType.FacebookLike).Purchase(game));
-        FiberCtrl.Pool.Run(config.FindShopItem(ShopItemType.TwitterFollow).Purchase(game));
-        HostScene.RunFrames(2);
-        Assert.Equal(new[] { config.FacebookLikeNormalUrl, config.TwitterFollowNormalUrl }, EtceteraAndroid.ShownWebViews);
-        Assert.Equal(2000, settings.Currency.Coins);
-
         game = Start();
         Assert.True(game.Director.UserSettings.PayingUser);
-        Assert.True(game.Director.UserSettings.LikedOnFacebook);
-        Assert.True(game.Director.UserSettings.FollowedOnTwitter);
         Assert.True(Press("Shop"));
         Assert.DoesNotContain("Remove ads", HostScene.Screen());
     }
@@ -212,6 +207,16 @@ public class ShopEventTravelTests : GameTest {
         game = Start();
         Assert.Equal(ThemeTypes.Rio, ThemeManager.Instance.CurrentTheme);
         Assert.True(game.Director.UserSettings.Travel.IsThemeOwned(ThemeTypes.Rio));
+
+        // Every theme that the travel world lists can be travelled to; back in Rio for the run.
+        foreach (TravelCharacter character in game.Director.travelWorld.Characters) {
+            foreach (TravelTheme theme in character.Themes) {
+                game.TravelToTheme(theme.ThemeType);
+                HostScene.RunFrames(2);
+                Assert.Equal(Game.State.MainMenu, game.CurrentState);
+            }
+        }
+        game.TravelToTheme(ThemeTypes.Rio);
         game.Director.UserSettings.TutorialActive = false;
         Assert.True(Press("Play"));
         RunUntil(() => HostScene.Press("Go"));
@@ -302,6 +307,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(PressShopItem(game, "Magnet"));
         HostScene.RunFrames(60);
         Assert.True(Press("Close"));
+        Assert.Contains("Characters: Characters\n  Badge: !", HostScene.Screen());
         Assert.True(Press("Characters"));
         HostScene.RunFrames(100);
         Assert.DoesNotContain("Hint: tap here", HostScene.Screen());
@@ -312,7 +318,15 @@ public class ShopEventTravelTests : GameTest {
         Assert.DoesNotContain("Hint: tap here", HostScene.Screen());
 
         game = Start();
-        Assert.DoesNotContain("Badge: !", HostScene.Screen());
+        Assert.DoesNotContain("Shop: Shop\n  Badge: !", HostScene.Screen());
+
+        // From the second run on, with one board only, the boards tab wants attention.
+        EditSave(s => s["stats"]["totalRuns"] = 2);
+        Start();
+        Assert.Contains("Boards: Boards\n  Badge: !", HostScene.Screen());
+        Assert.True(Press("Boards"));
+        Assert.DoesNotContain("Boards: Boards\n  Badge: !", HostScene.Screen());
+        Assert.Equal(2, (int)SavedSettings()["attention"]["attentionData"]["BoardsNonePurchased"]["runs"]);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

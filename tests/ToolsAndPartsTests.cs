@@ -92,7 +92,7 @@ public class ToolsAndPartsTests : GameTest {
 
     [Fact]
     public void J20_MoreGamesListsOpensLinksFlipsPicturesAndCloses() {
-        GameObject canvas = Build("MoreGames/MoreGames");
+        Build("MoreGames/MoreGames");
         MoreGames games = MoreGames.Instance;
         Transform list = games.parent;
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
@@ -125,8 +125,10 @@ public class ToolsAndPartsTests : GameTest {
         HostScene.RunFrames(95);
         Assert.True(dot(games.quitGameObj.transform.Find("Banners"), 1));
         games.CloseMoreGames();
-        Assert.False(canvas.activeSelf);
+        Assert.False(games.gameObject.activeInHierarchy);
         Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+        games.OpenMoreGame();
+        Assert.True(games.moreGameObj.activeInHierarchy && !games.quitGameObj.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
