@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Prime31;
 using UnityEngine;
 
 /// <summary>
@@ -42,8 +43,9 @@ public static class HostScene {
     }
 
     /// <summary>
-    /// Sends OnClick to the active object of that name in the top view, searching the
-    /// notification, overlay and main views in that order, as the UI camera's tap would.
+    /// Sends OnClick to the active object of that name in the top view, as the UI camera's tap
+    /// would: the notification, overlay and main views in that order, but only those whose UI
+    /// camera the menu leaves on, so an open overlay takes the taps of the main view under it.
     /// "NAME N" taps the Nth of several buttons of that name (list items), counted from 1.
     /// </summary>
     public static bool Press(string name) {
@@ -56,7 +58,7 @@ public static class HostScene {
         }
         foreach (ViewDirector director in Directors()) {
             View view = director.ActiveView;
-            if (view == null || !view.gameObject.activeInHierarchy) {
+            if (view == null || !view.gameObject.activeInHierarchy || !director.UICamera.enabled) {
                 continue;
             }
             foreach (UIButton button in view.GetComponentsInChildren<UIButton>()) {
@@ -94,7 +96,8 @@ public static class HostScene {
 
     /// <summary>
     /// The renderer's stand-in: the game state, each director's top view with the text of its
-    /// active labels and the button a pad has selected (it blinks), and the player's currencies.
+    /// active labels and the button a pad has selected (it blinks), and the player's currencies;
+    /// then what the platform shows: the scheduled notifications and the web view's address.
     /// </summary>
     public static string Screen() {
         var text = new StringBuilder();
@@ -120,6 +123,12 @@ public static class HostScene {
         }
         CurrencyManager currency = Game.Director.UserSettings.Currency;
         text.AppendLine("coins: " + currency.Coins + "  diamonds: " + currency.Diamonds);
+        foreach (KeyValuePair<string, LocalNotificationManager.Notification> notification in LocalNotificationManager.Scheduled) {
+            text.AppendLine("notification " + notification.Key + ": " + notification.Value.AlertBody);
+        }
+        if (EtceteraAndroid.ShownWebViews.Count > 0) {
+            text.AppendLine("web view: " + EtceteraAndroid.ShownWebViews[EtceteraAndroid.ShownWebViews.Count - 1]);
+        }
         return text.ToString();
     }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads typed commands from stdin, or from the file given as argument:
-/// frames N, tap, key NAME, press NAME, pad [INPUT], pause, resume, screen, quit.
+/// frames N, tap, key NAME, press NAME, pad [INPUT], pause, resume, open URL, screen, quit.
 /// </summary>
 public static class Program {
     public static int Main(string[] args) {
@@ -49,6 +49,10 @@ public static class Program {
                     // The engine reports the resume, and the platform's activity raises its own.
                     EngineLoop.SendApplicationPause(false);
                     ActivityManager.RaiseResume();
+                    break;
+                case "open":
+                    // The platform opens the app with a URL.
+                    ActivityManager.RaiseOpenUrl(argument);
                     break;
                 case "screen":
                     Console.Write(HostScene.Screen());

@@ -177,6 +177,8 @@ public class CharacterBoardTests : GameTest {
         Assert.Contains("Label: Win a board!\n  Coins: 200", HostScene.Screen());
         Assert.True(Press("Spin"));
         SpinAndStop(game);
+        // The open wheel takes the taps: the boards tab's Spin under it is out of reach.
+        Assert.False(Press("Spin"));
         Assert.Equal(800, game.Director.UserSettings.Currency.Coins);
         Assert.Contains("Prize: Street Pro", HostScene.Screen());
         Assert.True(Press("Close"));

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
-using Prime31;
 using UnityEngine;
 using Xunit;
 
@@ -39,7 +38,6 @@ public class ShopEventTravelTests : GameTest {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
         BillingStore.Requests.Clear();
-        EtceteraAndroid.ShownWebViews.Clear();
         Assert.True(Press("Shop"));
         Assert.Contains("Title: Gear Box\n  Description: A random prize: coins, bucks, boosts or a board.\n  Price: 300", HostScene.Screen());
 
@@ -83,12 +81,12 @@ public class ShopEventTravelTests : GameTest {
         Assert.DoesNotContain("Free coins", HostScene.Screen());
         Assert.True(PressShopItem(game, "More games"));
         HostScene.RunFrames(2);
-        Assert.Equal(new[] { "https://skaterunner.example/games" }, EtceteraAndroid.ShownWebViews);
+        Assert.Contains("web view: https://skaterunner.example/games", HostScene.Screen());
 
         // The like item opens its page, pays its coins and is gone from then on.
         Assert.True(PressShopItem(game, "Like us"));
         HostScene.RunFrames(2);
-        Assert.Equal(game.Director.ConfigurationManager.Config.FacebookLikeNormalUrl, EtceteraAndroid.ShownWebViews[1]);
+        Assert.Contains("web view: " + game.Director.ConfigurationManager.Config.FacebookLikeNormalUrl, HostScene.Screen());
         Assert.Equal(6100, settings.Currency.Coins);
 
         game = Start();
