@@ -19,8 +19,6 @@ public static class Constants {
     /// </summary>
     public const string GAME_URL_SCHEME = "skaterunner";
 
-    public const string IAP_IDENTIFIER_PREFIX = "com.skaterunner.";
-
     public const string GPGS_LEADERBOARD_SCORE_ID = "skaterunner_score";
     public const string GPGS_LEADERBOARD_DISTANCE_ID = "skaterunner_distance";
 

@@ -4,7 +4,7 @@
 /// </summary>
 public class InAppProductTactileInfo {
 
-    public const string IdentifierPrefix = Constants.IAP_IDENTIFIER_PREFIX;
+    public const string IdentifierPrefix = "com.skaterunner.";
 
     [JsonSerializable("id")]
     public string PartialIdentifier { get; set; }

@@ -62,7 +62,7 @@ public class InAppPurchaseManager
     /// </summary>
     public InAppProduct GetProductForIdentifier(string identifier)
     {
-        if (string.IsNullOrEmpty(identifier) || !identifier.StartsWith(InAppProductTactileInfo.IdentifierPrefix)) {
+        if (string.IsNullOrEmpty(identifier)) {
             return null;
         }
         InAppProductTactileInfo info = this.director.ConfigurationManager.Config.FindInAppProductInfoFromPartialId(identifier.Substring(InAppProductTactileInfo.IdentifierPrefix.Length));

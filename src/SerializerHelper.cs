@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Cursor over an element's floats: a trait and then its helpers load their values in order, and
-/// the editor saves them by appending. Reads past the end give 0.
+/// the editor saves them by appending.
 /// </summary>
 public class SerializerHelper {
     private List<float> floats;
@@ -46,6 +46,6 @@ public class SerializerHelper {
     }
 
     private float Read() {
-        return this.floats != null && this.index < this.floats.Count ? this.floats[this.index++] : 0f;
+        return this.floats[this.index++];
     }
 }

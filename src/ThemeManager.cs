@@ -12,8 +12,6 @@ public class ThemeManager {
 
     private static ThemeManager instance;
 
-    private ConfigurationManager configurationManager;
-
     private ThemeManager() {
         this.ThemeDownloader = new ThemeAssetDownloader();
     }
@@ -40,8 +38,10 @@ public class ThemeManager {
 
     public ThemeAssetDownloader ThemeDownloader { get; private set; }
 
+    /// <summary>
+    /// A theme's assets come from Resources, so it keeps nothing of the configuration.
+    /// </summary>
     public void SetConfigurationManager(ConfigurationManager configurationManager) {
-        this.configurationManager = configurationManager;
     }
 
     /// <summary>

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Background of one table section, sized by the table, with a title and an optional right button
-/// that reports the section to the table.
+/// Background of one table section, sized by the table, with a title and an optional right button.
 /// </summary>
 public class UITableSection : UIContainer {
     public UILabel titleLabel;
@@ -11,8 +10,4 @@ public class UITableSection : UIContainer {
     public int SectionIndex { get; set; }
 
     public UITablePanel Table { get; set; }
-
-    private void RightButtonClicked() {
-        Table.SectionButtonClicked(SectionIndex);
-    }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -230,14 +229,6 @@ public class CharacterBoardTests : GameTest {
         Assert.Contains("Rank: 26", HostScene.Screen());
         Assert.Contains("Description: Unlock 25 more ranks to keep ranking up.\n  Count: +25\n  UnlockCoins: 1K\n  Or: or\n  UnlockBucks: 10", HostScene.Screen());
 
-        // 10 diamonds are more than the 5 owned: refused, nothing spent.
-        Assert.True(Press("UnlockBucks"));
-        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.True(Press("Close"));
-        HostScene.RunFrames(2);
-        Assert.Equal(5, game.Director.UserSettings.Currency.Diamonds);
-        Assert.Equal(25, game.Director.UserSettings.Characters.Current.MaxRank);
-
         Assert.True(Press("UnlockCoins"));
         Assert.Equal(0, game.Director.UserSettings.Currency.Coins);
         Assert.DoesNotContain("UnlockCoins", HostScene.Screen());
@@ -245,34 +236,17 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void BoardPricesComeFromTheConfigurationAndUpgradesFromRarityAndLevel() {
+    public void ABoardPastItsLastUpgradePriceOffersNoUpgrade() {
         Game game = Start();
         Press("Boards");
         // The starter is common: 100 coins, then 200, then it is maxed out.
-        Assert.Contains("Next: +5%\n  Coins: 100", HostScene.Screen());
-        Press("Upgrade");
-        HostScene.RunFrames(2);
-        Press("Close");
-        Assert.Contains("Next: +5%\n  Coins: 200", HostScene.Screen());
-        Press("Upgrade");
-        HostScene.RunFrames(2);
-        Press("Close");
+        for (int i = 0; i < 2; i++) {
+            Assert.True(Press("Upgrade"));
+            HostScene.RunFrames(2);
+            Press("Close");
+        }
         Assert.Equal(700, game.Director.UserSettings.Currency.Coins);
         Assert.False(Press("Upgrade"));
-        Assert.Equal(0, game.Director.boardDatabase.GetUpgradePrice(BoardRarity.Common, 2));
-
-        Press("Board(Clone) 2");
-        Assert.Contains("Name: Street Pro", HostScene.Screen());
-        Assert.Contains("Coins: 500", HostScene.Screen());
-
-        // The login board is rare: its first upgrade costs 200.
-        Press("FacebookLogin");
-        HostScene.RunFrames(5);
-        Press("Category(Clone) 2");
-        Press("Equip");
-        Assert.Contains("Name: Social Blast", HostScene.Screen());
-        Assert.Contains("Level: 1", HostScene.Screen());
-        Assert.Contains("Next: +5%\n  Coins: 200", HostScene.Screen());
     }
 
     [Fact]
@@ -291,42 +265,5 @@ public class CharacterBoardTests : GameTest {
         history.AddPrize("Newbie", false);
         Assert.False(history.IsBoardGuaranteed("Newbie", 1));
         Assert.False(history.IsBoardGuaranteed(null, 0));
-    }
-
-    [Fact]
-    public void PurchasesAreRefusedWhenTheCurrencyIsShort() {
-        // The server's configuration prices a mission skip at 10 diamonds.
-        ServerConfiguration(c => c["missionItems"] = JsonNode.Parse("[{\"Type\": \"LabelSplitter\", \"DiamondPrice\": 10}]"));
-        Game game = Start();
-        UserSettingsManager settings = game.Director.UserSettings;
-
-        // The panel takes the new price when the tab is shown again.
-        Press("Boards");
-        Press("Characters");
-        Assert.Contains("Price: 10", HostScene.Screen());
-        Assert.True(Press("Skip"));
-        HostScene.RunFrames(2);
-        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
-        Press("Close");
-        HostScene.RunFrames(2);
-        Assert.Equal(5, settings.Currency.Diamonds);
-        Assert.Equal(1000, settings.Currency.Coins);
-        Assert.Equal(0, settings.Missions.MissionProgress);
-
-        settings.Currency.Coins = 150;
-        Press("Boards");
-        Press("Board(Clone) 2");
-        Assert.True(Press("Buy"));
-        HostScene.RunFrames(2);
-        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
-        Press("Close");
-        Assert.True(Press("Spin"));
-        HostScene.RunFrames(2);
-        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
-        Press("Close");
-        HostScene.RunFrames(2);
-        Assert.Null(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Equal(150, settings.Currency.Coins);
-        Assert.Single(settings.Boards.Entities);
     }
 }

@@ -259,14 +259,14 @@ public class RunTests : GameTest, IDisposable {
 
     [Theory]
     [InlineData("Gap", Game.State.FallingDown, GameSession.GameDeathType.Falling)]
-    [InlineData("CloudBridge", Game.State.FallingDown, null)]
+    [InlineData("CloudBridge", Game.State.FallingDown, GameSession.GameDeathType.None)]
     [InlineData("Wall", Game.State.Playing, GameSession.GameDeathType.Stumble)]
     [InlineData("Enemy", Game.State.Playing, GameSession.GameDeathType.Drone)]
-    public void AFallOrASinkThroughCloudsFallsDownWhileAWallOrAnEnemyKillsInPlace(string module, Game.State state, GameSession.GameDeathType? death) {
+    public void AFallOrASinkThroughCloudsFallsDownWhileAWallOrAnEnemyKillsInPlace(string module, Game.State state, GameSession.GameDeathType death) {
         StartRun(false, null, module);
         Die();
         Assert.Equal(state, this.game.CurrentState);
-        Assert.Equal(death ?? this.game.Session.DeathType, this.game.Session.DeathType);
+        Assert.Equal(death, this.game.Session.DeathType);
         EndRun();
     }
 

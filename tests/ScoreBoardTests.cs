@@ -65,10 +65,10 @@ public class ScoreBoardTests : GameTest {
         Assert.True(Press("ScoreBoard"));
         Assert.Contains("Message: Log in to see your friends' scores", HostScene.Screen());
 
-        Assert.True(Press("FacebookLogin"));
+        Assert.True(Press("ScoreBoardLogin"));
         HostScene.RunFrames(2);
-        ReopenScoreBoard();
         Assert.Equal(new[] { "1 Anna 100,000 +5 bucks", "2 Bob 20 +2,000 coins", "3 Player 10 you +1,000 coins" }, Rows());
+        Assert.DoesNotContain("Log in to see", HostScene.Screen());
 
         // The first run (the tutorial) ends in a fall; the continue offer is declined.
         Press("Characters");
@@ -99,27 +99,6 @@ public class ScoreBoardTests : GameTest {
         Press("ScoreBoard");
         Assert.Equal(new[] { "1 Anna 100,000 +5 bucks", "2 Player " + Language.FormatNumber(score) + " you +2,000 coins", "3 Bob 20 +1,000 coins" }, Rows());
         Assert.Empty(UnityEngine.EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void LoggedOutTheBoardAsksToLogInAndLoggingInThereShowsIt() {
-        Players("Anna=1200", "Bob=300");
-        Start();
-        Assert.True(Press("ScoreBoard"));
-
-        Assert.Contains("Message: Log in to see your friends' scores", HostScene.Screen());
-        Assert.Empty(Rows());
-
-        Assert.True(Press("ScoreBoardLogin"));
-        HostScene.RunFrames(2);
-        Assert.Equal(new[] { "1 Anna 1,200 +5 bucks", "2 Bob 300 +2,000 coins", "3 Player 0 you +1,000 coins" }, Rows());
-        Assert.DoesNotContain("Log in to see", HostScene.Screen());
-
-        // A new start is signed out again, though the player is known to the server.
-        Start();
-        Press("ScoreBoard");
-        Assert.Contains("Message: Log in to see your friends' scores", HostScene.Screen());
-        Assert.Empty(Rows());
     }
 
     [Fact]

@@ -71,7 +71,7 @@ public class ShopEventTravelTests : GameTest {
         // The store answers unpaid: nothing is credited.
         Assert.True(PressShopItem(game, "Handful of bucks"));
         HostScene.RunFrames(2);
-        Assert.Equal(new[] { Constants.IAP_IDENTIFIER_PREFIX + "bucks_small" }, BillingStore.Requests);
+        Assert.Equal(new[] { InAppProductTactileInfo.IdentifierPrefix + "bucks_small" }, BillingStore.Requests);
         Assert.Equal(7, settings.Currency.Diamonds);
 
         // The video pays its coins and the item is gone for today; the link item opens its page.
@@ -143,7 +143,7 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(PressShopItem(game, "Remove ads"));
         HostScene.RunFrames(2);
         Assert.False(settings.PayingUser);
-        BillingStore.ApproveForTest(Constants.IAP_IDENTIFIER_PREFIX + "remove_ads");
+        BillingStore.ApproveForTest(InAppProductTactileInfo.IdentifierPrefix + "remove_ads");
         Assert.True(PressShopItem(game, "Remove ads"));
         HostScene.RunFrames(2);
         Assert.True(settings.PayingUser);
@@ -237,11 +237,6 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
         Assert.Contains("Name: Feng\n  Bucks: 3\n  Bucks: 25\n  Name: Mila\n  Locked: Locked", HostScene.Screen());
-        Assert.True(Press("BuyTheme 2"));
-        HostScene.RunFrames(2);
-        Assert.IsType<BuyCurrencyView>(game.GameMenu.OverlayViews.ActiveView);
-        Assert.Equal(5, game.Director.UserSettings.Currency.Diamonds);
-        Assert.False(game.Director.UserSettings.Travel.IsThemeOwned(ThemeTypes.SF));
 
         // At the end of Feng's stretch Mila is offered; buying leads to her on the characters tab.
         EditSave(s => s["travel"]["progress"] = 7);

@@ -46,7 +46,7 @@ public class StartTests : GameTest {
     public void J2_ProgressPersistsAcrossStarts() {
         Game game = Start();
         List<string> missions = game.Director.UserSettings.Missions.ActiveMissions.ConvertAll(m => m.ID);
-        BillingStore.ApproveForTest(Constants.IAP_IDENTIFIER_PREFIX + "bucks_small");
+        BillingStore.ApproveForTest(InAppProductTactileInfo.IdentifierPrefix + "bucks_small");
         Assert.True(Press("BuyCurrency"));
         Assert.True(Press("Item(Clone)"));
         HostScene.RunFrames(2);
