@@ -9,7 +9,8 @@ using UnityEngine;
 /// prefabs in Resources/Scene, links them as the scene linked them, runs frames, feeds taps to
 /// buttons and prints what the screen shows. It holds no game logic.
 /// </summary>
-public static class HostScene {
+public static class HostScene
+{
     public const float FrameTime = 1f / 30f;
 
     public static Game Game { get; private set; }
@@ -19,7 +20,8 @@ public static class HostScene {
     /// game's cached settings and level elements start afresh. The input manager comes first: views
     /// look it up from their Awake on.
     /// </summary>
-    public static Game Load() {
+    public static Game Load()
+    {
         EngineLoop.Reset();
         ActivityManager.Reset();
         GameSettings.ResetSettings();
@@ -36,8 +38,10 @@ public static class HostScene {
         return Game;
     }
 
-    public static void RunFrames(int count) {
-        for (int i = 0; i < count; i++) {
+    public static void RunFrames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
             EngineLoop.RunFrame(FrameTime);
         }
     }
@@ -48,21 +52,29 @@ public static class HostScene {
     /// camera the menu leaves on, so an open overlay takes the taps of the main view under it.
     /// "NAME N" taps the Nth of several buttons of that name (list items), counted from 1.
     /// </summary>
-    public static bool Press(string name) {
+    public static bool Press(string name)
+    {
         int index;
         int space = name.LastIndexOf(' ');
-        if (space < 0 || !int.TryParse(name.Substring(space + 1), out index)) {
+        if (space < 0 || !int.TryParse(name.Substring(space + 1), out index))
+        {
             index = 1;
-        } else {
+        }
+        else
+        {
             name = name.Substring(0, space);
         }
-        foreach (ViewDirector director in Directors()) {
+        foreach (ViewDirector director in Directors())
+        {
             View view = director.ActiveView;
-            if (view == null || !view.gameObject.activeInHierarchy || !director.UICamera.enabled) {
+            if (view == null || !view.gameObject.activeInHierarchy || !director.UICamera.enabled)
+            {
                 continue;
             }
-            foreach (UIButton button in view.GetComponentsInChildren<UIButton>()) {
-                if (button.gameObject.name == name && --index == 0) {
+            foreach (UIButton button in view.GetComponentsInChildren<UIButton>())
+            {
+                if (button.gameObject.name == name && --index == 0)
+                {
                     button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     return true;
                 }
@@ -75,8 +87,10 @@ public static class HostScene {
     /// The typed command "pad": plugs a pad in; "pad Up" (Down, Left, Right) pushes its stick and
     /// "pad Action1" (to Action4) presses that button, for the next frame.
     /// </summary>
-    public static void Pad(string input) {
-        switch (input) {
+    public static void Pad(string input)
+    {
+        switch (input)
+        {
             case null:
                 Input.AttachJoystick("Pad");
                 break;
@@ -99,48 +113,60 @@ public static class HostScene {
     /// active labels and the button a pad has selected (it blinks), and the player's currencies;
     /// then what the platform shows: the scheduled notifications and the web view's address.
     /// </summary>
-    public static string Screen() {
+    public static string Screen()
+    {
         var text = new StringBuilder();
         text.AppendLine("state: " + Game.CurrentState);
-        foreach (ViewDirector director in Directors()) {
+        foreach (ViewDirector director in Directors())
+        {
             View view = director.ActiveView;
             text.Append(director.name + ": ");
-            if (view == null) {
+            if (view == null)
+            {
                 text.AppendLine("-");
                 continue;
             }
             text.AppendLine(view.GetType().Name);
-            foreach (UILabel label in view.GetComponentsInChildren<UILabel>()) {
-                if (!string.IsNullOrEmpty(label.text)) {
+            foreach (UILabel label in view.GetComponentsInChildren<UILabel>())
+            {
+                if (!string.IsNullOrEmpty(label.text))
+                {
                     text.AppendLine("  " + label.gameObject.name + ": " + label.text.Replace("\n", " "));
                 }
             }
-            foreach (AbstractGroup group in view.GetComponentsInChildren<AbstractGroup>()) {
-                if (group.IsInGroup && group.LastSelected != null) {
+            foreach (AbstractGroup group in view.GetComponentsInChildren<AbstractGroup>())
+            {
+                if (group.IsInGroup && group.LastSelected != null)
+                {
                     text.AppendLine("  selected: " + group.LastSelected.name);
                 }
             }
         }
         CurrencyManager currency = Game.Director.UserSettings.Currency;
         text.AppendLine("coins: " + currency.Coins + "  diamonds: " + currency.Diamonds);
-        foreach (KeyValuePair<string, LocalNotificationManager.Notification> notification in LocalNotificationManager.Scheduled) {
+        foreach (KeyValuePair<string, LocalNotificationManager.Notification> notification in LocalNotificationManager.Scheduled)
+        {
             text.AppendLine("notification " + notification.Key + ": " + notification.Value.AlertBody);
         }
-        if (EtceteraAndroid.ShownWebViews.Count > 0) {
+        if (EtceteraAndroid.ShownWebViews.Count > 0)
+        {
             text.AppendLine("web view: " + EtceteraAndroid.ShownWebViews[EtceteraAndroid.ShownWebViews.Count - 1]);
         }
         return text.ToString();
     }
 
-    static IEnumerable<ViewDirector> Directors() {
+    static IEnumerable<ViewDirector> Directors()
+    {
         yield return Game.GameMenu.Notification;
         yield return Game.GameMenu.OverlayViews;
         yield return Game.GameMenu.MainViews;
     }
 
-    static GameObject Spawn(string name) {
+    static GameObject Spawn(string name)
+    {
         GameObject prefab = Resources.Load<GameObject>("Scene/" + name);
-        if (prefab == null) {
+        if (prefab == null)
+        {
             throw new InvalidOperationException("Resources/Scene/" + name + ".json is missing");
         }
         GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);

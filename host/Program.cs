@@ -6,24 +6,30 @@ using UnityEngine;
 /// Starts the game and reads typed commands from stdin, or from the file given as argument:
 /// frames N, tap, key NAME, press NAME, pad [INPUT], pause, resume, open URL, screen, quit.
 /// </summary>
-public static class Program {
-    public static int Main(string[] args) {
+public static class Program
+{
+    public static int Main(string[] args)
+    {
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         HostScene.Load();
         bool started = false;
         string line;
-        while ((line = input.ReadLine()) != null) {
+        while ((line = input.ReadLine()) != null)
+        {
             string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#")) {
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
                 continue;
             }
             string argument = words.Length > 1 ? words[1] : null;
             // The first frame starts the game; a pad plugged in before it is there at the start.
-            if (!started && line.Trim() != "pad") {
+            if (!started && line.Trim() != "pad")
+            {
                 HostScene.RunFrames(1);
                 started = true;
             }
-            switch (words[0]) {
+            switch (words[0])
+            {
                 case "frames":
                     HostScene.RunFrames(int.Parse(argument));
                     break;
@@ -34,7 +40,8 @@ public static class Program {
                     Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), argument, true));
                     break;
                 case "press":
-                    if (!HostScene.Press(argument)) {
+                    if (!HostScene.Press(argument))
+                    {
                         Console.WriteLine("no button " + argument);
                     }
                     HostScene.RunFrames(1);

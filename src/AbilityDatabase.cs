@@ -28,7 +28,8 @@ public class AbilityDatabase : ScriptableObject
     public BoostBehaviour GetAbilityBoost(SpecialAbility ability, int outfitID)
     {
         AbilityBoost boost = this.boosts.Find(b => b.ability == ability && b.outfitID == outfitID);
-        if (boost == null) {
+        if (boost == null)
+        {
             boost = this.boosts.Find(b => b.ability == ability && b.outfitID < 0);
         }
         return boost != null ? ((GameObject)Instantiate(boost.prefab)).GetComponent<BoostBehaviour>() : null;

@@ -5,8 +5,10 @@ using UnityEngine;
 /// A group of selectable buttons that controller input moves through; subclasses fill
 /// activeSelectables in Refresh and decide how a direction moves the selection.
 /// </summary>
-public abstract class AbstractGroup : MonoBehaviour {
-    public enum BehaviorOnEnter {
+public abstract class AbstractGroup : MonoBehaviour
+{
+    public enum BehaviorOnEnter
+    {
         GO_TO_FIRST,
         GO_TO_PREVIOUS,
         GO_TO_CLOSEST,
@@ -33,20 +35,26 @@ public abstract class AbstractGroup : MonoBehaviour {
 
     public Camera CurrentCamera { get; protected set; }
 
-    public bool IsInGroup {
+    public bool IsInGroup
+    {
         get { return isInGroup; }
-        protected set {
-            if (isInGroup != value) {
+        protected set
+        {
+            if (isInGroup != value)
+            {
                 isInGroup = value;
                 OnIsInGroupChanged();
             }
         }
     }
 
-    public Transform LastSelected {
+    public Transform LastSelected
+    {
         get { return lastSelected; }
-        protected set {
-            if (lastSelected != value) {
+        protected set
+        {
+            if (lastSelected != value)
+            {
                 Transform previous = lastSelected;
                 lastSelected = value;
                 OnSelectedChanged(previous, lastSelected);
@@ -54,20 +62,25 @@ public abstract class AbstractGroup : MonoBehaviour {
         }
     }
 
-    public bool HasActiveSelectables {
+    public bool HasActiveSelectables
+    {
         get { return activeSelectables.Count > 0; }
     }
 
     /// <summary>
     /// World centre of the selectables, or of the group itself when it has none.
     /// </summary>
-    public Vector3 CenterPosition {
-        get {
-            if (activeSelectables.Count == 0) {
+    public Vector3 CenterPosition
+    {
+        get
+        {
+            if (activeSelectables.Count == 0)
+            {
                 return transform.position;
             }
             Vector3 sum = Vector3.zero;
-            for (int i = 0; i < activeSelectables.Count; i++) {
+            for (int i = 0; i < activeSelectables.Count; i++)
+            {
                 sum += activeSelectables[i].position;
             }
             return sum / activeSelectables.Count;
@@ -78,9 +91,11 @@ public abstract class AbstractGroup : MonoBehaviour {
     /// Selects a button as behaviorOnEnter says, starting from screenPos, and returns the screen
     /// position of the selection.
     /// </summary>
-    public Vector2 EnterGroup(Vector2 screenPos) {
+    public Vector2 EnterGroup(Vector2 screenPos)
+    {
         entryPoint = screenPos;
-        switch (behaviorOnEnter) {
+        switch (behaviorOnEnter)
+        {
         case BehaviorOnEnter.GO_TO_FIRST:
             GoToFirst();
             break;
@@ -95,7 +110,8 @@ public abstract class AbstractGroup : MonoBehaviour {
             break;
         }
         IsInGroup = true;
-        if (LastSelected == null) {
+        if (LastSelected == null)
+        {
             return screenPos;
         }
         Vector3 position = CurrentCamera.WorldToScreenPoint(LastSelected.position);
@@ -106,38 +122,49 @@ public abstract class AbstractGroup : MonoBehaviour {
 
     public abstract void Refresh();
 
-    public virtual void ViewChanged() {
+    public virtual void ViewChanged()
+    {
         IsInGroup = false;
     }
 
-    protected virtual void OnIsInGroupChanged() {
+    protected virtual void OnIsInGroupChanged()
+    {
     }
 
-    protected virtual void OnSelectedChanged(Transform previous, Transform current) {
+    protected virtual void OnSelectedChanged(Transform previous, Transform current)
+    {
     }
 
-    protected void GoToFirst() {
+    protected void GoToFirst()
+    {
         Select(0);
     }
 
     /// <summary>
     /// Keeps the last selection while it is still selectable, otherwise takes the closest.
     /// </summary>
-    protected void GoToPrevious() {
-        if (LastSelected != null && LastSelected.gameObject.activeInHierarchy && activeSelectables.Contains(LastSelected)) {
+    protected void GoToPrevious()
+    {
+        if (LastSelected != null && LastSelected.gameObject.activeInHierarchy && activeSelectables.Contains(LastSelected))
+        {
             buttonIndex = activeSelectables.IndexOf(LastSelected);
-        } else {
+        }
+        else
+        {
             GoToClosest();
         }
     }
 
-    protected void GoToClosest() {
+    protected void GoToClosest()
+    {
         int closest = -1;
         float closestDistance = float.MaxValue;
-        for (int i = 0; i < activeSelectables.Count; i++) {
+        for (int i = 0; i < activeSelectables.Count; i++)
+        {
             Vector3 position = CurrentCamera.WorldToScreenPoint(activeSelectables[i].position);
             float distance = new Vector2(position.x - entryPoint.x, position.y - entryPoint.y).sqrMagnitude;
-            if (distance < closestDistance) {
+            if (distance < closestDistance)
+            {
                 closestDistance = distance;
                 closest = i;
             }
@@ -148,16 +175,21 @@ public abstract class AbstractGroup : MonoBehaviour {
     /// <summary>
     /// Goes to prioritySelectable when it is in the group, otherwise to the first button.
     /// </summary>
-    protected virtual void GoToCustom() {
+    protected virtual void GoToCustom()
+    {
         int index = prioritySelectable != null ? activeSelectables.IndexOf(prioritySelectable) : -1;
         Select(index >= 0 ? index : 0);
     }
 
-    private void Select(int index) {
-        if (index >= 0 && index < activeSelectables.Count) {
+    private void Select(int index)
+    {
+        if (index >= 0 && index < activeSelectables.Count)
+        {
             buttonIndex = index;
             LastSelected = activeSelectables[index];
-        } else {
+        }
+        else
+        {
             buttonIndex = 0;
             LastSelected = null;
         }

@@ -43,9 +43,11 @@ public static class AdProviderKiip
     public static IEnumerator ShowGiftPackView(Game game, ShopItem shopItem)
     {
         List<string> lines = new List<string> { shopItem.Title };
-        for (int i = 0; i < shopItem.Collection.Count; i++) {
+        for (int i = 0; i < shopItem.Collection.Count; i++)
+        {
             string prize = shopItem.Collection[i].GetPrizeName(shopItem.Collection[i].Amount);
-            if (prize.Length > 0) {
+            if (prize.Length > 0)
+            {
                 lines.Add(prize);
             }
         }
@@ -63,7 +65,8 @@ public static class AdProviderKiip
 
     private static IEnumerator WaitUntilFinished(IGameView view)
     {
-        while (!view.Finished) {
+        while (!view.Finished)
+        {
             yield return null;
         }
     }

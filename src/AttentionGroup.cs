@@ -3,9 +3,11 @@ using System.Collections.Generic;
 /// <summary>
 /// Configuration: the total run counts, ascending, at which the hint of a menu group shows again.
 /// </summary>
-public class AttentionGroup {
+public class AttentionGroup
+{
 
-    public AttentionGroup() {
+    public AttentionGroup()
+    {
         this.Runs = new List<int>();
     }
 

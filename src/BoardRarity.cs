@@ -1,4 +1,5 @@
-public enum BoardRarity {
+public enum BoardRarity
+{
     Common,
     Rare,
     Epic,

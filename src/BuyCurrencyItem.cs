@@ -4,7 +4,8 @@ using UnityEngine;
 /// One offer of the buy-currency view: a shop item's title, amount and price. Clicks are handled by
 /// the view, which reads shopItem.
 /// </summary>
-public class BuyCurrencyItem : MonoBehaviour {
+public class BuyCurrencyItem : MonoBehaviour
+{
     public UILabel titleLabel;
     public UILabel amountLabel;
     public UILabel priceLabel;
@@ -12,11 +13,13 @@ public class BuyCurrencyItem : MonoBehaviour {
 
     public ShopItem shopItem;
 
-    public void Initialize(ShopItem shopItem) {
+    public void Initialize(ShopItem shopItem)
+    {
         this.shopItem = shopItem;
     }
 
-    public void UpdateUI(InAppPurchaseManager manager) {
+    public void UpdateUI(InAppPurchaseManager manager)
+    {
         InAppProduct product = shopItem.GetInAppProduct(manager);
         titleLabel.text = Language.Get(shopItem.Title);
         // A store product tells the amount it gives; otherwise the item's own amount is shown.

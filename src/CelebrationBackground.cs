@@ -3,8 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Background of the celebration views; shows the "tap to continue" hint where the view wants it.
 /// </summary>
-public class CelebrationBackground : MonoBehaviour {
-    public enum TabToContinueState {
+public class CelebrationBackground : MonoBehaviour
+{
+    public enum TabToContinueState
+    {
         Left,
         Center
     }
@@ -12,7 +14,8 @@ public class CelebrationBackground : MonoBehaviour {
     public GameObject tapToContinueLeft;
     public GameObject tapToContinueCenter;
 
-    public void UpdateUI(TabToContinueState state) {
+    public void UpdateUI(TabToContinueState state)
+    {
         tapToContinueLeft.SetActive(state == TabToContinueState.Left);
         tapToContinueCenter.SetActive(state == TabToContinueState.Center);
     }

@@ -46,10 +46,12 @@ public class Character : Entity<Character, CharacterDefinition>
     public void ApplyOutfit()
     {
         CharacterDefinition.Outfit outfit = this.Definition.Outfits.Find(o => o.ID == this.CurrentOutfitID);
-        if (outfit == null) {
+        if (outfit == null)
+        {
             outfit = this.Definition.DefaultOutfit;
         }
-        if (this.Definition.SkinModel != null && outfit != null) {
+        if (this.Definition.SkinModel != null && outfit != null)
+        {
             this.Definition.SkinModel.ApplyOutfit(outfit);
         }
     }
@@ -65,7 +67,8 @@ public class Character : Entity<Character, CharacterDefinition>
     /// </summary>
     public bool ClaimOutfit(int outfitID)
     {
-        if (this.ClaimedOutfits.Contains(outfitID)) {
+        if (this.ClaimedOutfits.Contains(outfitID))
+        {
             return false;
         }
         this.ClaimedOutfits.Add(outfitID);

@@ -30,7 +30,8 @@ public class CharacterDefinition : EntityDefinition<CharacterDefinition>, IToken
         /// </summary>
         public bool CanBeEquipped(Character character, RankDatabase rankDatabase, Configuration configuration)
         {
-            if (this.MinimumRank == 0) {
+            if (this.MinimumRank == 0)
+            {
                 return true;
             }
             return (this.coinPrice > 0 || this.bucksPrice > 0) ? character.BoughtOutfits.Contains(this.ID) : character.ClaimedOutfits.Contains(this.ID);
@@ -86,7 +87,8 @@ public class CharacterDefinition : EntityDefinition<CharacterDefinition>, IToken
     {
         get
         {
-            return new PriceDefinition {
+            return new PriceDefinition
+            {
                 NormalCoinPrice = this.coinPrice,
                 NormalBucksPrice = this.bucksPrice,
                 IAP = this.PartialIAPIdentifier
@@ -114,7 +116,8 @@ public class CharacterDefinition : EntityDefinition<CharacterDefinition>, IToken
     public void ApplyDefaultOutfit(Configuration configuration)
     {
         Outfit outfit = this.DefaultOutfit;
-        if (this.SkinModel != null && outfit != null) {
+        if (this.SkinModel != null && outfit != null)
+        {
             this.SkinModel.ApplyOutfit(outfit);
         }
     }

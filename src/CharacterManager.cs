@@ -34,7 +34,8 @@ public class CharacterManager : EntityManager<CharacterDefinition, Character>
         character.RankDatabase = this.rankDatabase;
         character.MaxRank = this.rankDatabase.GateSize;
         CharacterDefinition.Outfit outfit = definition.DefaultOutfit;
-        if (outfit != null) {
+        if (outfit != null)
+        {
             character.CurrentOutfitID = outfit.ID;
         }
         return character;
@@ -46,7 +47,8 @@ public class CharacterManager : EntityManager<CharacterDefinition, Character>
     public override void Initialize(EntityDatabase<CharacterDefinition> database)
     {
         base.Initialize(database);
-        for (int i = 0; i < this.entities.Count; i++) {
+        for (int i = 0; i < this.entities.Count; i++)
+        {
             this.entities[i].RankDatabase = this.rankDatabase;
             this.entities[i].ApplyOutfit();
         }
@@ -55,15 +57,18 @@ public class CharacterManager : EntityManager<CharacterDefinition, Character>
 
     public void InvokeCharacterRankedUp(Character character, int rank)
     {
-        if (this.CharacterRankedUp != null) {
+        if (this.CharacterRankedUp != null)
+        {
             this.CharacterRankedUp(character, rank);
         }
     }
 
     public bool IsAnyCharacterMaxedOut(RankDatabase rankDatabase)
     {
-        for (int i = 0; i < this.entities.Count; i++) {
-            if (this.entities[i].IsCharacterRankMaxedOutOverall(this.entities[i].GetRank(rankDatabase))) {
+        for (int i = 0; i < this.entities.Count; i++)
+        {
+            if (this.entities[i].IsCharacterRankMaxedOutOverall(this.entities[i].GetRank(rankDatabase)))
+            {
                 return true;
             }
         }

@@ -2,7 +2,8 @@
 /// Configuration: the price of opening the rank gate at Rank, for the character named Character
 /// or for "all".
 /// </summary>
-public class CharacterRankGatePrice {
+public class CharacterRankGatePrice
+{
 
     [JsonSerializable("character")]
     public string Character { get; set; }

@@ -1,7 +1,8 @@
 /// <summary>
 /// One value per playable character; the names appear in mission data and travel ids.
 /// </summary>
-public enum CharacterType {
+public enum CharacterType
+{
     Theo,
     Feng,
     Mila,

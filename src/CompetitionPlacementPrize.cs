@@ -1,7 +1,8 @@
 /// <summary>
 /// Configuration: the coins and bucks won for a placement in a competition.
 /// </summary>
-public class CompetitionPlacementPrize {
+public class CompetitionPlacementPrize
+{
 
     [JsonSerializable("coins")]
     public int Coins { get; set; }

@@ -4,9 +4,11 @@ using System.Collections.Generic;
 /// The game's tunable content: shop, store products, daily events, tokens, wheels, prices and
 /// links. Read from JSON; lists are never null.
 /// </summary>
-public class Configuration {
+public class Configuration
+{
 
-    public Configuration() {
+    public Configuration()
+    {
         this.ShopItems = new List<ShopItem>();
         this.ShopBucks = new List<ShopItem>();
         this.MissionItems = new List<ShopItem>();
@@ -133,9 +135,12 @@ public class Configuration {
     /// <summary>
     /// The first shop item of the type, or null.
     /// </summary>
-    public ShopItem FindShopItem(ShopItemType type) {
-        for (int i = 0; i < this.ShopItems.Count; i++) {
-            if (this.ShopItems[i].Type == type) {
+    public ShopItem FindShopItem(ShopItemType type)
+    {
+        for (int i = 0; i < this.ShopItems.Count; i++)
+        {
+            if (this.ShopItems[i].Type == type)
+            {
                 return this.ShopItems[i];
             }
         }
@@ -145,9 +150,12 @@ public class Configuration {
     /// <summary>
     /// The store product listed under the partial identifier, or null.
     /// </summary>
-    public InAppProductTactileInfo FindInAppProductInfoFromPartialId(string partialId) {
-        for (int i = 0; i < this.InAppProducts.Count; i++) {
-            if (this.InAppProducts[i].PartialIdentifier == partialId) {
+    public InAppProductTactileInfo FindInAppProductInfoFromPartialId(string partialId)
+    {
+        for (int i = 0; i < this.InAppProducts.Count; i++)
+        {
+            if (this.InAppProducts[i].PartialIdentifier == partialId)
+            {
                 return this.InAppProducts[i];
             }
         }

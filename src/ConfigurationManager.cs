@@ -6,7 +6,8 @@ using UnityEngine;
 /// Owns the configuration: the one last received from the server (cached in PlayerPrefs) or else
 /// the bundled Resources/Configuration.json, replaced whenever the server sends a new one.
 /// </summary>
-public class ConfigurationManager {
+public class ConfigurationManager
+{
 
     private const string PREFS_CONFIGURATION = "ConfigurationJson";
 
@@ -14,10 +15,12 @@ public class ConfigurationManager {
 
     public event Action<Configuration> ConfigurationUpdated;
 
-    public ConfigurationManager(CloudClient cloudClient) {
+    public ConfigurationManager(CloudClient cloudClient)
+    {
         this.cloudClient = cloudClient;
         this.Config = Parse(PlayerPrefs.GetString(PREFS_CONFIGURATION, null));
-        if (this.Config == null) {
+        if (this.Config == null)
+        {
             this.Config = Parse(Resources.Load<TextAsset>("Configuration").text);
         }
     }
@@ -28,23 +31,28 @@ public class ConfigurationManager {
     /// Asks the server for its configuration; a readable answer replaces Config, is cached and is
     /// announced through ConfigurationUpdated.
     /// </summary>
-    public IEnumerator LoadConfigurationCr() {
+    public IEnumerator LoadConfigurationCr()
+    {
         string json = null;
-        yield return this.cloudClient.LoadConfigurationCr(delegate (string text) {
+        yield return this.cloudClient.LoadConfigurationCr(delegate (string text)
+        {
             json = text;
         });
         Configuration config = Parse(json);
-        if (config != null) {
+        if (config != null)
+        {
             this.Config = config;
             PlayerPrefs.SetString(PREFS_CONFIGURATION, json);
             PlayerPrefs.Save();
-            if (this.ConfigurationUpdated != null) {
+            if (this.ConfigurationUpdated != null)
+            {
                 this.ConfigurationUpdated(config);
             }
         }
     }
 
-    private static Configuration Parse(string json) {
+    private static Configuration Parse(string json)
+    {
         Hashtable table = string.IsNullOrEmpty(json) ? null : MyMiniJsonExtensions.hashtableFromJson(json);
         return table != null ? JsonSerializer.HashtableToObject<Configuration>(table) : null;
     }

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// The game's identifiers with outside services, and a few text keys.
 /// </summary>
-public static class Constants {
+public static class Constants
+{
 
     public const string FACEBOOK_APP_ID = "skaterunner";
     public const string FACEBOOK_APP_NAMESPACE = "skaterunner";
@@ -31,10 +32,13 @@ public static class Constants {
     public const string TRY_YOUR_LUCK = "TRY_YOUR_LUCK";
     public const string WIN_A_BOARD = "WIN_A_BOARD";
 
-    private static Dictionary<ThemeTypes, string> ThemeLeaderboards(string id) {
+    private static Dictionary<ThemeTypes, string> ThemeLeaderboards(string id)
+    {
         Dictionary<ThemeTypes, string> ids = new Dictionary<ThemeTypes, string>();
-        foreach (ThemeTypes theme in Enum.GetValues(typeof(ThemeTypes))) {
-            if (theme != ThemeTypes.None && theme != ThemeManager.DefaultTheme) {
+        foreach (ThemeTypes theme in Enum.GetValues(typeof(ThemeTypes)))
+        {
+            if (theme != ThemeTypes.None && theme != ThemeManager.DefaultTheme)
+            {
                 ids[theme] = id + "_" + theme.ToString().ToLowerInvariant();
             }
         }

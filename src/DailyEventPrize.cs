@@ -1,4 +1,5 @@
-public enum DailyEventPrize {
+public enum DailyEventPrize
+{
     Coins,
     Bucks,
     GearBox,

@@ -20,7 +20,8 @@ public abstract class Entity<TEntity, TDef>
         set
         {
             this.definition = value;
-            if (value != null) {
+            if (value != null)
+            {
                 this.DefinitionID = value.ID;
             }
         }

@@ -13,7 +13,8 @@ public abstract class EntityDatabase<TDef> : ScriptableObject where TDef : Entit
     /// </summary>
     public void Initialize(ConfigurationManager configurationManager)
     {
-        for (int i = 0; i < this.entities.Count; i++) {
+        for (int i = 0; i < this.entities.Count; i++)
+        {
             this.entities[i].ConfigurationManager = configurationManager;
         }
         this.OnInitialize(configurationManager);

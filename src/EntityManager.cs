@@ -36,10 +36,12 @@ public class EntityManager<TDef, TEntity>
         get { return (this.current == null && this.entities.Count > 0) ? this.entities[0] : this.current; }
         set
         {
-            if (value != this.current) {
+            if (value != this.current)
+            {
                 this.current = value;
                 this.CurrentID = value != null ? value.DefinitionID : null;
-                if (this.OnCurrentChanged != null) {
+                if (this.OnCurrentChanged != null)
+                {
                     this.OnCurrentChanged();
                 }
             }
@@ -48,8 +50,10 @@ public class EntityManager<TDef, TEntity>
 
     public bool AllEntitiesCreated()
     {
-        for (int i = 0; i < this.Database.entities.Count; i++) {
-            if (this.GetEntityFromDefinition(this.Database.entities[i]) == null) {
+        for (int i = 0; i < this.Database.entities.Count; i++)
+        {
+            if (this.GetEntityFromDefinition(this.Database.entities[i]) == null)
+            {
                 return false;
             }
         }
@@ -61,7 +65,8 @@ public class EntityManager<TDef, TEntity>
         TEntity entity = new TEntity();
         entity.Definition = definition;
         this.entities.Add(entity);
-        if (this.OnEntityCreated != null) {
+        if (this.OnEntityCreated != null)
+        {
             this.OnEntityCreated(this, entity);
         }
         return entity;
@@ -72,11 +77,14 @@ public class EntityManager<TDef, TEntity>
     /// </summary>
     public TEntity GetEntityFromDefinition(TDef definition)
     {
-        if (definition == null) {
+        if (definition == null)
+        {
             return null;
         }
-        for (int i = 0; i < this.entities.Count; i++) {
-            if (this.entities[i].Definition == definition || this.entities[i].DefinitionID == definition.ID) {
+        for (int i = 0; i < this.entities.Count; i++)
+        {
+            if (this.entities[i].Definition == definition || this.entities[i].DefinitionID == definition.ID)
+            {
                 return this.entities[i];
             }
         }
@@ -90,11 +98,15 @@ public class EntityManager<TDef, TEntity>
     public virtual void Initialize(EntityDatabase<TDef> database)
     {
         this.Database = database;
-        for (int i = 0; i < this.entities.Count; i++) {
+        for (int i = 0; i < this.entities.Count; i++)
+        {
             TDef definition = database.entities.Find(d => d.ID == this.entities[i].DefinitionID);
-            if (definition == null) {
+            if (definition == null)
+            {
                 this.entities.RemoveAt(i--);
-            } else {
+            }
+            else
+            {
                 this.entities[i].Definition = definition;
             }
         }

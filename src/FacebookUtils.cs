@@ -8,10 +8,12 @@ public static class FacebookUtils
     /// </summary>
     public static IEnumerator EnsureLoggedInAndUserRegistered(Game game, FacebookClient facebookClient, CloudClient cloudClient)
     {
-        if (!facebookClient.IsSessionValid) {
+        if (!facebookClient.IsSessionValid)
+        {
             yield return facebookClient.LoginCr();
         }
-        if (!facebookClient.IsSessionValid) {
+        if (!facebookClient.IsSessionValid)
+        {
             yield break;
         }
         yield return cloudClient.UpdateRegistrationCr();

@@ -6,8 +6,10 @@ using UnityEngine;
 /// The root of the game: boots the managers, the world and the menus in a fixed order, then runs
 /// one game state at a time and owns the level spawners of the current theme.
 /// </summary>
-public class Game : MonoBehaviour {
-    public enum State {
+public class Game : MonoBehaviour
+{
+    public enum State
+    {
         MainMenu,
         Playing,
         FallingDown,
@@ -48,39 +50,48 @@ public class Game : MonoBehaviour {
     public event Action<Game> PausedChanged;
     public event Action<bool> ApplicationPaused;
 
-    public GameDirector Director {
+    public GameDirector Director
+    {
         get { return this.director; }
     }
 
-    public GameMenu GameMenu {
+    public GameMenu GameMenu
+    {
         get { return this.gameMenu; }
     }
 
-    public GameStartEnvironment StartEnvironment {
+    public GameStartEnvironment StartEnvironment
+    {
         get { return this.startEnvironment; }
     }
 
-    public GamePlayer Player {
+    public GamePlayer Player
+    {
         get { return this.player; }
     }
 
-    public Helicopter Helicopter {
+    public Helicopter Helicopter
+    {
         get { return this.helicopter; }
     }
 
-    public MusicPlayer MusicPlayer {
+    public MusicPlayer MusicPlayer
+    {
         get { return this.musicPlayer; }
     }
 
-    public Music Music {
+    public Music Music
+    {
         get { return this.music; }
     }
 
-    public PowerupManager Powerups {
+    public PowerupManager Powerups
+    {
         get { return this.powerups; }
     }
 
-    public GameSettings Settings {
+    public GameSettings Settings
+    {
         get { return this.settings; }
     }
 
@@ -92,12 +103,16 @@ public class Game : MonoBehaviour {
     public bool InBoostSelectionMode { get; set; }
     public bool DisableCurrecyNotification { get; set; }
 
-    public bool Paused {
+    public bool Paused
+    {
         get { return this.paused; }
-        set {
-            if (this.paused != value) {
+        set
+        {
+            if (this.paused != value)
+            {
                 this.paused = value;
-                if (PausedChanged != null) {
+                if (PausedChanged != null)
+                {
                     PausedChanged(this);
                 }
             }
@@ -108,10 +123,13 @@ public class Game : MonoBehaviour {
     /// Setting a state leaves the current one and enters the new one at once, even when it is the
     /// same state.
     /// </summary>
-    public State CurrentState {
+    public State CurrentState
+    {
         get { return this.currentState; }
-        set {
-            if (this.currentGameState != null) {
+        set
+        {
+            if (this.currentGameState != null)
+            {
                 this.currentGameState.Exit();
             }
             this.currentState = value;
@@ -120,37 +138,45 @@ public class Game : MonoBehaviour {
         }
     }
 
-    public T GetGameState<T>(State state) where T : GameState {
+    public T GetGameState<T>(State state) where T : GameState
+    {
         return (T)this.states[state];
     }
 
-    public bool IsSpecialAbilityActive(SpecialAbility ability) {
+    public bool IsSpecialAbilityActive(SpecialAbility ability)
+    {
         return Director.UserSettings.Characters.Current.Definition.Ability == ability || Director.UserSettings.Boards.Current.Definition.ability == ability;
     }
 
-    public void LoadGameElementAtlasAccordingToTime() {
+    public void LoadGameElementAtlasAccordingToTime()
+    {
         IsNight = ShouldUseNightAtlas();
         GameElementDatabase.GetDatabase().LoadAtlasTexture(IsNight);
         this.settings.SetTime(!IsNight);
     }
 
-    public void ResetModules(bool includeBackground) {
+    public void ResetModules(bool includeBackground)
+    {
         LevelSpawner.Reset();
         MiddleGroundSpawner.Reset();
-        if (includeBackground) {
+        if (includeBackground)
+        {
             this.backgroundSpawner.Reset();
         }
     }
 
-    public void SaveUserSettings() {
+    public void SaveUserSettings()
+    {
         Director.UserSettings.Save();
     }
 
     /// <summary>
     /// In Time mode it is night from 18:00 to 6:00 local time.
     /// </summary>
-    public bool ShouldUseNightAtlas() {
-        switch (this.settings.AtlasMode) {
+    public bool ShouldUseNightAtlas()
+    {
+        switch (this.settings.AtlasMode)
+        {
             case GameSettings.AtlasModeType.Day:
                 return false;
             case GameSettings.AtlasModeType.Night:
@@ -165,7 +191,8 @@ public class Game : MonoBehaviour {
     /// Switches to the theme, rebuilds the level from its settings, elements and modules, and
     /// enters the main menu again so it shows the new theme.
     /// </summary>
-    public void TravelToTheme(ThemeTypes theme) {
+    public void TravelToTheme(ThemeTypes theme)
+    {
         ThemeManager.Instance.CurrentTheme = theme;
         this.settings = GameSettings.GetSettings();
         DestroyLevel();
@@ -178,8 +205,10 @@ public class Game : MonoBehaviour {
     /// With adjustForAnchorpointDifference the middle ground and background spawn at the height the
     /// playing level has climbed to.
     /// </summary>
-    public void UpdateModulesFromCamera(Camera camera, float playerX, bool adjustForAnchorpointDifference) {
-        if (adjustForAnchorpointDifference && LevelSpawner.HasCurrentStartAnchor) {
+    public void UpdateModulesFromCamera(Camera camera, float playerX, bool adjustForAnchorpointDifference)
+    {
+        if (adjustForAnchorpointDifference && LevelSpawner.HasCurrentStartAnchor)
+        {
             float difference = LevelSpawner.CurrentStartAnchor.y - LevelSpawner.GameElementSpawner.DefaultStartSpawnLocation.y;
             MiddleGroundSpawner.GameElementSpawner.SetYSpawnPosition(MiddleGroundSpawner.GameElementSpawner.DefaultStartSpawnLocation.y + difference);
             this.backgroundSpawner.GameElementSpawner.SetYSpawnPosition(this.backgroundSpawner.GameElementSpawner.DefaultStartSpawnLocation.y + difference);
@@ -187,16 +216,19 @@ public class Game : MonoBehaviour {
         LevelSpawner.Update(camera, playerX);
         MiddleGroundSpawner.Update(camera, playerX);
         this.backgroundSpawner.Update(camera, playerX);
-        if (this.backgroundEffects != null) {
+        if (this.backgroundEffects != null)
+        {
             this.backgroundEffects.SetPosition(playerX, LevelSpawner.GameElementSpawner.SpawnedPosition.y - 5);
         }
     }
 
-    public Powerup UsePowerup(string guid, GamePlayer player) {
+    public Powerup UsePowerup(string guid, GamePlayer player)
+    {
         return Powerups.UsePowerup(guid, player);
     }
 
-    private void CreateLevel() {
+    private void CreateLevel()
+    {
         ThemeTypes theme = ThemeManager.Instance.CurrentTheme;
         GameElementDatabase gameElements = GameElementDatabase.GetDatabase();
         // The element pools must exist before the modules are read, which refer to them.
@@ -207,7 +239,8 @@ public class Game : MonoBehaviour {
         LevelSpawner = new GameLevelSpawner(this, gameElements, PlayThisLevel != null ? PlayThisLevel : this.settings.PlayingLevel, modules, spawnLocation, PlayingMinMax, 0);
         MiddleGroundSpawner = new GameLevelSpawner(this, gameElements, this.settings.MiddleGroundLevel, modules, spawnLocation, GameLevelSpawner.GetMiddlegroundMinMax(theme), 0);
         this.backgroundSpawner = new GameLevelSpawner(this, gameElements, this.settings.BackgroundLevel, modules, spawnLocation, GameLevelSpawner.GetBackgroundMinMax(theme), 0);
-        if (this.settings.backgroundEffects != null) {
+        if (this.settings.backgroundEffects != null)
+        {
             this.backgroundEffects = ((GameObject)Instantiate(this.settings.backgroundEffects)).GetComponent<BackgroundEffectsSpawner>();
             this.backgroundEffects.Initialize(this);
             this.backgroundEffects.SetPosition(5, LevelSpawner.GameElementSpawner.SpawnedPosition.y - 5);
@@ -215,27 +248,33 @@ public class Game : MonoBehaviour {
         LoadGameElementAtlasAccordingToTime();
     }
 
-    private void DestroyLevel() {
-        foreach (GameLevelSpawner spawner in new GameLevelSpawner[] { LevelSpawner, MiddleGroundSpawner, this.backgroundSpawner }) {
+    private void DestroyLevel()
+    {
+        foreach (GameLevelSpawner spawner in new GameLevelSpawner[] { LevelSpawner, MiddleGroundSpawner, this.backgroundSpawner })
+        {
             spawner.GameElementSpawner.Clear();
             spawner.GameElementSpawner.DestroyStaticGeometry();
         }
         GameElementDatabase.GetDatabase().DestroyObjects();
         GameElementDatabase.ResetDatabase();
-        if (this.backgroundEffects != null) {
+        if (this.backgroundEffects != null)
+        {
             this.backgroundEffects.Deinitialize();
             Destroy(this.backgroundEffects.gameObject);
             this.backgroundEffects = null;
         }
     }
 
-    private void OnApplicationPause(bool pause) {
-        if (ApplicationPaused != null) {
+    private void OnApplicationPause(bool pause)
+    {
+        if (ApplicationPaused != null)
+        {
             ApplicationPaused(pause);
         }
     }
 
-    private void Start() {
+    private void Start()
+    {
         Director.SetAsSingleton();
         Director.SetGame(this);
         this.settings = GameSettings.GetSettings();
@@ -256,7 +295,8 @@ public class Game : MonoBehaviour {
         this.states.Add(State.Playing, new GameStatePlaying());
         this.states.Add(State.FallingDown, new GameStateFallingDown());
         this.states.Add(State.GameOver, new GameStateGameOver());
-        foreach (GameState state in this.states.Values) {
+        foreach (GameState state in this.states.Values)
+        {
             state.Setup(this);
         }
 
@@ -265,8 +305,10 @@ public class Game : MonoBehaviour {
         CurrentState = State.MainMenu;
     }
 
-    private void Update() {
-        if (this.currentGameState != null) {
+    private void Update()
+    {
+        if (this.currentGameState != null)
+        {
             this.currentGameState.Step();
         }
     }

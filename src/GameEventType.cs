@@ -2,7 +2,8 @@
 /// Game events that missions and achievements listen to. Saved mission data names them, so values
 /// may be appended but not reordered.
 /// </summary>
-public enum GameEventType {
+public enum GameEventType
+{
     ActivateAllBoostsInAGame,
     ActivateSuperSkate,
     ActivateSuperSkateWhileMagnetIsActive,

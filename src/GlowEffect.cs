@@ -5,13 +5,15 @@ using UnityEngine;
 /// glowQuadShader and the glow material. The blur settings are kept for the renderer, which this
 /// headless build has not.
 /// </summary>
-public class GlowEffect : MonoBehaviour {
+public class GlowEffect : MonoBehaviour
+{
     public Shader glowQuadShader;
     public Material glowMaterial;
     public Material blurMaterial;
     public int iterations = 2;
 
-    public void Initialize() {
+    public void Initialize()
+    {
         Material quadMaterial = new Material(this.glowQuadShader);
         quadMaterial.CopyPropertiesFromMaterial(this.glowMaterial);
 

@@ -1,4 +1,5 @@
-public enum IViewFadeDirection {
+public enum IViewFadeDirection
+{
     In,
     Out
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Animates a view in or out; View.Fade steps every fader under the view until all are done.
 /// </summary>
-public abstract class IViewFader : MonoBehaviour {
+public abstract class IViewFader : MonoBehaviour
+{
     /// <summary>
     /// Advances the fade one frame and returns true while it is still running.
     /// </summary>

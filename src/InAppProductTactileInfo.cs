@@ -2,7 +2,8 @@
 /// Configuration: a store product as the game lists it; the store's identifier is
 /// IdentifierPrefix + PartialIdentifier.
 /// </summary>
-public class InAppProductTactileInfo {
+public class InAppProductTactileInfo
+{
 
     public const string IdentifierPrefix = "com.skaterunner.";
 
@@ -21,7 +22,8 @@ public class InAppProductTactileInfo {
     [JsonSerializable("sale", JsonOption.Embedded)]
     public Sale OnSale { get; set; }
 
-    public class Sale {
+    public class Sale
+    {
 
         [JsonSerializable("percentageOff")]
         public int PercentageOff { get; set; }

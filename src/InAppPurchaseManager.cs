@@ -21,10 +21,13 @@ public class InAppPurchaseManager
     public IEnumerator DoHardCurrencyPurchase(int price, Action<object> callback)
     {
         CurrencyManager currency = this.director.UserSettings.Currency;
-        if (currency.Diamonds >= price) {
+        if (currency.Diamonds >= price)
+        {
             currency.Diamonds -= price;
             callback(null);
-        } else {
+        }
+        else
+        {
             this.director.Game.GameMenu.OverlayViews.PushView<BuyCurrencyView>();
             callback("Not enough diamonds");
         }
@@ -34,7 +37,8 @@ public class InAppPurchaseManager
     public IEnumerator DoInAppPurchase(InAppProduct product, Action<InAppPurchaseStatus> callback)
     {
         bool paid = false;
-        yield return BillingStore.Purchase(product.Identifier, delegate(bool result) {
+        yield return BillingStore.Purchase(product.Identifier, delegate(bool result)
+        {
             paid = result;
         });
         callback(paid ? InAppPurchaseStatus.Succeeded : InAppPurchaseStatus.Failed);
@@ -47,10 +51,13 @@ public class InAppPurchaseManager
     public IEnumerator DoSoftCurrencyPurchase(int price, Action<object> callback)
     {
         CurrencyManager currency = this.director.UserSettings.Currency;
-        if (currency.Coins >= price) {
+        if (currency.Coins >= price)
+        {
             currency.Coins -= price;
             callback(null);
-        } else {
+        }
+        else
+        {
             this.director.Game.GameMenu.OverlayViews.PushView<BuyCurrencyView>();
             callback("Not enough coins");
         }
@@ -62,7 +69,8 @@ public class InAppPurchaseManager
     /// </summary>
     public InAppProduct GetProductForIdentifier(string identifier)
     {
-        if (string.IsNullOrEmpty(identifier)) {
+        if (string.IsNullOrEmpty(identifier))
+        {
             return null;
         }
         InAppProductTactileInfo info = this.director.ConfigurationManager.Config.FindInAppProductInfoFromPartialId(identifier.Substring(InAppProductTactileInfo.IdentifierPrefix.Length));

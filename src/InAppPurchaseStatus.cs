@@ -1,4 +1,5 @@
-public enum InAppPurchaseStatus {
+public enum InAppPurchaseStatus
+{
     Succeeded,
     Failed
 }

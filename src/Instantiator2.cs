@@ -4,7 +4,8 @@ using UnityEngine;
 /// Holds a prefab and creates one instance of it as a child, either in Start or on the first
 /// GetInstance call; the instance is cached.
 /// </summary>
-public class Instantiator2 : MonoBehaviour {
+public class Instantiator2 : MonoBehaviour
+{
     public GameObject prefab;
 
     private GameObject instance;
@@ -14,10 +15,13 @@ public class Instantiator2 : MonoBehaviour {
     /// </summary>
     public bool DisableAutomaticInstanceCreation { get; set; }
 
-    public GameObject GetInstance() {
-        if (instance == null) {
+    public GameObject GetInstance()
+    {
+        if (instance == null)
+        {
             GameObject source = GetPrefab();
-            if (source == null) {
+            if (source == null)
+            {
                 return null;
             }
             instance = (GameObject)Instantiate(source);
@@ -32,20 +36,25 @@ public class Instantiator2 : MonoBehaviour {
         return instance;
     }
 
-    public T GetInstanceAs<T>() where T : Component {
+    public T GetInstanceAs<T>() where T : Component
+    {
         GameObject go = GetInstance();
         return go != null ? go.GetComponent<T>() : null;
     }
 
-    protected virtual GameObject GetPrefab() {
+    protected virtual GameObject GetPrefab()
+    {
         return prefab;
     }
 
-    protected virtual void PrefabInstanceCreated(GameObject instance) {
+    protected virtual void PrefabInstanceCreated(GameObject instance)
+    {
     }
 
-    private void Start() {
-        if (!DisableAutomaticInstanceCreation) {
+    private void Start()
+    {
+        if (!DisableAutomaticInstanceCreation)
+        {
             GetInstance();
         }
     }

@@ -5,9 +5,11 @@ using System;
 /// type of a Container list or dictionary.
 /// </summary>
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-public class JsonSerializableAttribute : Attribute {
+public class JsonSerializableAttribute : Attribute
+{
 
-    public JsonSerializableAttribute(string key, JsonOption option = JsonOption.None, Type containerType = null) {
+    public JsonSerializableAttribute(string key, JsonOption option = JsonOption.None, Type containerType = null)
+    {
         this.Key = key;
         this.Option = option;
         this.ContainerType = containerType;

@@ -2,7 +2,8 @@
 /// Configuration: the newest released version; a higher number than the bundle version means
 /// this build is out of date.
 /// </summary>
-public class LiveVersionConfig {
+public class LiveVersionConfig
+{
 
     [JsonSerializable("versionNumber")]
     public int VersionNumber { get; set; }

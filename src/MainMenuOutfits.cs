@@ -6,7 +6,8 @@ using UnityEngine;
 /// The outfits panel of the characters tab: one card per outfit of the shown character. Equipping
 /// or buying a card's outfit raises OutfitChanged; the close button raises OnCloseClicked.
 /// </summary>
-public class MainMenuOutfits : MonoBehaviour {
+public class MainMenuOutfits : MonoBehaviour
+{
     /// <summary>
     /// Hidden template card (with MainMenuOutfitItem), cloned under grid.
     /// </summary>
@@ -21,18 +22,21 @@ public class MainMenuOutfits : MonoBehaviour {
     private CharacterDefinition characterDefinition;
     private List<MainMenuOutfitItem> items = new List<MainMenuOutfitItem>();
 
-    public void Initialize(Game game) {
+    public void Initialize(Game game)
+    {
         this.game = game;
         itemPrefab.SetActive(false);
     }
 
-    public void UpdateUI(Character character, CharacterDefinition characterDefinition) {
+    public void UpdateUI(Character character, CharacterDefinition characterDefinition)
+    {
         this.character = character;
         this.characterDefinition = characterDefinition;
         DeleteItem();
         itemPrefab.SetActive(true);
         bool nextFound = false;
-        for (int i = 0; i < characterDefinition.Outfits.Count; i++) {
+        for (int i = 0; i < characterDefinition.Outfits.Count; i++)
+        {
             CharacterDefinition.Outfit outfit = characterDefinition.Outfits[i];
             // The next outfit is the first one the character has not unlocked yet.
             bool isNext = !nextFound && (character == null || !outfit.IsUnlocked(character, game.Director.rankDatabase, game.Director.ConfigurationManager.Config));
@@ -57,8 +61,10 @@ public class MainMenuOutfits : MonoBehaviour {
     /// <summary>
     /// Removes every card.
     /// </summary>
-    public void DeleteItem() {
-        for (int i = 0; i < items.Count; i++) {
+    public void DeleteItem()
+    {
+        for (int i = 0; i < items.Count; i++)
+        {
             Destroy(items[i].gameObject);
         }
         items.Clear();
@@ -67,30 +73,37 @@ public class MainMenuOutfits : MonoBehaviour {
     /// <summary>
     /// The bought outfit is the character's from now on and is worn at once.
     /// </summary>
-    public void OutfitPurchased(Character character, CharacterDefinition.Outfit outfit) {
-        if (!character.BoughtOutfits.Contains(outfit.ID)) {
+    public void OutfitPurchased(Character character, CharacterDefinition.Outfit outfit)
+    {
+        if (!character.BoughtOutfits.Contains(outfit.ID))
+        {
             character.BoughtOutfits.Add(outfit.ID);
         }
         game.SaveUserSettings();
         Wear(character, outfit);
     }
 
-    public void CloseClicked() {
-        if (OnCloseClicked != null) {
+    public void CloseClicked()
+    {
+        if (OnCloseClicked != null)
+        {
             OnCloseClicked();
         }
     }
 
-    private void HandleEquipClicked(MainMenuOutfitItem item) {
+    private void HandleEquipClicked(MainMenuOutfitItem item)
+    {
         Wear(item.CurrentCharacter, item.CurrentOutfit);
     }
 
     /// <summary>
     /// The cards show the new outfit as worn at once; the listener dresses the character.
     /// </summary>
-    private void Wear(Character character, CharacterDefinition.Outfit outfit) {
+    private void Wear(Character character, CharacterDefinition.Outfit outfit)
+    {
         character.CurrentOutfitID = outfit.ID;
-        if (OutfitChanged != null) {
+        if (OutfitChanged != null)
+        {
             OutfitChanged(character, outfit);
         }
         UpdateUI(this.character, characterDefinition);
@@ -99,7 +112,8 @@ public class MainMenuOutfits : MonoBehaviour {
     /// <summary>
     /// A card claimed an outfit the character's rank unlocked; the claim is saved.
     /// </summary>
-    private void HandleClaimed(MainMenuOutfitItem item) {
+    private void HandleClaimed(MainMenuOutfitItem item)
+    {
         game.SaveUserSettings();
     }
 }

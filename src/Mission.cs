@@ -38,7 +38,8 @@ public class Mission
         set
         {
             this.definition = value;
-            if (value != null) {
+            if (value != null)
+            {
                 this.ID = value.ID;
             }
         }
@@ -58,9 +59,11 @@ public class Mission
         set
         {
             int newProgress = Math.Max(0, Math.Min(value, this.definition.Goal));
-            if (newProgress != this.progress) {
+            if (newProgress != this.progress)
+            {
                 this.progress = newProgress;
-                if (this.ProgressChanged != null) {
+                if (this.ProgressChanged != null)
+                {
                     this.ProgressChanged(this);
                 }
             }
@@ -85,7 +88,8 @@ public class Mission
     /// </summary>
     public void GameStarted(Game game)
     {
-        if (!this.definition.acrossSessions && !this.IsComplete) {
+        if (!this.definition.acrossSessions && !this.IsComplete)
+        {
             this.PowerupsPickedUp = 0;
             this.Progress = 0;
         }
@@ -94,31 +98,40 @@ public class Mission
     public void Started(MissionManager manager)
     {
         manager.EventManager.OnEvent -= this.HandleEvent;
-        if (!this.IsComplete) {
+        if (!this.IsComplete)
+        {
             manager.EventManager.OnEvent += this.HandleEvent;
         }
     }
 
     private void HandleEvent(GameEventManager manager, GameEventType gameEvent, int amount, bool isAbsolute, string data)
     {
-        if (gameEvent != this.definition.Objective || (!string.IsNullOrEmpty(this.definition.Data) && !string.Equals(this.definition.Data, data, StringComparison.OrdinalIgnoreCase))) {
+        if (gameEvent != this.definition.Objective || (!string.IsNullOrEmpty(this.definition.Data) && !string.Equals(this.definition.Data, data, StringComparison.OrdinalIgnoreCase)))
+        {
             return;
         }
-        if (gameEvent == GameEventType.PickupAllPowerups) {
+        if (gameEvent == GameEventType.PickupAllPowerups)
+        {
             // Each pickup sends its powerup's bit; progress counts the different types picked up.
             this.PowerupsPickedUp |= amount;
             int types = 0;
-            for (int bits = this.PowerupsPickedUp; bits != 0; bits >>= 1) {
+            for (int bits = this.PowerupsPickedUp; bits != 0; bits >>= 1)
+            {
                 types += bits & 1;
             }
             this.Progress = types;
-        } else if (isAbsolute || gameEvent == GameEventType.CoinsOwned || gameEvent == GameEventType.BucksOwned) {
+        }
+        else if (isAbsolute || gameEvent == GameEventType.CoinsOwned || gameEvent == GameEventType.BucksOwned)
+        {
             // The owned totals arrive as the new total.
             this.Progress = amount;
-        } else {
+        }
+        else
+        {
             this.Progress = this.progress + amount;
         }
-        if (this.IsComplete) {
+        if (this.IsComplete)
+        {
             manager.OnEvent -= this.HandleEvent;
         }
     }

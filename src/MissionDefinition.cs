@@ -26,7 +26,8 @@ public class MissionDefinition
     {
         get
         {
-            switch (this.Objective) {
+            switch (this.Objective)
+            {
                 case GameEventType.LevelUpBoard:
                 case GameEventType.LevelUpCharacter:
                 case GameEventType.LevelUpPowerup:

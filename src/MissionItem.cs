@@ -7,7 +7,8 @@ using UnityEngine;
 /// One mission row: description, progress, and the claim and skip buttons. Claiming flies the
 /// row's medal to the rank bar; rank-ups slide the rows out and back in.
 /// </summary>
-public class MissionItem : MonoBehaviour {
+public class MissionItem : MonoBehaviour
+{
     public UILabel descriptionLabel;
     public UILabel progressLabel;
     public GameObject completedPivot;
@@ -33,15 +34,18 @@ public class MissionItem : MonoBehaviour {
     private bool claimingNeeded;
     private bool buttonsDisabled;
 
-    public Mission CurrentMission {
+    public Mission CurrentMission
+    {
         get { return currentMission; }
     }
 
-    public Transform ClaimButton {
+    public Transform ClaimButton
+    {
         get { return claimButton.transform; }
     }
 
-    public void Initialize(Game game, int index, Mission mission, RankBar rankBar, bool claimingEnabled, bool isFromPauseMenu, string price = null, bool isLast = false) {
+    public void Initialize(Game game, int index, Mission mission, RankBar rankBar, bool claimingEnabled, bool isFromPauseMenu, string price = null, bool isLast = false)
+    {
         this.index = index;
         this.claimingEnabled = claimingEnabled;
         buttonsDisabled = false;
@@ -50,14 +54,16 @@ public class MissionItem : MonoBehaviour {
         UpdateUI(mission, price);
     }
 
-    public void UpdateUI(Mission mission, string price) {
+    public void UpdateUI(Mission mission, string price)
+    {
         currentMission = mission;
         this.price = price;
         ResetMovement();
         RefreshUI();
     }
 
-    public void RefreshUI() {
+    public void RefreshUI()
+    {
         MissionDefinition definition = currentMission.Definition;
         // Text keys are named after the objective, e.g. MISSION_COINSSPEND, with {0} the goal and
         // {1} the mission data.
@@ -72,20 +78,24 @@ public class MissionItem : MonoBehaviour {
         skipPriceLabel.text = price;
     }
 
-    public void DisableButtons() {
+    public void DisableButtons()
+    {
         buttonsDisabled = true;
         claimButton.SetActive(false);
         skipButton.SetActive(false);
     }
 
-    public void SetClaimingNeeded(bool claimingNeeded) {
+    public void SetClaimingNeeded(bool claimingNeeded)
+    {
         this.claimingNeeded = claimingNeeded;
-        if (currentMission != null) {
+        if (currentMission != null)
+        {
             RefreshUI();
         }
     }
 
-    public void ResetMovement() {
+    public void ResetMovement()
+    {
         Vector3 position = transform.localPosition;
         position.x = 0f;
         transform.localPosition = position;
@@ -94,7 +104,8 @@ public class MissionItem : MonoBehaviour {
     /// <summary>
     /// Hides the buttons so the mission being claimed cannot be clicked again.
     /// </summary>
-    public void StartClaim() {
+    public void StartClaim()
+    {
         claimButton.SetActive(false);
         skipButton.SetActive(false);
     }
@@ -102,8 +113,10 @@ public class MissionItem : MonoBehaviour {
     /// <summary>
     /// A skipped mission is completed first; either way it counts as claimed towards the rank.
     /// </summary>
-    public void CompleteAndClaim(bool skipped) {
-        if (skipped) {
+    public void CompleteAndClaim(bool skipped)
+    {
+        if (skipped)
+        {
             currentMission.Progress = currentMission.Definition.Goal;
         }
         currentMission.IsClaimed = true;
@@ -112,9 +125,11 @@ public class MissionItem : MonoBehaviour {
     /// <summary>
     /// The medal is hidden and put back in its row when the flight ends or is cut short.
     /// </summary>
-    public IEnumerator MoveMedal(Transform destination) {
+    public IEnumerator MoveMedal(Transform destination)
+    {
         Vector3 start = medal.localPosition;
-        yield return new Fiber.OnExit(delegate {
+        yield return new Fiber.OnExit(delegate
+        {
             medal.gameObject.SetActive(false);
             medal.localPosition = start;
         });
@@ -125,7 +140,8 @@ public class MissionItem : MonoBehaviour {
     /// <summary>
     /// Slides the row out to the left; rows leave one after another by index.
     /// </summary>
-    public IEnumerator MoveOut() {
+    public IEnumerator MoveOut()
+    {
         yield return FiberHelper.Wait(index * 0.1f);
         Vector3 position = transform.localPosition;
         position.x = 0f;
@@ -135,7 +151,8 @@ public class MissionItem : MonoBehaviour {
     /// <summary>
     /// Slides the row in from the right to its place.
     /// </summary>
-    public IEnumerator MoveIn() {
+    public IEnumerator MoveIn()
+    {
         Vector3 position = transform.localPosition;
         position.x = 0f;
         transform.localPosition = position + new Vector3(moveDistance, 0f, 0f);
@@ -143,14 +160,18 @@ public class MissionItem : MonoBehaviour {
         yield return FiberAnimations.MoveLocalTransform(transform, position + new Vector3(moveDistance, 0f, 0f), position, AnimationCurve.EaseInOut(0, 0, 1, 1), moveDuration);
     }
 
-    public void ClaimButtonClicked() {
-        if (ClaimClicked != null) {
+    public void ClaimButtonClicked()
+    {
+        if (ClaimClicked != null)
+        {
             ClaimClicked(this);
         }
     }
 
-    public void SkipButtonClicked() {
-        if (SkipClicked != null) {
+    public void SkipButtonClicked()
+    {
+        if (SkipClicked != null)
+        {
             SkipClicked(this);
         }
     }

@@ -6,9 +6,11 @@ using UnityEngine;
 /// Maps an outfit's Visual to the prop prefabs (under Resources/OutfitProps/) worn with it. Loaded
 /// once from the "OutfitPropDatabase" asset; without the asset no outfit has props.
 /// </summary>
-public class OutfitPropDatabase : ScriptableObject {
+public class OutfitPropDatabase : ScriptableObject
+{
     [Serializable]
-    public class Entry {
+    public class Entry
+    {
         public string visual;
         public string[] props;
     }
@@ -19,8 +21,10 @@ public class OutfitPropDatabase : ScriptableObject {
 
     public List<Entry> entries = new List<Entry>();
 
-    public static OutfitPropDatabase GetDatabase() {
-        if (database == null) {
+    public static OutfitPropDatabase GetDatabase()
+    {
+        if (database == null)
+        {
             database = Resources.Load<OutfitPropDatabase>(DatabaseName) ?? ScriptableObject.CreateInstance<OutfitPropDatabase>();
         }
         return database;
@@ -29,9 +33,12 @@ public class OutfitPropDatabase : ScriptableObject {
     /// <summary>
     /// Null when the visual has no props.
     /// </summary>
-    public string[] GetOutfitProps(string visual) {
-        for (int i = 0; i < entries.Count; i++) {
-            if (entries[i].visual == visual) {
+    public string[] GetOutfitProps(string visual)
+    {
+        for (int i = 0; i < entries.Count; i++)
+        {
+            if (entries[i].visual == visual)
+            {
                 return entries[i].props;
             }
         }

@@ -1,7 +1,8 @@
 /// <summary>
 /// Configuration: coins and bucks given once a player has played Runs runs in a competition.
 /// </summary>
-public class ParticipationReward {
+public class ParticipationReward
+{
 
     [JsonSerializable("runs")]
     public int Runs { get; set; }

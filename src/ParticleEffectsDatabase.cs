@@ -32,7 +32,8 @@ public class ParticleEffectsDatabase : ScriptableObject
             ParticleSystem system = (ParticleSystem)UnityEngine.Object.Instantiate(this.prefab);
             system.transform.position = position;
             system.Play();
-            if (autoDespawn) {
+            if (autoDespawn)
+            {
                 FiberCtrl.Pool.Run(this.DespawnLater(system));
             }
             return system;

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// The saved state of one layer of the module window: its position in the layer list, the
 /// selected module's prefab file, the unfolded paths and the scroll position.
 /// </summary>
-public class PersistedLayer {
+public class PersistedLayer
+{
     [JsonSerializable("index")]
     public int index;
 

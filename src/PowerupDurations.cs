@@ -4,9 +4,11 @@ using System.Collections.Generic;
 /// Configuration: per powerup, its value for each level and the bonus a matching special ability
 /// adds; these override the values in the character database.
 /// </summary>
-public class PowerupDurations {
+public class PowerupDurations
+{
 
-    public PowerupDurations() {
+    public PowerupDurations()
+    {
         this.Powerups = new Dictionary<PowerupType, Entry>();
     }
 
@@ -16,9 +18,11 @@ public class PowerupDurations {
     /// <summary>
     /// False, and value 0, when the powerup or the level is not configured.
     /// </summary>
-    public bool GetPowerupValue(PowerupType powerup, int level, out float value) {
+    public bool GetPowerupValue(PowerupType powerup, int level, out float value)
+    {
         Entry entry;
-        if (this.Powerups.TryGetValue(powerup, out entry) && level >= 0 && level < entry.Levels.Count) {
+        if (this.Powerups.TryGetValue(powerup, out entry) && level >= 0 && level < entry.Levels.Count)
+        {
             value = entry.Levels[level];
             return true;
         }
@@ -26,14 +30,17 @@ public class PowerupDurations {
         return false;
     }
 
-    public float GetAdditionalPowerupValue(PowerupType powerup) {
+    public float GetAdditionalPowerupValue(PowerupType powerup)
+    {
         Entry entry;
         return this.Powerups.TryGetValue(powerup, out entry) ? entry.Additional : 0f;
     }
 
-    public class Entry {
+    public class Entry
+    {
 
-        public Entry() {
+        public Entry()
+        {
             this.Levels = new List<float>();
         }
 

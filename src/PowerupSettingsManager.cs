@@ -84,8 +84,10 @@ public class PowerupSettingsManager
     {
         powerupType = default(PowerupType);
         level = MaxLevel;
-        foreach (PowerupType powerup in AllTypes) {
-            if (this.CanUpgradePowerup(powerup) && this.GetPowerupLevel(powerup) < level) {
+        foreach (PowerupType powerup in AllTypes)
+        {
+            if (this.CanUpgradePowerup(powerup) && this.GetPowerupLevel(powerup) < level)
+            {
                 powerupType = powerup;
                 level = this.GetPowerupLevel(powerup);
             }
@@ -98,7 +100,8 @@ public class PowerupSettingsManager
     /// </summary>
     public void UpgradePowerup(PowerupType powerup)
     {
-        if (this.IsPowerupUpgradeLockedByGate(powerup)) {
+        if (this.IsPowerupUpgradeLockedByGate(powerup))
+        {
             this.gates[powerup.ToString()] = this.GetUpgradeGate(powerup) + 1;
         }
         this.levels[powerup.ToString()] = this.GetPowerupLevel(powerup) + 1;

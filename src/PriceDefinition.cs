@@ -2,7 +2,8 @@
 /// Configuration: the coin and bucks price of an item, lowered by a sale percentage, with an
 /// optional store product and token.
 /// </summary>
-public class PriceDefinition {
+public class PriceDefinition
+{
 
     [JsonSerializable("coins")]
     public int NormalCoinPrice { get; set; }
@@ -22,11 +23,13 @@ public class PriceDefinition {
     [JsonSerializable("token")]
     public string TokenID { get; set; }
 
-    public int CoinPrice {
+    public int CoinPrice
+    {
         get { return this.NormalCoinPrice - this.NormalCoinPrice * this.PercentageOff / 100; }
     }
 
-    public int BucksPrice {
+    public int BucksPrice
+    {
         get { return this.NormalBucksPrice - this.NormalBucksPrice * this.PercentageOff / 100; }
     }
 }

@@ -7,7 +7,8 @@ using UnityEngine;
 /// module space, and the floats that its trait and helpers load.
 /// </summary>
 [Serializable]
-public class SerializedGameElement {
+public class SerializedGameElement
+{
     [NonSerialized]
     public GameElementPool pool;
     public Vector3 position;

@@ -5,36 +5,43 @@ using UnityEngine;
 /// Cursor over an element's floats: a trait and then its helpers load their values in order, and
 /// the editor saves them by appending.
 /// </summary>
-public class SerializerHelper {
+public class SerializerHelper
+{
     private List<float> floats;
     private int index;
 
-    public void SetLists(List<float> floats) {
+    public void SetLists(List<float> floats)
+    {
         this.floats = floats;
     }
 
-    public void BeginLoad() {
+    public void BeginLoad()
+    {
         this.index = 0;
     }
 
-    public int LoadInt() {
+    public int LoadInt()
+    {
         return (int)this.Read();
     }
 
     /// <summary>
     /// Six floats: the centre, then the size.
     /// </summary>
-    public Bounds LoadBounds() {
+    public Bounds LoadBounds()
+    {
         Vector3 center = new Vector3(this.Read(), this.Read(), this.Read());
         Vector3 size = new Vector3(this.Read(), this.Read(), this.Read());
         return new Bounds(center, size);
     }
 
-    public void Save(int value) {
+    public void Save(int value)
+    {
         this.floats.Add(value);
     }
 
-    public void Save(ref Bounds bounds) {
+    public void Save(ref Bounds bounds)
+    {
         Vector3 center = bounds.center;
         Vector3 size = bounds.size;
         this.floats.Add(center.x);
@@ -45,7 +52,8 @@ public class SerializerHelper {
         this.floats.Add(size.z);
     }
 
-    private float Read() {
+    private float Read()
+    {
         return this.floats[this.index++];
     }
 }

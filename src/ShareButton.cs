@@ -6,7 +6,8 @@ using UnityEngine;
 /// Share button of the celebration views: shares through the view's share routine and pays the
 /// shown reward once, the first time a share goes through after Refresh.
 /// </summary>
-public class ShareButton : MonoBehaviour {
+public class ShareButton : MonoBehaviour
+{
     public UILabel rewardLabel;
     public GameObject rewardPivot;
     public GameObject coinIcon;
@@ -19,11 +20,13 @@ public class ShareButton : MonoBehaviour {
     private bool rewarded;
     private Func<SocialSharingHelper.ServiceType, Action<bool>, IEnumerator> share;
 
-    public void Initialize(Game game) {
+    public void Initialize(Game game)
+    {
         this.game = game;
     }
 
-    public void Refresh(int reward, bool rewardInCoins, Func<SocialSharingHelper.ServiceType, Action<bool>, IEnumerator> share, bool allowTwitter) {
+    public void Refresh(int reward, bool rewardInCoins, Func<SocialSharingHelper.ServiceType, Action<bool>, IEnumerator> share, bool allowTwitter)
+    {
         this.reward = reward;
         this.rewardInCoins = rewardInCoins;
         this.share = share;
@@ -35,20 +38,27 @@ public class ShareButton : MonoBehaviour {
         twitterButton.SetActive(allowTwitter);
     }
 
-    public void ShareFacebookClicked() {
+    public void ShareFacebookClicked()
+    {
         FiberCtrl.Pool.Run(share(SocialSharingHelper.ServiceType.Facebook, DidShare));
     }
 
-    public void ShareTwitterClicked() {
+    public void ShareTwitterClicked()
+    {
         FiberCtrl.Pool.Run(share(SocialSharingHelper.ServiceType.Twitter, DidShare));
     }
 
-    private void DidShare(bool didShare) {
-        if (didShare && !rewarded) {
+    private void DidShare(bool didShare)
+    {
+        if (didShare && !rewarded)
+        {
             rewarded = true;
-            if (rewardInCoins) {
+            if (rewardInCoins)
+            {
                 game.Director.UserSettings.Currency.Coins += reward;
-            } else {
+            }
+            else
+            {
                 game.Director.UserSettings.Currency.Diamonds += reward;
             }
             game.SaveUserSettings();

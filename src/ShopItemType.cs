@@ -1,4 +1,5 @@
-public enum ShopItemType {
+public enum ShopItemType
+{
     BuyCoins,
     BuyDiamonds,
     Collection,

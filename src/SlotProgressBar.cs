@@ -5,7 +5,8 @@ using UnityEngine;
 /// A row of slots cloned from a template, the first Progress of them shown as filled. Every change
 /// re-evaluates each slot and reports it through SlotBehaviour.
 /// </summary>
-public class SlotProgressBar : MonoBehaviour {
+public class SlotProgressBar : MonoBehaviour
+{
     public delegate void SlotBehaviourDelegate(GameObject slot, bool active, int index);
 
     /// <summary>
@@ -21,9 +22,11 @@ public class SlotProgressBar : MonoBehaviour {
     private List<GameObject> slots = new List<GameObject>();
     private int progress;
 
-    public int Progress {
+    public int Progress
+    {
         get { return progress; }
-        set {
+        set
+        {
             progress = value;
             UpdateSlots();
         }
@@ -32,18 +35,23 @@ public class SlotProgressBar : MonoBehaviour {
     /// <summary>
     /// Slots are only rebuilt when the count changes.
     /// </summary>
-    public int SlotCount {
+    public int SlotCount
+    {
         get { return slots.Count; }
-        set {
-            if (value == slots.Count) {
+        set
+        {
+            if (value == slots.Count)
+            {
                 return;
             }
-            for (int i = 0; i < slots.Count; i++) {
+            for (int i = 0; i < slots.Count; i++)
+            {
                 Destroy(slots[i]);
             }
             slots.Clear();
             slotPrefab.SetActive(true);
-            for (int i = 0; i < value; i++) {
+            for (int i = 0; i < value; i++)
+            {
                 GameObject slot = (GameObject)Instantiate(slotPrefab);
                 slot.transform.parent = slotPrefab.transform.parent;
                 slot.transform.localRotation = Quaternion.identity;
@@ -56,11 +64,14 @@ public class SlotProgressBar : MonoBehaviour {
         }
     }
 
-    private void UpdateSlots() {
-        for (int i = 0; i < slots.Count; i++) {
+    private void UpdateSlots()
+    {
+        for (int i = 0; i < slots.Count; i++)
+        {
             bool active = i < progress;
             slots[i].GetComponent<UISprite>().spriteName = active ? activeSprite : inactiveSprite;
-            if (SlotBehaviour != null) {
+            if (SlotBehaviour != null)
+            {
                 SlotBehaviour(slots[i], active, i);
             }
         }

@@ -30,7 +30,8 @@ public class SoundDatabase : ScriptableObject
         public AudioSource Play(float pitch, bool loop)
         {
             AudioSource source = loop ? new GameObject("Sound").AddComponent<AudioSource>() : AudioPool.GetAudioSource(this.priority);
-            if (source != null) {
+            if (source != null)
+            {
                 source.clip = this.clip;
                 source.volume = this.volume;
                 source.pitch = pitch;

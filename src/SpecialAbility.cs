@@ -1,4 +1,5 @@
-public enum SpecialAbility {
+public enum SpecialAbility
+{
     None,
     BoostCloud,
     BoostMagnet,

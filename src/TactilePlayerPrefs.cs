@@ -3,13 +3,16 @@ using UnityEngine;
 /// <summary>
 /// The game's access to PlayerPrefs values that live outside the user settings.
 /// </summary>
-public static class TactilePlayerPrefs {
+public static class TactilePlayerPrefs
+{
 
-    public static int GetInt(string key, int defaultValue) {
+    public static int GetInt(string key, int defaultValue)
+    {
         return PlayerPrefs.GetInt(key, defaultValue);
     }
 
-    public static void SetInt(string key, int value) {
+    public static void SetInt(string key, int value)
+    {
         PlayerPrefs.SetInt(key, value);
     }
 }

@@ -2,7 +2,8 @@
 /// The world-tour themes. Values run from 0 in declaration order: the spin button turns an index of
 /// Enum.GetNames back into a theme.
 /// </summary>
-public enum ThemeTypes {
+public enum ThemeTypes
+{
     None = -1,
     NewYork,
     Rio,

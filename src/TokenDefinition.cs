@@ -2,7 +2,8 @@
 /// Configuration: a collectable token; Amount tokens unlock the board or character whose TokenID
 /// is ID.
 /// </summary>
-public class TokenDefinition {
+public class TokenDefinition
+{
 
     [JsonSerializable("id")]
     public string ID { get; set; }

@@ -33,15 +33,18 @@ public class TokenManager
         count += amount;
         this.tokens[token.ID] = count;
         this.TokenPickedUp = token;
-        if (count < token.Amount) {
+        if (count < token.Amount)
+        {
             return;
         }
         BoardDefinition board = FindTokenized(this.boardManager.Database.entities, token);
-        if (board != null && this.boardManager.GetEntityFromDefinition(board) == null) {
+        if (board != null && this.boardManager.GetEntityFromDefinition(board) == null)
+        {
             this.boardManager.Create(board);
         }
         CharacterDefinition character = FindTokenized(this.characterManager.Database.entities, token);
-        if (character != null && this.characterManager.GetEntityFromDefinition(character) == null) {
+        if (character != null && this.characterManager.GetEntityFromDefinition(character) == null)
+        {
             this.characterManager.Create(character);
         }
     }
@@ -63,7 +66,8 @@ public class TokenManager
     public string GetTokenEntityName(TokenDefinition token)
     {
         BoardDefinition board = FindTokenized(this.boardManager.Database.entities, token);
-        if (board != null) {
+        if (board != null)
+        {
             return board.Name;
         }
         CharacterDefinition character = FindTokenized(this.characterManager.Database.entities, token);
@@ -83,15 +87,18 @@ public class TokenManager
     /// </summary>
     public bool IsTokenUnlocked(TokenDefinition token)
     {
-        if (token == null) {
+        if (token == null)
+        {
             return false;
         }
         BoardDefinition board = FindTokenized(this.boardManager.Database.entities, token);
-        if (board != null) {
+        if (board != null)
+        {
             return this.boardManager.GetEntityFromDefinition(board) != null;
         }
         CharacterDefinition character = FindTokenized(this.characterManager.Database.entities, token);
-        if (character != null) {
+        if (character != null)
+        {
             return this.characterManager.GetEntityFromDefinition(character) != null;
         }
         int count;
@@ -101,8 +108,10 @@ public class TokenManager
 
     private static T FindTokenized<T>(List<T> definitions, TokenDefinition token) where T : class, ITokenizable
     {
-        for (int i = 0; i < definitions.Count; i++) {
-            if (definitions[i].TokenID == token.ID) {
+        for (int i = 0; i < definitions.Count; i++)
+        {
+            if (definitions[i].TokenID == token.ID)
+            {
                 return definitions[i];
             }
         }

@@ -7,7 +7,8 @@ using UnityEngine;
 /// step, the first at the character's own dot, laid out by rank between the character, its theme
 /// dots and the next character.
 /// </summary>
-public class TravelCharacterDot : MonoBehaviour {
+public class TravelCharacterDot : MonoBehaviour
+{
     public UILabel nameLabel;
     public GameObject lockedPivot;
     public GameObject unlockedPivot;
@@ -25,7 +26,8 @@ public class TravelCharacterDot : MonoBehaviour {
     /// <summary>
     /// The dot must sit inside the map's TravelWorld; the node dots become children of that world.
     /// </summary>
-    public void Initialize(Game game, TravelCharacter travelCharacter, Action<TravelCharacterDot> buyClicked) {
+    public void Initialize(Game game, TravelCharacter travelCharacter, Action<TravelCharacterDot> buyClicked)
+    {
         this.game = game;
         this.buyClicked = buyClicked;
         TravelCharacter = travelCharacter;
@@ -34,7 +36,8 @@ public class TravelCharacterDot : MonoBehaviour {
 
         // As in TravelWorld: the span's ranks less the theme stops and the character's own node.
         int steps = travelCharacter.EndRank - travelCharacter.StartRank - travelCharacter.Themes.Count - 1;
-        for (int i = 0; i < steps; i++) {
+        for (int i = 0; i < steps; i++)
+        {
             GameObject node = (GameObject)Instantiate(world.ThemeNodeDotPrefab);
             node.transform.parent = world.transform;
             node.transform.localRotation = Quaternion.identity;
@@ -45,16 +48,19 @@ public class TravelCharacterDot : MonoBehaviour {
         LayoutNodes();
     }
 
-    public void AddThemeDot(TravelThemeDot themeDot) {
+    public void AddThemeDot(TravelThemeDot themeDot)
+    {
         themeDots.Add(themeDot);
         LayoutNodes();
     }
 
-    public TravelNodeDot GetLastNode() {
+    public TravelNodeDot GetLastNode()
+    {
         return nodes[nodes.Count - 1];
     }
 
-    public void UpdateUI(TravelWorld travelWorld) {
+    public void UpdateUI(TravelWorld travelWorld)
+    {
         bool unlocked = travelWorld.IsCharacterUnlocked(game.Director.UserSettings.Travel, TravelCharacter);
         CharacterDefinition definition = game.Director.characterDatabase.GetCharacterFromType(TravelCharacter.CharacterType);
         bool owned = game.Director.UserSettings.Characters.GetEntityFromDefinition(definition) != null;
@@ -68,27 +74,33 @@ public class TravelCharacterDot : MonoBehaviour {
     /// Marks the steps up to progress as reached; fromRank is the route step of this character's
     /// first node and moves on past its last. node is the dot at progress, or null.
     /// </summary>
-    public void UpdateDotUI(TravelWorld travelWorld, ref int fromRank, int progress, out TravelNodeDot node) {
+    public void UpdateDotUI(TravelWorld travelWorld, ref int fromRank, int progress, out TravelNodeDot node)
+    {
         node = null;
-        for (int i = 0; i < nodes.Count; i++) {
+        for (int i = 0; i < nodes.Count; i++)
+        {
             nodes[i].SetReached(fromRank + i <= progress);
-            if (fromRank + i == progress) {
+            if (fromRank + i == progress)
+            {
                 node = nodes[i];
             }
         }
         fromRank += nodes.Count;
     }
 
-    private void BuyButtonClicked(UIEvent e) {
+    private void BuyButtonClicked(UIEvent e)
+    {
         buyClicked(this);
     }
 
-    private void LayoutNodes() {
+    private void LayoutNodes()
+    {
         List<int> anchorRanks = new List<int>();
         List<Vector3> anchorPoints = new List<Vector3>();
         anchorRanks.Add(TravelCharacter.StartRank);
         anchorPoints.Add(transform.position);
-        for (int i = 0; i < themeDots.Count; i++) {
+        for (int i = 0; i < themeDots.Count; i++)
+        {
             anchorRanks.Add(themeDots[i].TravelTheme.Rank);
             anchorPoints.Add(themeDots[i].transform.position);
         }
@@ -98,12 +110,15 @@ public class TravelCharacterDot : MonoBehaviour {
                          : world.endSpline != null ? world.endSpline.transform.position : transform.position);
 
         int rank = TravelCharacter.StartRank;
-        for (int i = 0; i < nodes.Count; i++, rank++) {
-            while (IsThemeRank(rank)) {
+        for (int i = 0; i < nodes.Count; i++, rank++)
+        {
+            while (IsThemeRank(rank))
+            {
                 rank++;
             }
             int a = 0;
-            while (a < anchorRanks.Count - 2 && rank > anchorRanks[a + 1]) {
+            while (a < anchorRanks.Count - 2 && rank > anchorRanks[a + 1])
+            {
                 a++;
             }
             float t = Mathf.Clamp01((float)(rank - anchorRanks[a]) / Mathf.Max(1, anchorRanks[a + 1] - anchorRanks[a]));
@@ -111,9 +126,12 @@ public class TravelCharacterDot : MonoBehaviour {
         }
     }
 
-    private bool IsThemeRank(int rank) {
-        for (int i = 0; i < TravelCharacter.Themes.Count; i++) {
-            if (TravelCharacter.Themes[i].Rank == rank) {
+    private bool IsThemeRank(int rank)
+    {
+        for (int i = 0; i < TravelCharacter.Themes.Count; i++)
+        {
+            if (TravelCharacter.Themes[i].Rank == rank)
+            {
                 return true;
             }
         }

@@ -4,7 +4,8 @@ using UnityEngine;
 /// The home theme on the travel map, always owned: shows "you are here" while it is the current
 /// theme, otherwise a button to travel back to it.
 /// </summary>
-public class TravelDefaultTheme : MonoBehaviour {
+public class TravelDefaultTheme : MonoBehaviour
+{
     public TravelThemeIcon icon;
     public GameObject youAreHere;
     public GameObject travelButton;
@@ -12,19 +13,22 @@ public class TravelDefaultTheme : MonoBehaviour {
     private Game game;
     private ThemeTypes theme;
 
-    public void Initialize(Game game, ThemeTypes theme) {
+    public void Initialize(Game game, ThemeTypes theme)
+    {
         this.game = game;
         this.theme = theme;
         icon.SetTheme(theme);
     }
 
-    public void UpdateUI() {
+    public void UpdateUI()
+    {
         bool isCurrent = ThemeManager.Instance.CurrentTheme == theme;
         youAreHere.SetActive(isCurrent);
         travelButton.SetActive(!isCurrent);
     }
 
-    private void TravelButtonClicked(UIEvent e) {
+    private void TravelButtonClicked(UIEvent e)
+    {
         game.TravelToTheme(theme);
     }
 }

@@ -39,7 +39,8 @@ public class TravelManager
 
     public void BuyTheme(ThemeTypes theme)
     {
-        if (!this.ThemesOwned.Contains(theme.ToString())) {
+        if (!this.ThemesOwned.Contains(theme.ToString()))
+        {
             this.ThemesOwned.Add(theme.ToString());
         }
     }
@@ -50,7 +51,8 @@ public class TravelManager
     public void InvokeProgress(int maxProgress)
     {
         this.Progress = Math.Min(this.Progress + 1, maxProgress);
-        if (this.OnProgress != null) {
+        if (this.OnProgress != null)
+        {
             this.OnProgress(this);
         }
     }

@@ -5,11 +5,13 @@ using UnityEngine;
 /// The player's whole save: every progress manager plus a few flags, written as one JSON text
 /// under a single PlayerPrefs key.
 /// </summary>
-public class UserSettingsManager {
+public class UserSettingsManager
+{
 
     private const string KEY = "UserSettings";
 
-    public UserSettingsManager() {
+    public UserSettingsManager()
+    {
         this.Currency = new CurrencyManager();
         this.Characters = new CharacterManager();
         this.Boards = new BoardManager();
@@ -53,7 +55,8 @@ public class UserSettingsManager {
     /// <summary>
     /// The rank missions, owned by the characters.
     /// </summary>
-    public MissionManager Missions {
+    public MissionManager Missions
+    {
         get { return this.Characters.Missions; }
     }
 
@@ -111,13 +114,15 @@ public class UserSettingsManager {
     /// Reads the saved settings; wasLoaded is false, and fresh settings are returned, when there
     /// is no readable save.
     /// </summary>
-    public static UserSettingsManager Load(out bool wasLoaded) {
+    public static UserSettingsManager Load(out bool wasLoaded)
+    {
         Hashtable table = PlayerPrefs.HasKey(KEY) ? MyMiniJsonExtensions.hashtableFromJson(PlayerPrefs.GetString(KEY)) : null;
         wasLoaded = table != null;
         return wasLoaded ? JsonSerializer.HashtableToObject<UserSettingsManager>(table) : new UserSettingsManager();
     }
 
-    public void Save() {
+    public void Save()
+    {
         PlayerPrefs.SetString(KEY, MyMiniJsonExtensions.toJson(JsonSerializer.ObjectToHashtable(this)));
         PlayerPrefs.Save();
     }

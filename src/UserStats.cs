@@ -1,7 +1,8 @@
 /// <summary>
 /// Lifetime statistics of the player, saved with the user settings.
 /// </summary>
-public class UserStats {
+public class UserStats
+{
 
     [JsonSerializable("totalRuns")]
     public int TotalRuns { get; private set; }
@@ -21,12 +22,15 @@ public class UserStats {
     /// <summary>
     /// Counts a finished run and keeps its records.
     /// </summary>
-    public void RunCompleted(int score, int distance, int coins) {
+    public void RunCompleted(int score, int distance, int coins)
+    {
         this.TotalRuns++;
-        if (score > this.BestScore) {
+        if (score > this.BestScore)
+        {
             this.BestScore = score;
         }
-        if (distance > this.BestDistance) {
+        if (distance > this.BestDistance)
+        {
             this.BestDistance = distance;
         }
         this.TotalCoins += coins;

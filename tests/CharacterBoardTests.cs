@@ -5,14 +5,17 @@ using Xunit;
 /// <summary>
 /// Missions, characters, boards and the spin wheel (J10-J13), and the rules they rest on.
 /// </summary>
-public class CharacterBoardTests : GameTest {
-    static void PlayRun(Game game) {
+public class CharacterBoardTests : GameTest
+{
+    static void PlayRun(Game game)
+    {
         PlayRunToResults(game);
         HostScene.RunFrames(30);
     }
 
     [Fact]
-    public void J10_ARunCompletesAMissionThenClaimAndSkipsRankUp() {
+    public void J10_ARunCompletesAMissionThenClaimAndSkipsRankUp()
+    {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
 
@@ -49,7 +52,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void J11_BuyACharacterThenEquipAndBuyOutfits() {
+    public void J11_BuyACharacterThenEquipAndBuyOutfits()
+    {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
 
@@ -88,7 +92,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void OutfitsNeedTheirRankAndAFreeRankOutfitIsClaimedWhenReached() {
+    public void OutfitsNeedTheirRankAndAFreeRankOutfitIsClaimedWhenReached()
+    {
         Start();
         Press("Outfits");
         // Pro needs rank 2: buying it is refused with the rank message.
@@ -106,7 +111,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void J12_BuyEquipUpgradeBoardsAndGetTheLoginBoardOnce() {
+    public void J12_BuyEquipUpgradeBoardsAndGetTheLoginBoardOnce()
+    {
         Game game = Start();
         BoardManager boards = game.Director.UserSettings.Boards;
 
@@ -161,7 +167,8 @@ public class CharacterBoardTests : GameTest {
     /// <summary>
     /// Runs frames until the wheel has stopped and granted its prize (its close button shows).
     /// </summary>
-    static void SpinAndStop(Game game) {
+    static void SpinAndStop(Game game)
+    {
         SpinTheWheelView view = Assert.IsType<SpinTheWheelView>(game.GameMenu.OverlayViews.ActiveView);
         HostScene.RunFrames(3);
         Assert.False(view.closeButton.activeSelf);
@@ -170,7 +177,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void J13_TheFirstSpinOfTheNewbieWheelWinsANewBoard() {
+    public void J13_TheFirstSpinOfTheNewbieWheelWinsANewBoard()
+    {
         Game game = Start();
         Press("Boards");
         Assert.Contains("Label: Win a board!\n  Coins: 200", HostScene.Screen());
@@ -192,7 +200,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void MissionsAreChosenByOrderAndEvaluatorAndStartOverWhenAllAreDone() {
+    public void MissionsAreChosenByOrderAndEvaluatorAndStartOverWhenAllAreDone()
+    {
         var database = ScriptableObject.CreateInstance<MissionDatabase>();
         database.missions.Add(new MissionDefinition { ID = "c", Objective = GameEventType.CoinsSpend, Goal = 10, Order = 3 });
         database.missions.Add(new MissionDefinition { ID = "a", Objective = GameEventType.GameStarted, Goal = 2, Order = 1, acrossSessions = true });
@@ -212,7 +221,8 @@ public class CharacterBoardTests : GameTest {
 
         // All three done: the next pick skips what the evaluator rejects, and once nothing is left
         // the completed ones come round again.
-        foreach (Mission mission in manager.ActiveMissions.ToArray()) {
+        foreach (Mission mission in manager.ActiveMissions.ToArray())
+        {
             manager.ResolveMission(mission);
         }
         manager.MissionEvaluator = definition => definition.Objective != GameEventType.BuyCharacter;
@@ -222,7 +232,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void RankGateStopsRankingUntilItIsBoughtWithCoinsOrDiamonds() {
+    public void RankGateStopsRankingUntilItIsBoughtWithCoinsOrDiamonds()
+    {
         Start();
         EditSave(s => s["characters"]["entities"][0]["rank"] = 25);
         Game game = Start();
@@ -236,11 +247,13 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void ABoardPastItsLastUpgradePriceOffersNoUpgrade() {
+    public void ABoardPastItsLastUpgradePriceOffersNoUpgrade()
+    {
         Game game = Start();
         Press("Boards");
         // The starter is common: 100 coins, then 200, then it is maxed out.
-        for (int i = 0; i < 2; i++) {
+        for (int i = 0; i < 2; i++)
+        {
             Assert.True(Press("Upgrade"));
             HostScene.RunFrames(2);
             Press("Close");
@@ -250,7 +263,8 @@ public class CharacterBoardTests : GameTest {
     }
 
     [Fact]
-    public void TheWheelGuaranteesABoardAfterEnoughBlanksInARow() {
+    public void TheWheelGuaranteesABoardAfterEnoughBlanksInARow()
+    {
         var history = new SpinWheelManager();
         // A new "Newbie" wheel guarantees its first spin; other wheels need blanks first, two
         // plus one for each board of the category owned.

@@ -1,10 +1,12 @@
 using System;
 using Xunit;
 
-public class DateHelperTests {
+public class DateHelperTests
+{
 
     [Fact]
-    public void DayIdsCountWholeDaysFromTheReference() {
+    public void DayIdsCountWholeDaysFromTheReference()
+    {
         var date = new DateTime(2014, 1, 11, 15, 30, 0, DateTimeKind.Local);
 
         Assert.Equal(10, DateHelper.GetDayIDFromDate(date));
@@ -14,7 +16,8 @@ public class DateHelperTests {
     }
 
     [Fact]
-    public void UtcDayIdAndEpochSeconds() {
+    public void UtcDayIdAndEpochSeconds()
+    {
         Assert.Equal(0, new DateTime(2014, 1, 1, 23, 59, 0, DateTimeKind.Utc).GetUtcDayId());
         Assert.Equal(1, new DateTime(2014, 1, 2, 0, 0, 0, DateTimeKind.Utc).GetUtcDayId());
         Assert.Equal(86400.5, DateTimeExtensions.Epoch.AddDays(1).AddMilliseconds(500).ToUtcEpoch());

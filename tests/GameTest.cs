@@ -7,11 +7,13 @@ using UnityEngine;
 /// Base of the tests that start the game: each test has its own save file and server store and
 /// boots through the host's scene set-up, as `dotnet run --project host` does.
 /// </summary>
-public abstract class GameTest : IDisposable {
+public abstract class GameTest : IDisposable
+{
     protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
     protected readonly string serverFile = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".json");
 
-    protected Game Start(int frames = 30) {
+    protected Game Start(int frames = 30)
+    {
         PlayerPrefs.FilePath = this.prefsFile;
         Environment.SetEnvironmentVariable("GAME_SERVER_FILE", this.serverFile);
         LocalNotificationManager.Scheduled.Clear();
@@ -23,7 +25,8 @@ public abstract class GameTest : IDisposable {
     /// <summary>
     /// The typed command "press NAME": the tap, then a frame.
     /// </summary>
-    protected static bool Press(string name) {
+    protected static bool Press(string name)
+    {
         bool pressed = HostScene.Press(name);
         HostScene.RunFrames(1);
         return pressed;
@@ -32,8 +35,10 @@ public abstract class GameTest : IDisposable {
     /// <summary>
     /// Runs frames until done holds; fails when it does not within that many frames.
     /// </summary>
-    protected static void RunUntil(Func<bool> done, int frames = 2000) {
-        for (int i = 0; !done(); i++) {
+    protected static void RunUntil(Func<bool> done, int frames = 2000)
+    {
+        for (int i = 0; !done(); i++)
+        {
             Xunit.Assert.True(i < frames, "not reached in " + frames + " frames");
             HostScene.RunFrames(1);
         }
@@ -43,7 +48,8 @@ public abstract class GameTest : IDisposable {
     /// Plays a run after the tutorial, without input, into the gap, declines the continue offer
     /// and skips to the game-over results.
     /// </summary>
-    protected static void PlayRunToResults(Game game) {
+    protected static void PlayRunToResults(Game game)
+    {
         game.Director.UserSettings.TutorialActive = false;
         Xunit.Assert.True(Press("Characters"));
         Xunit.Assert.True(Press("Play"));
@@ -57,8 +63,10 @@ public abstract class GameTest : IDisposable {
     /// From the game-over results back to the main menu: closes the celebrations and claims the
     /// missions the run completed until Next shows.
     /// </summary>
-    protected static void LeaveResults(Game game) {
-        RunUntil(() => {
+    protected static void LeaveResults(Game game)
+    {
+        RunUntil(() =>
+        {
             HostScene.Press("Close");
             HostScene.Press("Claim");
             return HostScene.Press("Next");
@@ -69,7 +77,8 @@ public abstract class GameTest : IDisposable {
     /// <summary>
     /// Changes the saved profile, as if earlier sessions had got there.
     /// </summary>
-    protected void EditSave(Action<JsonNode> edit) {
+    protected void EditSave(Action<JsonNode> edit)
+    {
         JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
         JsonNode settings = SavedSettings();
         edit(settings);
@@ -81,7 +90,8 @@ public abstract class GameTest : IDisposable {
     /// Puts the bundled configuration, changed by edit, on the server store; it arrives with the
     /// next cloud sync.
     /// </summary>
-    protected void ServerConfiguration(Action<JsonNode> edit) {
+    protected void ServerConfiguration(Action<JsonNode> edit)
+    {
         JsonNode config = JsonNode.Parse(Resources.Load<TextAsset>("Configuration").text);
         edit(config);
         JsonNode server = File.Exists(this.serverFile) ? Server() : new JsonObject();
@@ -89,15 +99,18 @@ public abstract class GameTest : IDisposable {
         File.WriteAllText(this.serverFile, server.ToJsonString());
     }
 
-    protected JsonNode SavedSettings() {
+    protected JsonNode SavedSettings()
+    {
         return JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(this.prefsFile))["UserSettings"]);
     }
 
-    protected JsonNode Server() {
+    protected JsonNode Server()
+    {
         return JsonNode.Parse(File.ReadAllText(this.serverFile));
     }
 
-    public void Dispose() {
+    public void Dispose()
+    {
         File.Delete(this.prefsFile);
         File.Delete(this.serverFile);
     }

@@ -1,10 +1,12 @@
 using SimpleJSON;
 using Xunit;
 
-public class JsonParseTests {
+public class JsonParseTests
+{
 
     [Fact]
-    public void ParsesObjectsArraysNumbersAndStrings() {
+    public void ParsesObjectsArraysNumbersAndStrings()
+    {
         JSONNode node = JSON.Parse("{\"name\":\"Skater\",\"score\":1250,\"speed\":2.5,\"alive\":true,"
             + "\"boards\":[\"Classic\",{\"level\":3}],\"note\":\"a \\\"quoted\\\" word\"}");
 

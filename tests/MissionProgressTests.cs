@@ -1,10 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-public class MissionProgressTests {
+public class MissionProgressTests
+{
 
     [Fact]
-    public void EventsMoveAMissionToCompletion() {
+    public void EventsMoveAMissionToCompletion()
+    {
         var database = ScriptableObject.CreateInstance<MissionDatabase>();
         database.missions.Add(new MissionDefinition { ID = "coins", Objective = GameEventType.PickupCoin, Goal = 3, Order = 1, acrossSessions = true });
         database.missions.Add(new MissionDefinition { ID = "rio", Objective = GameEventType.BuyTheme, Data = "Rio", Goal = 1, Order = 2, acrossSessions = true });

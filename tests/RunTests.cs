@@ -8,15 +8,18 @@ using Xunit;
 /// module (-2..42: a rail at 22..32), then Flat (42..62), Gap (hole at 68..71), Powerups (76..112),
 /// Letters (112..136), Ramp, CloudBridge, Enemy and Wall.
 /// </summary>
-public class RunTests : GameTest, IDisposable {
+public class RunTests : GameTest, IDisposable
+{
     Game game;
     readonly List<GameEventType> events = new List<GameEventType>();
 
-    GamePlayer Player {
+    GamePlayer Player
+    {
         get { return this.game.Player; }
     }
 
-    float X {
+    float X
+    {
         get { return Player.transform.position.x; }
     }
 
@@ -25,29 +28,35 @@ public class RunTests : GameTest, IDisposable {
     /// boost selection. With modules, the run is a level of those modules (Game.PlayThisLevel),
     /// which skips the intro, the boost selection and the tutorial.
     /// </summary>
-    void StartRun(bool tutorial = false, Action<Game> setUp = null, params string[] modules) {
+    void StartRun(bool tutorial = false, Action<Game> setUp = null, params string[] modules)
+    {
         UnityEngine.Random.InitState(7);
-        if (modules.Length > 0) {
+        if (modules.Length > 0)
+        {
             Level level = ScriptableObject.CreateInstance<Level>();
-            foreach (string module in modules) {
+            foreach (string module in modules)
+            {
                 level.pools.Add(new ModulePool { Count = 1, modules = new List<ModulePoolItem> { new ModulePoolItem { module = module } } });
             }
             Game.PlayThisLevel = level;
         }
         this.game = Start();
         this.game.Director.UserSettings.TutorialActive = tutorial;
-        if (setUp != null) {
+        if (setUp != null)
+        {
             setUp(this.game);
         }
         this.game.Director.GameEventManager.OnEvent += (manager, type, amount, absolute, data) => this.events.Add(type);
         Assert.True(Press("Play"));
-        if (!tutorial && modules.Length == 0) {
+        if (!tutorial && modules.Length == 0)
+        {
             RunUntil(() => HostScene.Screen().Contains("OverlayViews: BoostView"));
             Assert.True(Press("Go"));
         }
     }
 
-    void TapAt(float x) {
+    void TapAt(float x)
+    {
         RunUntil(() => X >= x);
         Input.TapKey(KeyCode.Space);
     }
@@ -55,7 +64,8 @@ public class RunTests : GameTest, IDisposable {
     /// <summary>
     /// A double jump over the hole of the Gap module.
     /// </summary>
-    void JumpTheGap() {
+    void JumpTheGap()
+    {
         TapAt(67.6f);
         HostScene.RunFrames(8);
         Input.TapKey(KeyCode.Space);
@@ -63,18 +73,21 @@ public class RunTests : GameTest, IDisposable {
         Assert.Equal(Game.State.Playing, this.game.CurrentState);
     }
 
-    void Die() {
+    void Die()
+    {
         RunUntil(() => this.game.GameMenu.OverlayViews.ActiveView is ContinueView);
     }
 
     /// <summary>
     /// Declines the continue offer, skips the results, claims finished missions and presses Next.
     /// </summary>
-    void EndRun() {
+    void EndRun()
+    {
         Assert.True(Press("Close"));
         Assert.Equal(Game.State.GameOver, this.game.CurrentState);
         Assert.True(Press("SkipResults"));
-        for (int i = 0; i < 4 && !Press("Next"); i++) {
+        for (int i = 0; i < 4 && !Press("Next"); i++)
+        {
             HostScene.RunFrames(30);
             Press("Claim");
         }
@@ -83,7 +96,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J3_TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGapAndTheNextRunPlaysToo() {
+    public void J3_TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGapAndTheNextRunPlaysToo()
+    {
         StartRun();
         RunUntil(() => X > 16);
         Assert.Equal(8, this.game.Session.Coins);
@@ -113,7 +127,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J4_FallingIntoTheGapEndsTheRunAndTheGameOverCreditsIt() {
+    public void J4_FallingIntoTheGapEndsTheRunAndTheGameOverCreditsIt()
+    {
         StartRun();
         RunUntil(() => this.game.CurrentState == Game.State.FallingDown);
         Die();
@@ -141,7 +156,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J5_PayingDiamondsOnTheContinueOfferResumesTheRun() {
+    public void J5_PayingDiamondsOnTheContinueOfferResumesTheRun()
+    {
         StartRun();
         Die();
         Assert.True(Press("Continue"));
@@ -157,7 +173,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J6_PauseShowsThePauseMenuAndResumeCountsDownBackToPlay() {
+    public void J6_PauseShowsThePauseMenuAndResumeCountsDownBackToPlay()
+    {
         StartRun();
         HostScene.RunFrames(30);
         EngineLoop.SendApplicationPause(true);
@@ -180,7 +197,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J7_EachPowerupDoesItsPartAndTheLettersStartSuperSkate() {
+    public void J7_EachPowerupDoesItsPartAndTheLettersStartSuperSkate()
+    {
         StartRun();
         JumpTheGap();
         RunUntil(() => X > 77);
@@ -208,9 +226,12 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J8_BoostsOwnedBeforeTheRunAreUsedAtItsStart() {
-        StartRun(false, game => {
-            foreach (ShopItemType type in new[] { ShopItemType.Headstart, ShopItemType.Shield, ShopItemType.FinalBlast }) {
+    public void J8_BoostsOwnedBeforeTheRunAreUsedAtItsStart()
+    {
+        StartRun(false, game =>
+        {
+            foreach (ShopItemType type in new[] { ShopItemType.Headstart, ShopItemType.Shield, ShopItemType.FinalBlast })
+            {
                 game.Director.UserSettings.Boosts.AddAmountFromShopItemType(type, 1);
             }
         });
@@ -239,7 +260,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J9_ANewProfilePlaysTheTutorialAndThenNormalRuns() {
+    public void J9_ANewProfilePlaysTheTutorialAndThenNormalRuns()
+    {
         StartRun(tutorial: true);
         RunUntil(() => this.game.LevelSpawner.GameElementSpawner.CurrentModule.ID == "TutorialJump");
         Assert.False(this.game.InBoostSelectionMode);
@@ -262,7 +284,8 @@ public class RunTests : GameTest, IDisposable {
     [InlineData("CloudBridge", Game.State.FallingDown, GameSession.GameDeathType.None)]
     [InlineData("Wall", Game.State.Playing, GameSession.GameDeathType.Stumble)]
     [InlineData("Enemy", Game.State.Playing, GameSession.GameDeathType.Drone)]
-    public void AFallOrASinkThroughCloudsFallsDownWhileAWallOrAnEnemyKillsInPlace(string module, Game.State state, GameSession.GameDeathType death) {
+    public void AFallOrASinkThroughCloudsFallsDownWhileAWallOrAnEnemyKillsInPlace(string module, Game.State state, GameSession.GameDeathType death)
+    {
         StartRun(false, null, module);
         Die();
         Assert.Equal(state, this.game.CurrentState);
@@ -271,13 +294,16 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void TheContinuePriceDoublesWithEachPaidContinueButNotWithAVideo() {
+    public void TheContinuePriceDoublesWithEachPaidContinueButNotWithAVideo()
+    {
         StartRun(false, game => game.Director.UserSettings.Currency.Diamonds = 20, "Wall");
         int[] prices = { 2, 4, 4 };
-        for (int i = 0; i < prices.Length; i++) {
+        for (int i = 0; i < prices.Length; i++)
+        {
             Die();
             Assert.Contains("Price: " + prices[i], HostScene.Screen());
-            if (i < 2) {
+            if (i < 2)
+            {
                 Assert.True(Press(i == 0 ? "Continue" : "Video"));
                 RunUntil(() => !Player.IsDead && this.game.GameMenu.OverlayViews.ActiveView == null, 5);
             }
@@ -288,7 +314,8 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void ScoreIsAPointAMetreOfOwnMovementAndOnlyABetterRunRaisesTheHighScore() {
+    public void ScoreIsAPointAMetreOfOwnMovementAndOnlyABetterRunRaisesTheHighScore()
+    {
         StartRun(false, null, "Flat", "Wall");
         float start = X;
         Die();
@@ -309,10 +336,12 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void TheLevelFeedsItsFirstModuleFirstThenEachPoolInTurnAndRepeatsTheLastPool() {
+    public void TheLevelFeedsItsFirstModuleFirstThenEachPoolInTurnAndRepeatsTheLastPool()
+    {
         ModuleDatabase database = ScriptableObject.CreateInstance<ModuleDatabase>();
         database.modules = new List<Module>();
-        foreach (string id in new[] { "A", "B", "C", "D" }) {
+        foreach (string id in new[] { "A", "B", "C", "D" })
+        {
             database.modules.Add(new Module { ID = id });
         }
         Func<int, string[], ModulePool> pool = (count, ids) => new ModulePool { Count = count, modules = new List<string>(ids).ConvertAll(id => new ModulePoolItem { module = id }) };
@@ -329,17 +358,21 @@ public class RunTests : GameTest, IDisposable {
     }
 
     [Fact]
-    public void J23_ModulesSpawnAheadAndAreRemovedBehind() {
+    public void J23_ModulesSpawnAheadAndAreRemovedBehind()
+    {
         StartRun();
         ModuleGameElementSpawner spawner = this.game.LevelSpawner.GameElementSpawner;
         List<string> modules = new List<string>();
-        RunUntil(() => {
+        RunUntil(() =>
+        {
             string id = spawner.CurrentModule.ID;
-            if (modules.Count == 0 || modules[modules.Count - 1] != id) {
+            if (modules.Count == 0 || modules[modules.Count - 1] != id)
+            {
                 modules.Add(id);
             }
             float camera = this.game.gameCamera.transform.position.x;
-            foreach (GameElementTraits element in spawner.SpawnedElements) {
+            foreach (GameElementTraits element in spawner.SpawnedElements)
+            {
                 Assert.InRange(element._transform.position.x + element.offsetToBoundsCenter, camera - 5.2f, float.MaxValue);
                 Assert.InRange(element._transform.position.x, float.MinValue, camera + 40);
             }
@@ -351,7 +384,8 @@ public class RunTests : GameTest, IDisposable {
         Assert.True(UnityEngine.Object.FindObjectsOfType<BackgroundEffect>().Length > 0);
     }
 
-    public new void Dispose() {
+    public new void Dispose()
+    {
         Game.PlayThisLevel = null;
         base.Dispose();
     }

@@ -6,17 +6,21 @@ using Xunit;
 /// <summary>
 /// The score board, friends and sharing (J18).
 /// </summary>
-public class ScoreBoardTests : GameTest {
+public class ScoreBoardTests : GameTest
+{
     /// <summary>
     /// Puts players on the server, "Name" or "Name=tournament score"; "Player" is the one on this device.
     /// </summary>
-    void Players(params string[] players) {
+    void Players(params string[] players)
+    {
         JsonArray list = new JsonArray();
         JsonObject scores = new JsonObject();
-        foreach (string player in players) {
+        foreach (string player in players)
+        {
             string[] parts = player.Split('=');
             list.Add(new JsonObject { ["cloudId"] = parts[0].ToLower(), ["name"] = parts[0], ["facebookId"] = "fb-" + parts[0] });
-            if (parts.Length > 1) {
+            if (parts.Length > 1)
+            {
                 scores[parts[0].ToLower()] = int.Parse(parts[1]);
             }
         }
@@ -27,7 +31,8 @@ public class ScoreBoardTests : GameTest {
     /// <summary>
     /// The score board's rows by rank: "rank name score", "you" on the player's own row, then the prize.
     /// </summary>
-    static List<string> Rows() {
+    static List<string> Rows()
+    {
         List<MainMenuScoreBoardItem> rows = new List<MainMenuScoreBoardItem>(HostScene.Game.GameMenu.GetView<MainMenuView>().GetComponentsInChildren<MainMenuScoreBoardItem>());
         rows.Sort((a, b) => int.Parse(a.rankLabel.text).CompareTo(int.Parse(b.rankLabel.text)));
         return rows.ConvertAll(r => r.rankLabel.text + " " + r.nameLabel.text + " " + r.scoreLabel.text + (r.highlight.activeSelf ? " you" : "")
@@ -38,10 +43,13 @@ public class ScoreBoardTests : GameTest {
     /// Plays the first run (the tutorial) from the menu, without input, declines the continue offer
     /// and closes each celebration until Next leads back to the menu; answers the overlays shown.
     /// </summary>
-    static List<string> PlayFirstRun(Game game) {
+    static List<string> PlayFirstRun(Game game)
+    {
         List<string> overlays = new List<string>();
-        game.GameMenu.OverlayViews.ActiveViewChanged += d => {
-            if (d.ActiveView != null) {
+        game.GameMenu.OverlayViews.ActiveViewChanged += d =>
+        {
+            if (d.ActiveView != null)
+            {
                 overlays.Add(d.ActiveView.GetType().Name);
             }
         };
@@ -53,13 +61,15 @@ public class ScoreBoardTests : GameTest {
         return overlays;
     }
 
-    static void ReopenScoreBoard() {
+    static void ReopenScoreBoard()
+    {
         Press("Characters");
         Press("ScoreBoard");
     }
 
     [Fact]
-    public void J18_BeatAFriendShareAndTheNewOrder() {
+    public void J18_BeatAFriendShareAndTheNewOrder()
+    {
         Players("Anna=100000", "Bob=20", "Player=10");
         Game game = Start();
         Assert.True(Press("ScoreBoard"));
@@ -102,7 +112,8 @@ public class ScoreBoardTests : GameTest {
     }
 
     [Fact]
-    public void RowsByScoreWithOwnRowPrizesNextToBeatAndEndTimer() {
+    public void RowsByScoreWithOwnRowPrizesNextToBeatAndEndTimer()
+    {
         Players("Anna=1200", "Player=500", "Bob=300", "Dan", "Cat");
         Game game = Start();
         Press("FacebookLogin");
@@ -125,7 +136,8 @@ public class ScoreBoardTests : GameTest {
     }
 
     [Fact]
-    public void OnlyASignedInRunIsCelebratedAndOnlyForWhatItPassed() {
+    public void OnlyASignedInRunIsCelebratedAndOnlyForWhatItPassed()
+    {
         Players("Anna=100000", "Player=10");
 
         // Signed out: nothing is celebrated and the score waits on the device.

@@ -8,24 +8,30 @@ using Xunit;
 /// The shop, the boost menu, the daily event, the daily login bonus, the world tour and the
 /// attention hints (J8, J14-J17, J22), and the rules they rest on.
 /// </summary>
-public class ShopEventTravelTests : GameTest {
-    void SetPref(string key, int value) {
+public class ShopEventTravelTests : GameTest
+{
+    void SetPref(string key, int value)
+    {
         JsonNode prefs = JsonNode.Parse(File.ReadAllText(this.prefsFile));
         prefs[key] = value;
         File.WriteAllText(this.prefsFile, prefs.ToJsonString());
     }
 
-    static JsonNode Event(DateTime day, string mission, string prize, int amount) {
+    static JsonNode Event(DateTime day, string mission, string prize, int amount)
+    {
         return new JsonObject { ["day"] = day.Day, ["month"] = day.Month, ["year"] = day.Year, ["missionIDs"] = new JsonArray(mission), ["prize"] = prize, ["prizeAmount"] = amount, ["prizeData"] = "tok_mila" };
     }
 
     /// <summary>
     /// Taps the shop item with that title; the items are named in the order they are listed.
     /// </summary>
-    static bool PressShopItem(Game game, string title) {
+    static bool PressShopItem(Game game, string title)
+    {
         MainMenuShop shop = game.GameMenu.GetView<MainMenuView>().tabs.GetTab<MainMenuShop>();
-        foreach (MainMenuShopItem item in shop.GetComponentsInChildren<MainMenuShopItem>()) {
-            if (item.title.text == title) {
+        foreach (MainMenuShopItem item in shop.GetComponentsInChildren<MainMenuShopItem>())
+        {
+            if (item.title.text == title)
+            {
                 return Press(item.name);
             }
         }
@@ -33,7 +39,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J14_ShopBoxesUpgradeStoreVideoAndLink() {
+    public void J14_ShopBoxesUpgradeStoreVideoAndLink()
+    {
         ServerConfiguration(c => c["shopItems"][2]["collection"] = JsonNode.Parse("[{\"Type\": \"BuyDiamonds\", \"Amount\": 2, \"probability\": 1}]"));
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
@@ -102,7 +109,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void PowerupPricesGatesAndRefusals() {
+    public void PowerupPricesGatesAndRefusals()
+    {
         Start();
         EditSave(s => s["powerups"]["levels"]["Magnet"] = 6);
         Game game = Start();
@@ -135,7 +143,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void StoreItemsCreditOnlyWhenPaid() {
+    public void StoreItemsCreditOnlyWhenPaid()
+    {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
         Assert.True(Press("Shop"));
@@ -156,7 +165,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J16_DailyLoginBonusOnANewDayOnce() {
+    public void J16_DailyLoginBonusOnANewDayOnce()
+    {
         // The first session stamps today, so it gets no bonus.
         Game game = Start();
         Assert.Null(game.GameMenu.OverlayViews.ActiveView);
@@ -185,7 +195,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J17_BuyATravelToItThenPlayThere() {
+    public void J17_BuyATravelToItThenPlayThere()
+    {
         Game game = Start();
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
@@ -207,8 +218,10 @@ public class ShopEventTravelTests : GameTest {
         Assert.True(game.Director.UserSettings.Travel.IsThemeOwned(ThemeTypes.Rio));
 
         // Every theme that the travel world lists can be travelled to; back in Rio for the run.
-        foreach (TravelCharacter character in game.Director.travelWorld.Characters) {
-            foreach (TravelTheme theme in character.Themes) {
+        foreach (TravelCharacter character in game.Director.travelWorld.Characters)
+        {
+            foreach (TravelTheme theme in character.Themes)
+            {
                 game.TravelToTheme(theme.ThemeType);
                 HostScene.RunFrames(2);
                 Assert.Equal(Game.State.MainMenu, game.CurrentState);
@@ -223,7 +236,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void ThemesAndCharactersOpenWithProgressThemesCostTheirPrice() {
+    public void ThemesAndCharactersOpenWithProgressThemesCostTheirPrice()
+    {
         Start();
         EditSave(s => s["travel"]["progress"] = 2);
         Game game = Start();
@@ -250,7 +264,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J8_BuyAHeadStartInTheBoostMenuThenTheRunUsesIt() {
+    public void J8_BuyAHeadStartInTheBoostMenuThenTheRunUsesIt()
+    {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
         settings.TutorialActive = false;
@@ -280,7 +295,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J22_AttentionBadgeAndHandGoOnceMarked() {
+    public void J22_AttentionBadgeAndHandGoOnceMarked()
+    {
         Start();
         EditSave(s => s["stats"]["totalRuns"] = 1);
         Game game = Start();
@@ -324,13 +340,15 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void DailyEventFollowsTheDayAndResetsOnANewOne() {
+    public void DailyEventFollowsTheDayAndResetsOnANewOne()
+    {
         DateTime today = DateTime.Today;
         ServerConfiguration(c => c["dailyEvents"] = new JsonArray(Event(today.AddDays(-1), "d_runs", "Coins", 1000), Event(today, "d_coins", "GearBox", 1)));
         Start();
 
         // Yesterday's event was claimed and played; today's event starts afresh.
-        EditSave(s => {
+        EditSave(s =>
+        {
             s["dailyEvent"]["eventID"] = DateHelper.GetDayIDFromDate(today.AddDays(-1));
             s["dailyEvent"]["claimed"] = true;
             s["dailyEvent"]["missions"]["activeMissions"] = JsonNode.Parse("[{\"id\": \"d_runs\", \"progress\": 3}]");
@@ -344,7 +362,8 @@ public class ShopEventTravelTests : GameTest {
         Assert.Contains("Amount: Gear Box x 1\n  Description: Pick up 100 coins\n  Progress: 0/100", HostScene.Screen());
 
         // Today's event claimed stays claimed the same day; a list that starts later wraps round.
-        EditSave(s => {
+        EditSave(s =>
+        {
             s["dailyEvent"]["eventID"] = DateHelper.GetDayIDFromDate(today);
             s["dailyEvent"]["claimed"] = true;
         });
@@ -356,7 +375,8 @@ public class ShopEventTravelTests : GameTest {
     }
 
     [Fact]
-    public void J15_DailyEventMissionsTokensFromARunAndThePrizeOnce() {
+    public void J15_DailyEventMissionsTokensFromARunAndThePrizeOnce()
+    {
         ServerConfiguration(c => c["dailyEvents"] = new JsonArray(Event(DateTime.Today, "d_spend", "Token", 2)));
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;

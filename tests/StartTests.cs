@@ -8,20 +8,24 @@ using Xunit;
 /// <summary>
 /// The start, the main menu and the cloud sync (J1, J2, J19).
 /// </summary>
-public class StartTests : GameTest {
+public class StartTests : GameTest
+{
     /// <summary>
     /// Puts the bundled configuration on the server with one daily event of that prize and a live
     /// version.
     /// </summary>
-    void ServerConfiguration(int liveVersion, string prize = "Bucks") {
-        ServerConfiguration(config => {
+    void ServerConfiguration(int liveVersion, string prize = "Bucks")
+    {
+        ServerConfiguration(config =>
+        {
             config["dailyEvents"] = JsonNode.Parse("[{\"day\": 1, \"month\": 1, \"year\": 2015, \"missionIDs\": [\"d_runs\"], \"prize\": \"" + prize + "\", \"prizeAmount\": 5}]");
             config["liveVersion"] = JsonNode.Parse("{\"versionNumber\": " + liveVersion + "}");
         });
     }
 
     [Fact]
-    public void J1_FirstStartShowsTheMainMenuWithANewProfile() {
+    public void J1_FirstStartShowsTheMainMenuWithANewProfile()
+    {
         Game game = Start();
 
         Assert.Equal(Game.State.MainMenu, game.CurrentState);
@@ -43,7 +47,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void J2_ProgressPersistsAcrossStarts() {
+    public void J2_ProgressPersistsAcrossStarts()
+    {
         Game game = Start();
         List<string> missions = game.Director.UserSettings.Missions.ActiveMissions.ConvertAll(m => m.ID);
         BillingStore.ApproveForTest(InAppProductTactileInfo.IdentifierPrefix + "bucks_small");
@@ -65,7 +70,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void J19_CloudSyncOfflineThenSignedIn() {
+    public void J19_CloudSyncOfflineThenSignedIn()
+    {
         ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion) + 1);
         Game game = Start();
         GameDirector director = game.Director;
@@ -102,7 +108,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void J19_SyncWaitsWhileARunIsPlayed() {
+    public void J19_SyncWaitsWhileARunIsPlayed()
+    {
         Game game = Start();
         ServerConfiguration(1, "GearBox");
 
@@ -119,7 +126,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void NoNewerVersionNoNotice() {
+    public void NoNewerVersionNoNotice()
+    {
         ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion));
         Game game = Start();
 
@@ -128,7 +136,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void LeagueRemindersOnlyWhenMoreThan12HoursRemain() {
+    public void LeagueRemindersOnlyWhenMoreThan12HoursRemain()
+    {
         // The store's league started 162 of its 168 hours ago, so 6 hours remain.
         File.WriteAllText(this.serverFile, "{\"startTime\": " + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 162 * 3600) + ", \"periodHours\": 168}");
         Game game = Start();

@@ -11,19 +11,22 @@ using Xunit;
 /// Credits and more games, controller input, tools, the table view and the small parts
 /// (J20, J21, J24, J25, J26).
 /// </summary>
-public class ToolsAndPartsTests : GameTest {
+public class ToolsAndPartsTests : GameTest
+{
     /// <summary>
     /// Nothing in the game pushes the credits, so the test pushes them onto the overlay as a caller
     /// would; the view's own buttons drive it from there.
     /// </summary>
-    static CreditsView ShowCredits(Game game) {
+    static CreditsView ShowCredits(Game game)
+    {
         CreditsView credits = game.GameMenu.OverlayViews.PushView<CreditsView>();
         credits.Show();
         HostScene.RunFrames(1);
         return credits;
     }
 
-    static GameObject Build(string prefab) {
+    static GameObject Build(string prefab)
+    {
         EngineLoop.Reset();
         var instance = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab));
         HostScene.RunFrames(1);
@@ -31,7 +34,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     // A new inactive object with the component, set up by the caller before its Awake.
-    static T Inactive<T>(string name, Action<T> setUp) where T : Component {
+    static T Inactive<T>(string name, Action<T> setUp) where T : Component
+    {
         var go = new GameObject(name);
         go.SetActive(false);
         T component = go.AddComponent<T>();
@@ -40,18 +44,21 @@ public class ToolsAndPartsTests : GameTest {
         return component;
     }
 
-    static T Child<T>(Component parent, string name) where T : Component {
+    static T Child<T>(Component parent, string name) where T : Component
+    {
         T child = new GameObject(name).AddComponent<T>();
         child.transform.parent = parent.transform;
         return child;
     }
 
     // A table's data: one section of thirty rows, from the virtual table's pool when there is one.
-    class TableRows : MonoBehaviour, UITablePanel.ITableData {
+    class TableRows : MonoBehaviour, UITablePanel.ITableData
+    {
         public UITablePanelVirtual pool;
         public List<UITableRow> made = new List<UITableRow>();
 
-        public UITableRow CreateRowForIndexPath(UITablePanel.IndexPath path) {
+        public UITableRow CreateRowForIndexPath(UITablePanel.IndexPath path)
+        {
             this.made.Add(this.pool != null ? this.pool.CreateOrGetCachedRow("row") : new GameObject("Row").AddComponent<UITableRow>());
             return this.made[this.made.Count - 1];
         }
@@ -63,7 +70,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J20_CreditsScrollUpAndDownAndClose() {
+    public void J20_CreditsScrollUpAndDownAndClose()
+    {
         Game game = Start();
         CreditsView credits = ShowCredits(game);
         Func<float> offset = () => credits.messageContainer.transform.position.y - credits.scrollPanel.transform.position.y;
@@ -89,7 +97,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J20_MoreGamesListsOpensLinksFlipsPicturesAndCloses() {
+    public void J20_MoreGamesListsOpensLinksFlipsPicturesAndCloses()
+    {
         Build("MoreGames/MoreGames");
         MoreGames games = MoreGames.Instance;
         Transform list = games.parent;
@@ -133,13 +142,15 @@ public class ToolsAndPartsTests : GameTest {
     /// <summary>
     /// The typed command "pad INPUT", then a frame with the stick back in the middle.
     /// </summary>
-    static void Pad(string input) {
+    static void Pad(string input)
+    {
         HostScene.Pad(input);
         HostScene.RunFrames(2);
     }
 
     [Fact]
-    public void J21_APadPluggedInAtTheStartMovesThroughTheMenuAndPressesTheSelection() {
+    public void J21_APadPluggedInAtTheStartMovesThroughTheMenuAndPressesTheSelection()
+    {
         Game game = Start(0);
         HostScene.Pad(null);
         HostScene.RunFrames(30);
@@ -162,7 +173,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J21_SimpleExampleFollowsItsPad() {
+    public void J21_SimpleExampleFollowsItsPad()
+    {
         Transform target = Build("Examples/SimpleExample").transform.Find("Cube");
         InputDevice device = InputManager.ActiveDevice;
         device.GetControl(InputControlType.ScrollWheel).UpdateWithValue(1);
@@ -170,7 +182,8 @@ public class ToolsAndPartsTests : GameTest {
         HostScene.Pad("Action2");
         HostScene.RunFrames(1);
         Assert.Equal(Color.red, target.GetComponent<Renderer>().material.color);
-        for (int i = 0; i < 30; i++) {
+        for (int i = 0; i < 30; i++)
+        {
             HostScene.Pad("Right");
             HostScene.RunFrames(1);
         }
@@ -183,7 +196,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J24_ModuleEditorStateIsKeptInPlayerPrefs() {
+    public void J24_ModuleEditorStateIsKeptInPlayerPrefs()
+    {
         EngineLoop.Reset();
         PlayerPrefs.FilePath = this.prefsFile;
         var root = new ModuleNode { prefabFile = "root" };
@@ -207,7 +221,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J24_CharacterToolsPoseTheDatabasesCharacters() {
+    public void J24_CharacterToolsPoseTheDatabasesCharacters()
+    {
         var animations = Build("Tools/CharacterAnimationsTool").GetComponent<CharacterAnimationsTool>();
         List<CharacterDefinition> characters = animations.characterDatabase.entities;
         CharacterDefinition first = characters[0], last = characters[characters.Count - 1];
@@ -245,13 +260,16 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J24_ProfilersReportAndTheDebugWrapperIsSilent() {
+    public void J24_ProfilersReportAndTheDebugWrapperIsSilent()
+    {
         var output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);
-        try {
+        try
+        {
             var sections = new BasicProfiler("sections");
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < 3; i++)
+            {
                 sections.Begin();
                 Thread.Sleep(3);
                 sections.End();
@@ -260,7 +278,9 @@ public class ToolsAndPartsTests : GameTest {
             // Built without INCLUDE_DEBUG_COMMANDS, the wrapper drops everything.
             Debug.Log("hidden");
             Debug.LogError("hidden");
-        } finally {
+        }
+        finally
+        {
             Console.SetOut(console);
         }
         string log = output.ToString();
@@ -269,16 +289,19 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J25_TablePanelScrollsFlingsAndRefreshes() {
+    public void J25_TablePanelScrollsFlingsAndRefreshes()
+    {
         EngineLoop.Reset();
         TableRows rows = new GameObject("Rows").AddComponent<TableRows>();
-        UITableRefreshRow refresh = Inactive<UITableRefreshRow>("Refresh", r => {
+        UITableRefreshRow refresh = Inactive<UITableRefreshRow>("Refresh", r =>
+        {
             r.arrow = Child<UISprite>(r, "Arrow");
             r.indicator = Child<UISprite>(r, "Indicator");
             r.label = Child<UILabel>(r, "Label");
             r.size = new Vector2(10, 4);
         });
-        UITablePanel table = Inactive<UITablePanel>("Table", t => {
+        UITablePanel table = Inactive<UITablePanel>("Table", t =>
+        {
             t.size = new Vector2(10, 20);
             t.rowHeight = 2;
             t.dataProvider = rows.gameObject;
@@ -335,12 +358,14 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J25_VirtualTableBuildsOnlyTheRowsInViewFromItsPool() {
+    public void J25_VirtualTableBuildsOnlyTheRowsInViewFromItsPool()
+    {
         EngineLoop.Reset();
         TableRows rows = new GameObject("Rows").AddComponent<TableRows>();
         UITableRow template = Child<UITableRow>(rows, "Template");
         template.cacheId = "row";
-        rows.pool = Inactive<UITablePanelVirtual>("Table", t => {
+        rows.pool = Inactive<UITablePanelVirtual>("Table", t =>
+        {
             t.size = new Vector2(10, 20);
             t.rowHeight = 2;
             t.dataProvider = rows.gameObject;
@@ -363,14 +388,17 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J26_MenuSoundsPlayOnThePooledSourcesAndReuseThem() {
+    public void J26_MenuSoundsPlayOnThePooledSourcesAndReuseThem()
+    {
         Start();
         // The pool is set up at the first sound; a press plays the click and the character's run.
         Assert.True(Press("Next"));
         Transform pool = GameObject.Find("_SoundManager").transform;
-        Func<string> playing = () => {
+        Func<string> playing = () =>
+        {
             string shown = "";
-            for (int i = 0; i < pool.childCount; i++) {
+            for (int i = 0; i < pool.childCount; i++)
+            {
                 shown += pool.GetChild(i).GetComponent<AudioSource>().isPlaying ? i + " " : "";
             }
             return shown;
@@ -387,7 +415,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J26_AudioPoolGivesUpOnlySoundsThatMatterLess() {
+    public void J26_AudioPoolGivesUpOnlySoundsThatMatterLess()
+    {
         EngineLoop.Reset();
         AudioPool.InitializePool(2);
         var sound = new SoundDatabase.Sound { clip = Resources.Load<AudioClip>("Sounds/Blank"), priority = 1 };
@@ -405,7 +434,8 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J26_TheMenuSceneFollowsDayAndNightAndItsSunTurns() {
+    public void J26_TheMenuSceneFollowsDayAndNightAndItsSunTurns()
+    {
         Game game = Start();
         GameObject sun = game.StartEnvironment.transform.Find("Sun").gameObject;
         GameObject lights = game.StartEnvironment.transform.Find("StreetLights").gameObject;
@@ -425,12 +455,14 @@ public class ToolsAndPartsTests : GameTest {
     }
 
     [Fact]
-    public void J26_MorphScreenSizeAndLandingDust() {
+    public void J26_MorphScreenSizeAndLandingDust()
+    {
         // One morph target lifts vertex 1 by a unit; a ping-pong animation blends it in over a
         // second and out again.
         MeshFilter filter = Build("Examples/Morph").GetComponent<MeshFilter>();
         filter.GetComponent<MorphAnimationPlayer>().Play(0);
-        foreach ((int frames, float lift) in new[] { (16, 0.5f), (15, 1f), (30, 0f) }) {
+        foreach ((int frames, float lift) in new[] { (16, 0.5f), (15, 1f), (30, 0f) })
+        {
             HostScene.RunFrames(frames);
             Assert.Equal(lift, filter.mesh.vertices[1].y, 3);
             Assert.Equal(Vector3.up, filter.mesh.vertices[2]);

@@ -1,10 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-public class VerletPhysicsTests {
+public class VerletPhysicsTests
+{
 
     [Fact]
-    public void FreePointFallsUnderGravity() {
+    public void FreePointFallsUnderGravity()
+    {
         var simulation = new VerletPhysics.Simulation();
         var point = new VerletPhysics.Point();
         point.Move(new Vector3(0, 10, 0));
@@ -20,7 +22,8 @@ public class VerletPhysicsTests {
     }
 
     [Fact]
-    public void SpringHoldsRestLengthAndPinnedPointStays() {
+    public void SpringHoldsRestLengthAndPinnedPointStays()
+    {
         var simulation = new VerletPhysics.Simulation();
         var pinned = new VerletPhysics.Point { Enabled = false };
         pinned.Move(new Vector3(0, 5, 0));
@@ -32,7 +35,8 @@ public class VerletPhysicsTests {
         simulation.AddPoint(hanging, false);
         simulation.AddSpring(spring, false);
 
-        for (int i = 0; i < 50; i++) {
+        for (int i = 0; i < 50; i++)
+        {
             simulation.Simulate(0.05f);
         }
 

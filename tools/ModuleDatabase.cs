@@ -10,7 +10,8 @@ const byte Roof = 0, Coin = 1, Ramp = 2, Rail = 3, Magnet = 4, Cloud = 5, Score2
 byte[] boxPools = { Roof, Ramp, Rail, CloudBridge };   // these load their bounds: 6 floats
 
 var modules = new List<(string id, float length, List<float[]> elements)>();
-List<float[]> Module(string id, float length) {
+List<float[]> Module(string id, float length)
+{
     var elements = new List<float[]>();
     modules.Add((id, length, elements));
     return elements;
@@ -20,7 +21,8 @@ float[] Box(byte pool, float x, float top, float w, float h) =>
     new[] { pool, x, top, 0, x + w / 2, top - h / 2, 0, w, h, 4, w / 2, -h / 2, 0, w, h, 4 };
 float[] Building(float x, float w, float top = 0) => Box(Roof, x, top, w, top + 10);
 float[] Item(byte pool, float x, float y) => new[] { pool, x, y, 0, x, y, 0, 0.5f, 0.5f, 0.5f };
-IEnumerable<float[]> Coins(float from, float to, float y) {
+IEnumerable<float[]> Coins(float from, float to, float y)
+{
     for (float x = from; x <= to; x++) yield return Item(Coin, x, y);
 }
 
@@ -73,19 +75,22 @@ tutorial.AddRange(Coins(2, 6, 0.8f).Concat(Coins(12, 16, 0.8f)));
 
 using var writer = new BinaryWriter(File.Create(args.Length > 0 ? args[0] : "Resources/ModuleDatabase.bytes"));
 writer.Write((byte)(Token + 1));
-for (byte pool = 0; pool <= Token; pool++) {
+for (byte pool = 0; pool <= Token; pool++)
+{
     writer.Write(pool);
     writer.Write((byte)(boxPools.Contains(pool) ? 6 : 0));
 }
 writer.Write((byte)0);                      // no static meshes
 writer.Write((short)modules.Count);
-foreach (var (id, length, elements) in modules) {
+foreach (var (id, length, elements) in modules)
+{
     writer.Write((byte)0);
     writer.Write(id);
     foreach (float f in new[] { 0, 0, 0, length, 0, 0, length / 2, -5, 0, length, 10, 4 }) writer.Write(f);
     writer.Write((short)elements.Count);
     // Deferred elements spawn in list order, so they are sorted by their left edge.
-    foreach (float[] e in elements.OrderBy(e => e[4] - e[7] / 2)) {
+    foreach (float[] e in elements.OrderBy(e => e[4] - e[7] / 2))
+    {
         writer.Write((byte)e[0]);
         foreach (float f in e.Skip(1).Take(3).Concat(new float[] { 0, 0, 0, 1, 1, 1 }).Concat(e.Skip(4))) writer.Write(f);
     }

@@ -5,15 +5,19 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
-namespace Fibers {
+namespace Fibers
+{
 
-    public enum FiberBucket {
+    public enum FiberBucket
+    {
         Manual,
         Update
     }
 
-    public class Fiber {
-        class Frame {
+    public class Fiber
+    {
+        class Frame
+        {
             public IEnumerator routine;
             public Action onExit;
         }
@@ -25,39 +29,50 @@ namespace Fibers {
         bool registered;
         int version;
 
-        public Fiber() : this(null, FiberBucket.Update) {
+        public Fiber() : this(null, FiberBucket.Update)
+        {
         }
 
-        public Fiber(IEnumerator routine) : this(routine, FiberBucket.Update) {
+        public Fiber(IEnumerator routine) : this(routine, FiberBucket.Update)
+        {
         }
 
-        public Fiber(FiberBucket bucket) : this(null, bucket) {
+        public Fiber(FiberBucket bucket) : this(null, bucket)
+        {
         }
 
-        public Fiber(IEnumerator routine, FiberBucket bucket) {
+        public Fiber(IEnumerator routine, FiberBucket bucket)
+        {
             this.bucket = bucket;
-            if (routine != null) {
+            if (routine != null)
+            {
                 Push(routine);
             }
         }
 
-        public bool IsTerminated {
+        public bool IsTerminated
+        {
             get { return stack.Count == 0; }
         }
 
-        public void Start(IEnumerator routine) {
+        public void Start(IEnumerator routine)
+        {
             Terminate();
-            if (routine != null) {
+            if (routine != null)
+            {
                 Push(routine);
             }
         }
 
-        public void Push(IEnumerator routine) {
+        public void Push(IEnumerator routine)
+        {
             stack.Add(new Frame { routine = routine });
-            if (bucket != FiberBucket.Manual && !registered) {
+            if (bucket != FiberBucket.Manual && !registered)
+            {
                 registered = true;
                 List<Fiber> list;
-                if (!buckets.TryGetValue(bucket, out list)) {
+                if (!buckets.TryGetValue(bucket, out list))
+                {
                     list = new List<Fiber>();
                     buckets[bucket] = list;
                 }
@@ -66,60 +81,81 @@ namespace Fibers {
         }
 
         // Runs the pending OnExit handlers innermost first; a yield still in flight is dropped.
-        public void Terminate() {
+        public void Terminate()
+        {
             version++;
             var frames = new List<Frame>(stack);
             stack.Clear();
             Unregister();
-            for (int i = frames.Count - 1; i >= 0; i--) {
-                if (frames[i].onExit != null) {
+            for (int i = frames.Count - 1; i >= 0; i--)
+            {
+                if (frames[i].onExit != null)
+                {
                     frames[i].onExit();
                 }
             }
         }
 
-        public static void TerminateIfAble(Fiber fiber) {
-            if (fiber != null) {
+        public static void TerminateIfAble(Fiber fiber)
+        {
+            if (fiber != null)
+            {
                 fiber.Terminate();
             }
         }
 
         // Advances until the routine yields null (next step) or ends; returns true while it still runs.
-        public bool Step() {
+        public bool Step()
+        {
             int startVersion = version;
-            while (stack.Count > 0) {
+            while (stack.Count > 0)
+            {
                 Frame frame = stack[stack.Count - 1];
                 bool running = frame.routine.MoveNext();
-                if (version != startVersion) {
+                if (version != startVersion)
+                {
                     return !IsTerminated;
                 }
-                if (!running) {
+                if (!running)
+                {
                     Pop(frame);
-                    if (version != startVersion) {
+                    if (version != startVersion)
+                    {
                         return !IsTerminated;
                     }
                     continue;
                 }
                 object current = frame.routine.Current;
-                if (current == null) {
+                if (current == null)
+                {
                     return true;
                 }
                 OnExit onExit = current as OnExit;
                 Goto jump = current as Goto;
                 WaitForSeconds waitForSeconds = current as WaitForSeconds;
-                if (onExit != null) {
+                if (onExit != null)
+                {
                     frame.onExit = onExit.handler;
-                } else if (jump != null) {
+                }
+                else if (jump != null)
+                {
                     Pop(frame);
-                    if (version != startVersion) {
+                    if (version != startVersion)
+                    {
                         return !IsTerminated;
                     }
                     stack.Add(new Frame { routine = jump.routine });
-                } else if (waitForSeconds != null) {
+                }
+                else if (waitForSeconds != null)
+                {
                     stack.Add(new Frame { routine = new Wait(waitForSeconds.seconds) });
-                } else if (current is IEnumerator) {
+                }
+                else if (current is IEnumerator)
+                {
                     stack.Add(new Frame { routine = (IEnumerator)current });
-                } else if (!(current is AsyncOperation)) {
+                }
+                else if (!(current is AsyncOperation))
+                {
                     return true;
                 }
             }
@@ -127,15 +163,19 @@ namespace Fibers {
             return false;
         }
 
-        void Pop(Frame frame) {
+        void Pop(Frame frame)
+        {
             stack.Remove(frame);
-            if (frame.onExit != null) {
+            if (frame.onExit != null)
+            {
                 frame.onExit();
             }
         }
 
-        void Unregister() {
-            if (registered) {
+        void Unregister()
+        {
+            if (registered)
+            {
                 registered = false;
                 buckets[bucket].Remove(this);
             }
@@ -143,34 +183,46 @@ namespace Fibers {
 
         // Steps every live fiber of the bucket once; fibers that join during the pass wait for the next one.
         // A fiber that throws is terminated, and the exception is rethrown once the others have stepped.
-        public static void StepBucket(FiberBucket bucket) {
+        public static void StepBucket(FiberBucket bucket)
+        {
             List<Fiber> list;
-            if (!buckets.TryGetValue(bucket, out list)) {
+            if (!buckets.TryGetValue(bucket, out list))
+            {
                 return;
             }
             List<Exception> errors = null;
-            foreach (Fiber fiber in list.ToArray()) {
-                if (!fiber.registered) {
+            foreach (Fiber fiber in list.ToArray())
+            {
+                if (!fiber.registered)
+                {
                     continue;
                 }
-                try {
+                try
+                {
                     fiber.Step();
-                } catch (Exception e) {
+                }
+                catch (Exception e)
+                {
                     (errors = errors ?? new List<Exception>()).Add(e);
                     fiber.Terminate();
                 }
             }
-            if (errors != null) {
-                if (errors.Count == 1) {
+            if (errors != null)
+            {
+                if (errors.Count == 1)
+                {
                     ExceptionDispatchInfo.Capture(errors[0]).Throw();
                 }
                 throw new AggregateException(errors);
             }
         }
 
-        public static void ClearBuckets() {
-            foreach (List<Fiber> list in buckets.Values) {
-                foreach (Fiber fiber in list) {
+        public static void ClearBuckets()
+        {
+            foreach (List<Fiber> list in buckets.Values)
+            {
+                foreach (Fiber fiber in list)
+                {
                     fiber.registered = false;
                 }
                 list.Clear();
@@ -178,47 +230,57 @@ namespace Fibers {
         }
 
         // Yield instruction: waits this many seconds of game time.
-        public class Wait : IEnumerator {
+        public class Wait : IEnumerator
+        {
             readonly float seconds;
             float elapsed;
             bool started;
 
-            public Wait(float seconds) {
+            public Wait(float seconds)
+            {
                 this.seconds = seconds;
             }
 
-            public object Current {
+            public object Current
+            {
                 get { return null; }
             }
 
-            public bool MoveNext() {
-                if (started) {
+            public bool MoveNext()
+            {
+                if (started)
+                {
                     elapsed += Time.deltaTime;
                 }
                 started = true;
                 return elapsed < seconds;
             }
 
-            public void Reset() {
+            public void Reset()
+            {
                 started = false;
                 elapsed = 0f;
             }
         }
 
         // Yield instruction: sets the handler run when the yielding routine ends or the fiber is terminated.
-        public class OnExit {
+        public class OnExit
+        {
             public readonly Action handler;
 
-            public OnExit(Action handler) {
+            public OnExit(Action handler)
+            {
                 this.handler = handler;
             }
         }
 
         // Yield instruction: replaces the yielding routine with another.
-        public class Goto {
+        public class Goto
+        {
             public readonly IEnumerator routine;
 
-            public Goto(IEnumerator routine) {
+            public Goto(IEnumerator routine)
+            {
                 this.routine = routine;
             }
         }

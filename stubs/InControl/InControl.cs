@@ -3,9 +3,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace InControl {
+namespace InControl
+{
 
-    public enum InputControlType {
+    public enum InputControlType
+    {
         Action1,
         Action2,
         Action3,
@@ -17,23 +19,28 @@ namespace InControl {
         ScrollWheel
     }
 
-    public class InputControl {
+    public class InputControl
+    {
         public float Value { get; private set; }
 
-        public bool IsPressed {
+        public bool IsPressed
+        {
             get { return Value != 0f; }
         }
 
-        public void UpdateWithValue(float value) {
+        public void UpdateWithValue(float value)
+        {
             Value = value;
         }
 
-        public static implicit operator float(InputControl control) {
+        public static implicit operator float(InputControl control)
+        {
             return control.Value;
         }
     }
 
-    public class InputDevice {
+    public class InputDevice
+    {
         readonly Dictionary<InputControlType, InputControl> controls = new Dictionary<InputControlType, InputControl>();
 
         public Vector2 Direction { get; protected set; }
@@ -41,9 +48,11 @@ namespace InControl {
         public float LeftMotor { get; private set; }
         public float RightMotor { get; private set; }
 
-        public InputControl GetControl(InputControlType type) {
+        public InputControl GetControl(InputControlType type)
+        {
             InputControl control;
-            if (!controls.TryGetValue(type, out control)) {
+            if (!controls.TryGetValue(type, out control))
+            {
                 control = new InputControl();
                 controls[type] = control;
             }
@@ -59,53 +68,67 @@ namespace InControl {
         public InputControl RightStickX { get { return GetControl(InputControlType.RightStickX); } }
         public InputControl RightStickY { get { return GetControl(InputControlType.RightStickY); } }
 
-        public void Vibrate(float leftMotor, float rightMotor) {
+        public void Vibrate(float leftMotor, float rightMotor)
+        {
             LeftMotor = leftMotor;
             RightMotor = rightMotor;
         }
 
-        internal virtual void Update() {
+        internal virtual void Update()
+        {
         }
     }
 
-    public class UnityInputDeviceProfile {
+    public class UnityInputDeviceProfile
+    {
     }
 
-    public class FPSProfile : UnityInputDeviceProfile {
+    public class FPSProfile : UnityInputDeviceProfile
+    {
     }
 
-    public class UnityInputDevice : InputDevice {
-        public UnityInputDevice(UnityInputDeviceProfile profile) {
+    public class UnityInputDevice : InputDevice
+    {
+        public UnityInputDevice(UnityInputDeviceProfile profile)
+        {
         }
 
         // The stick and the first four buttons of the engine's joystick.
-        internal override void Update() {
+        internal override void Update()
+        {
             Direction = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < 4; i++)
+            {
                 GetControl(InputControlType.Action1 + i).UpdateWithValue(Input.GetKey(KeyCode.JoystickButton0 + i) ? 1f : 0f);
             }
         }
     }
 
-    public static class InputManager {
+    public static class InputManager
+    {
         static InputDevice activeDevice = new InputDevice();
 
-        public static InputDevice ActiveDevice {
+        public static InputDevice ActiveDevice
+        {
             get { return activeDevice; }
         }
 
         // A joystick that the engine reports becomes the active device.
-        public static void Setup() {
-            if (Input.GetJoystickNames().Length > 0) {
+        public static void Setup()
+        {
+            if (Input.GetJoystickNames().Length > 0)
+            {
                 activeDevice = new UnityInputDevice(new UnityInputDeviceProfile());
             }
         }
 
-        public static void Update() {
+        public static void Update()
+        {
             activeDevice.Update();
         }
 
-        public static void AttachDevice(InputDevice device) {
+        public static void AttachDevice(InputDevice device)
+        {
             activeDevice = device;
         }
     }

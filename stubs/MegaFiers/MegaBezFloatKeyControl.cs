@@ -2,23 +2,28 @@
 using System;
 
 [Serializable]
-public class MegaBezFloatKeyControl {
+public class MegaBezFloatKeyControl
+{
     public float[] Times;
     public float[] Values;
     public float[] InTangents;
     public float[] OutTangents;
 
     // Clamped to the first and last key; missing tangents count as flat.
-    public float GetFloat(float t) {
+    public float GetFloat(float t)
+    {
         int last = Times.Length - 1;
-        if (t <= Times[0]) {
+        if (t <= Times[0])
+        {
             return Values[0];
         }
-        if (t >= Times[last]) {
+        if (t >= Times[last])
+        {
             return Values[last];
         }
         int i = Array.BinarySearch(Times, t);
-        if (i >= 0) {
+        if (i >= 0)
+        {
             return Values[i];
         }
         i = ~i - 1;
@@ -30,7 +35,8 @@ public class MegaBezFloatKeyControl {
         return (2f * u3 - 3f * u2 + 1f) * Values[i] + (u3 - 2f * u2 + u) * m0 + (-2f * u3 + 3f * u2) * Values[i + 1] + (u3 - u2) * m1;
     }
 
-    static float Tangent(float[] tangents, int i) {
+    static float Tangent(float[] tangents, int i)
+    {
         return tangents != null && i < tangents.Length ? tangents[i] : 0f;
     }
 }

@@ -7,29 +7,39 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
-public static class MyMiniJsonExtensions {
+public static class MyMiniJsonExtensions
+{
     // Objects become Hashtables, arrays ArrayLists, numbers doubles; null when the text is not a JSON object.
-    public static Hashtable hashtableFromJson(this string json) {
-        try {
-            using (JsonDocument document = JsonDocument.Parse(json)) {
+    public static Hashtable hashtableFromJson(this string json)
+    {
+        try
+        {
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
                 return ToObject(document.RootElement) as Hashtable;
             }
-        } catch (JsonException) {
+        }
+        catch (JsonException)
+        {
             return null;
         }
     }
 
-    static object ToObject(JsonElement element) {
-        switch (element.ValueKind) {
+    static object ToObject(JsonElement element)
+    {
+        switch (element.ValueKind)
+        {
             case JsonValueKind.Object:
                 Hashtable table = new Hashtable();
-                foreach (JsonProperty property in element.EnumerateObject()) {
+                foreach (JsonProperty property in element.EnumerateObject())
+                {
                     table[property.Name] = ToObject(property.Value);
                 }
                 return table;
             case JsonValueKind.Array:
                 ArrayList list = new ArrayList();
-                foreach (JsonElement item in element.EnumerateArray()) {
+                foreach (JsonElement item in element.EnumerateArray())
+                {
                     list.Add(ToObject(item));
                 }
                 return list;
@@ -46,9 +56,12 @@ public static class MyMiniJsonExtensions {
         }
     }
 
-    public static string toJson(this Hashtable table) {
-        using (MemoryStream stream = new MemoryStream()) {
-            using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) {
+    public static string toJson(this Hashtable table)
+    {
+        using (MemoryStream stream = new MemoryStream())
+        {
+            using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+            {
                 Write(writer, table);
             }
             return Encoding.UTF8.GetString(stream.ToArray());
@@ -56,30 +69,47 @@ public static class MyMiniJsonExtensions {
     }
 
     // Dictionaries become objects, other enumerables arrays, enums their names; anything else not a number its invariant text.
-    static void Write(Utf8JsonWriter writer, object value) {
-        if (value == null) {
+    static void Write(Utf8JsonWriter writer, object value)
+    {
+        if (value == null)
+        {
             writer.WriteNullValue();
-        } else if (value is string) {
+        }
+        else if (value is string)
+        {
             writer.WriteStringValue((string)value);
-        } else if (value is bool) {
+        }
+        else if (value is bool)
+        {
             writer.WriteBooleanValue((bool)value);
-        } else if (value is IDictionary) {
+        }
+        else if (value is IDictionary)
+        {
             writer.WriteStartObject();
-            foreach (DictionaryEntry entry in (IDictionary)value) {
+            foreach (DictionaryEntry entry in (IDictionary)value)
+            {
                 writer.WritePropertyName(Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
                 Write(writer, entry.Value);
             }
             writer.WriteEndObject();
-        } else if (value is IEnumerable) {
+        }
+        else if (value is IEnumerable)
+        {
             writer.WriteStartArray();
-            foreach (object item in (IEnumerable)value) {
+            foreach (object item in (IEnumerable)value)
+            {
                 Write(writer, item);
             }
             writer.WriteEndArray();
-        } else if (value is Enum) {
+        }
+        else if (value is Enum)
+        {
             writer.WriteStringValue(value.ToString());
-        } else {
-            switch (Type.GetTypeCode(value.GetType())) {
+        }
+        else
+        {
+            switch (Type.GetTypeCode(value.GetType()))
+            {
                 case TypeCode.SByte: case TypeCode.Byte: case TypeCode.Int16: case TypeCode.UInt16:
                 case TypeCode.Int32: case TypeCode.UInt32: case TypeCode.Int64:
                     writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
-public class Analytics {
-    public Analytics(Game game) {
+public class Analytics
+{
+    public Analytics(Game game)
+    {
         this.Events = new List<string>();
     }
 
@@ -13,49 +15,61 @@ public class Analytics {
     /// </summary>
     public List<string> Events { get; private set; }
 
-    public void LogUserRegistered(bool isNewUser, FacebookUser user) {
+    public void LogUserRegistered(bool isNewUser, FacebookUser user)
+    {
         Record("UserRegistered", isNewUser, user != null ? user.Id : null);
     }
 
-    public void LogBoardPurchased(string boardName, string boardType, string boardClass) {
+    public void LogBoardPurchased(string boardName, string boardType, string boardClass)
+    {
         Record("BoardPurchased", boardName, boardType, boardClass);
     }
 
-    public void LogBoardUpgrade(string boardName, string boardType, string boardClass, int level) {
+    public void LogBoardUpgrade(string boardName, string boardType, string boardClass, int level)
+    {
         Record("BoardUpgrade", boardName, boardType, boardClass, level);
     }
 
-    public void LogCoinsConvertedFromBucks(int coins, int bucks) {
+    public void LogCoinsConvertedFromBucks(int coins, int bucks)
+    {
         Record("CoinsConvertedFromBucks", coins, bucks);
     }
 
-    public void LogPowerupUpgrade(string powerup, int level) {
+    public void LogPowerupUpgrade(string powerup, int level)
+    {
         Record("PowerupUpgrade", powerup, level);
     }
 
-    public void LogContinueUsed(ContinueView.ContinueType continueType) {
+    public void LogContinueUsed(ContinueView.ContinueType continueType)
+    {
         Record("ContinueUsed", continueType);
     }
 
-    public void LogRunCompleted(string moduleId, Vector2 deathPosition, float distance, int score, float timePlayed, int coins, GameSession.GameDeathType deathType) {
+    public void LogRunCompleted(string moduleId, Vector2 deathPosition, float distance, int score, float timePlayed, int coins, GameSession.GameDeathType deathType)
+    {
         Record("RunCompleted", moduleId, deathPosition.x, deathPosition.y, distance, score, timePlayed, coins, deathType);
     }
 
-    public void LogSpinWheelPurchased(string boardCategory) {
+    public void LogSpinWheelPurchased(string boardCategory)
+    {
         Record("SpinWheelPurchased", boardCategory);
     }
 
-    public void LogCharacterPurchased(string characterName) {
+    public void LogCharacterPurchased(string characterName)
+    {
         Record("CharacterPurchased", characterName);
     }
 
-    public void LogCharacterRankUp(string characterName, int rank) {
+    public void LogCharacterRankUp(string characterName, int rank)
+    {
         Record("CharacterRankUp", characterName, rank);
     }
 
-    private void Record(string name, params object[] values) {
+    private void Record(string name, params object[] values)
+    {
         string[] texts = new string[values.Length];
-        for (int i = 0; i < values.Length; i++) {
+        for (int i = 0; i < values.Length; i++)
+        {
             texts[i] = System.Convert.ToString(values[i], CultureInfo.InvariantCulture);
         }
         Events.Add(name + "(" + string.Join(", ", texts) + ")");

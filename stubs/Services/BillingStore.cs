@@ -4,7 +4,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public static class BillingStore {
+public static class BillingStore
+{
     private static readonly HashSet<string> approved = new HashSet<string>();
 
     /// <summary>
@@ -12,11 +13,13 @@ public static class BillingStore {
     /// </summary>
     public static readonly List<string> Requests = new List<string>();
 
-    public static void ApproveForTest(string productId) {
+    public static void ApproveForTest(string productId)
+    {
         approved.Add(productId);
     }
 
-    public static IEnumerator Purchase(string productId, Action<bool> paid) {
+    public static IEnumerator Purchase(string productId, Action<bool> paid)
+    {
         Requests.Add(productId);
         paid(approved.Remove(productId));
         yield break;

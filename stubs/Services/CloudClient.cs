@@ -6,19 +6,23 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class CloudClient {
+public class CloudClient
+{
     private const string DeviceIdKey = "CloudClient.DeviceId";
     private const string CloudIdKey = "CloudClient.CloudId";
 
     private readonly FacebookClient facebookClient;
 
-    public CloudClient(FacebookClient facebookClient, OneSignalManager oneSignalManager) {
+    public CloudClient(FacebookClient facebookClient, OneSignalManager oneSignalManager)
+    {
         this.facebookClient = facebookClient;
         this.CachedFriends = new List<CloudUser>();
-        if (PlayerPrefs.HasKey(DeviceIdKey)) {
+        if (PlayerPrefs.HasKey(DeviceIdKey))
+        {
             this.CachedDevice = PlayerPrefs.GetString(DeviceIdKey);
         }
-        if (PlayerPrefs.HasKey(CloudIdKey)) {
+        if (PlayerPrefs.HasKey(CloudIdKey))
+        {
             CacheUser(GameServerStore.Load(), PlayerPrefs.GetString(CloudIdKey));
         }
     }
@@ -30,12 +34,15 @@ public class CloudClient {
     public CloudUser CachedMe { get; private set; }
     public List<CloudUser> CachedFriends { get; private set; }
 
-    public bool HasValidUser {
+    public bool HasValidUser
+    {
         get { return CachedMe != null; }
     }
 
-    public CloudUser GetUserForCloudId(string cloudId) {
-        if (CachedMe != null && CachedMe.CloudId == cloudId) {
+    public CloudUser GetUserForCloudId(string cloudId)
+    {
+        if (CachedMe != null && CachedMe.CloudId == cloudId)
+        {
             return CachedMe;
         }
         return CachedFriends.Find(u => u.CloudId == cloudId);
@@ -45,17 +52,22 @@ public class CloudClient {
     /// Registers the device once, and the Facebook player while the session is valid; then refreshes
     /// the cached player and friends.
     /// </summary>
-    public IEnumerator UpdateRegistrationCr() {
+    public IEnumerator UpdateRegistrationCr()
+    {
         GameServerStore store = GameServerStore.Load();
-        if (CachedDevice == null) {
+        if (CachedDevice == null)
+        {
             CachedDevice = store.AddDevice();
             PlayerPrefs.SetString(DeviceIdKey, CachedDevice);
         }
-        if (facebookClient.IsSessionValid) {
+        if (facebookClient.IsSessionValid)
+        {
             CloudUser me = store.GetOrAddPlayer(facebookClient.CachedMe.Id, facebookClient.CachedMe.Name);
             PlayerPrefs.SetString(CloudIdKey, me.CloudId);
             CacheUser(store, me.CloudId);
-        } else if (CachedMe != null) {
+        }
+        else if (CachedMe != null)
+        {
             CacheUser(store, CachedMe.CloudId);
         }
         store.Save();
@@ -63,7 +75,8 @@ public class CloudClient {
         yield break;
     }
 
-    public void ClearCachedAndPersistedUserData() {
+    public void ClearCachedAndPersistedUserData()
+    {
         CachedMe = null;
         CachedFriends = new List<CloudUser>();
         PlayerPrefs.DeleteKey(CloudIdKey);
@@ -73,12 +86,14 @@ public class CloudClient {
     /// <summary>
     /// Answers the configuration JSON text the server holds, or null.
     /// </summary>
-    public IEnumerator LoadConfigurationCr(Action<string> onConfigJson) {
+    public IEnumerator LoadConfigurationCr(Action<string> onConfigJson)
+    {
         onConfigJson(GameServerStore.Load().Configuration);
         yield break;
     }
 
-    private void CacheUser(GameServerStore store, string cloudId) {
+    private void CacheUser(GameServerStore store, string cloudId)
+    {
         CachedMe = store.GetPlayer(cloudId);
         CachedFriends = CachedMe != null ? store.GetPlayersExcept(cloudId) : new List<CloudUser>();
     }

@@ -2,7 +2,8 @@
 using System;
 using System.Collections.Generic;
 
-public class CloudCompetition {
+public class CloudCompetition
+{
     public string Id { get; set; }
     public DateTime UtcEndTime { get; set; }
 

@@ -1,5 +1,6 @@
 // Stand-in for the game server's score record: one player's score on a board.
-public class CloudScore {
+public class CloudScore
+{
     public string UserId { get; set; }
     public int Score { get; set; }
 }

@@ -3,10 +3,12 @@
 using System;
 using System.Collections;
 
-public class FacebookClient {
+public class FacebookClient
+{
     public event Action FacebookLogin;
 
-    public FacebookClient(string appId, string appNamespace, string urlSuffix, string redirectUrl, string openGraphVersion) {
+    public FacebookClient(string appId, string appNamespace, string urlSuffix, string redirectUrl, string openGraphVersion)
+    {
     }
 
     public bool IsSessionValid { get; private set; }
@@ -16,13 +18,15 @@ public class FacebookClient {
     /// <summary>
     /// The login dialog answers on the next frame; then the session is valid and FacebookLogin is raised.
     /// </summary>
-    public IEnumerator LoginCr() {
+    public IEnumerator LoginCr()
+    {
         LoginInProgress = true;
         yield return null;
         CachedMe = LocalPlayer();
         IsSessionValid = true;
         LoginInProgress = false;
-        if (FacebookLogin != null) {
+        if (FacebookLogin != null)
+        {
             FacebookLogin();
         }
     }
@@ -30,8 +34,10 @@ public class FacebookClient {
     /// <summary>
     /// Refreshes the cached profile of a valid session.
     /// </summary>
-    public IEnumerator Update() {
-        if (IsSessionValid) {
+    public IEnumerator Update()
+    {
+        if (IsSessionValid)
+        {
             CachedMe = LocalPlayer();
         }
         yield break;
@@ -40,8 +46,10 @@ public class FacebookClient {
     /// <summary>
     /// Keeps the player's best score on the app's Facebook scores board in the server store.
     /// </summary>
-    public void SubmitScore(int score) {
-        if (!IsSessionValid) {
+    public void SubmitScore(int score)
+    {
+        if (!IsSessionValid)
+        {
             return;
         }
         GameServerStore store = GameServerStore.Load();
@@ -52,14 +60,17 @@ public class FacebookClient {
     /// <summary>
     /// The name of the player on this device.
     /// </summary>
-    internal static string LocalPlayerName {
-        get {
+    internal static string LocalPlayerName
+    {
+        get
+        {
             string name = Environment.GetEnvironmentVariable("FACEBOOK_PLAYER_NAME");
             return string.IsNullOrEmpty(name) ? "Player" : name;
         }
     }
 
-    private static FacebookUser LocalPlayer() {
+    private static FacebookUser LocalPlayer()
+    {
         return new FacebookUser("fb-" + LocalPlayerName, LocalPlayerName);
     }
 }

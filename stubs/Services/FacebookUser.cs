@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK's user profile.
-public class FacebookUser {
-    public FacebookUser(string id, string name) {
+public class FacebookUser
+{
+    public FacebookUser(string id, string name)
+    {
         this.Id = id;
         this.Name = name;
     }

@@ -2,27 +2,32 @@
 using System;
 using System.Collections;
 
-public class LeagueManager : CloudCompetitionManager {
+public class LeagueManager : CloudCompetitionManager
+{
     public event Action ActiveLeagueChanged;
 
-    public LeagueManager(int themeId, CloudClient cloudClient) : base("leagues", themeId, cloudClient) {
+    public LeagueManager(int themeId, CloudClient cloudClient) : base("leagues", themeId, cloudClient)
+    {
     }
 
     /// <summary>
     /// Null until the first update.
     /// </summary>
-    public CloudCompetition ActiveLeague {
+    public CloudCompetition ActiveLeague
+    {
         get { return Active; }
     }
 
     /// <summary>
     /// Raises ActiveLeagueChanged when the update brings another league than the one held.
     /// </summary>
-    public IEnumerator UpdateActiveLeagueCr() {
+    public IEnumerator UpdateActiveLeagueCr()
+    {
         CloudCompetition league = FetchActive();
         bool changed = Active == null || Active.Id != league.Id;
         Active = league;
-        if (changed && ActiveLeagueChanged != null) {
+        if (changed && ActiveLeagueChanged != null)
+        {
             ActiveLeagueChanged();
         }
         yield break;

@@ -2,8 +2,10 @@
 // and scheduling an id again replaces the earlier one.
 using System.Collections.Generic;
 
-public static class LocalNotificationManager {
-    public class Notification {
+public static class LocalNotificationManager
+{
+    public class Notification
+    {
         public double WhenEpochSeconds;
         public string AlertBody;
         public string AlertAction;
@@ -12,7 +14,8 @@ public static class LocalNotificationManager {
 
     public static readonly Dictionary<string, Notification> Scheduled = new Dictionary<string, Notification>();
 
-    public static void Schedule(string id, Notification notification) {
+    public static void Schedule(string id, Notification notification)
+    {
         Scheduled[id] = notification;
     }
 }

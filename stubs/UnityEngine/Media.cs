@@ -2,15 +2,18 @@
 // or heard; they keep the state the game reads back, timed by Time.time.
 using System.Collections.Generic;
 
-namespace UnityEngine {
-    public class AnimationClip : Object {
+namespace UnityEngine
+{
+    public class AnimationClip : Object
+    {
         [SerializeField]
         float m_Length;
 
         public float length { get { return this.m_Length; } }
     }
 
-    public sealed class Animation : Behaviour {
+    public sealed class Animation : Behaviour
+    {
         [SerializeField]
         AnimationClip[] m_Animations = new AnimationClip[0];
         [SerializeField]
@@ -20,12 +23,17 @@ namespace UnityEngine {
         public AnimationCullingType cullingType { get { return this.m_CullingType; } set { this.m_CullingType = value; } }
 
         // Clips by name: the serialized ones under their own names, then those added.
-        Dictionary<string, AnimationClip> Clips {
-            get {
-                if (this.clips == null) {
+        Dictionary<string, AnimationClip> Clips
+        {
+            get
+            {
+                if (this.clips == null)
+                {
                     this.clips = new Dictionary<string, AnimationClip>();
-                    foreach (AnimationClip c in this.m_Animations) {
-                        if (c != null) {
+                    foreach (AnimationClip c in this.m_Animations)
+                    {
+                        if (c != null)
+                        {
                             this.clips[c.name] = c;
                         }
                     }
@@ -34,32 +42,38 @@ namespace UnityEngine {
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName) {
+        public void AddClip(AnimationClip clip, string newName)
+        {
             this.Clips[newName] = clip;
         }
 
-        public void RemoveClip(string clipName) {
+        public void RemoveClip(string clipName)
+        {
             this.Clips.Remove(clipName);
         }
 
-        public AnimationClip GetClip(string name) {
+        public AnimationClip GetClip(string name)
+        {
             return this.Clips.TryGetValue(name, out AnimationClip c) ? c : null;
         }
 
         // Nothing is animated; a clip of that name plays.
-        public bool Play(string animation) {
+        public bool Play(string animation)
+        {
             return this.GetClip(animation) != null;
         }
     }
 
-    public class AudioClip : Object {
+    public class AudioClip : Object
+    {
         [SerializeField]
         float m_Length;
 
         public float length { get { return this.m_Length; } }
     }
 
-    public sealed class AudioSource : Behaviour {
+    public sealed class AudioSource : Behaviour
+    {
         [SerializeField]
         AudioClip m_Clip;
         [SerializeField]
@@ -80,9 +94,12 @@ namespace UnityEngine {
         public float pitch { get { return this.m_Pitch; } set { this.m_Pitch = value; } }
 
         // Seconds into the clip.
-        public float time {
-            get {
-                if (!this.playing || this.m_Clip == null) {
+        public float time
+        {
+            get
+            {
+                if (!this.playing || this.m_Clip == null)
+                {
                     return 0f;
                 }
                 float t = (Time.time - this.playStart) * this.m_Pitch;
@@ -90,21 +107,25 @@ namespace UnityEngine {
             }
         }
 
-        public bool isPlaying {
+        public bool isPlaying
+        {
             get { return this.playing && this.m_Clip != null && (this.m_Loop || (Time.time - this.playStart) * this.m_Pitch < this.m_Clip.length); }
         }
 
-        public void Play() {
+        public void Play()
+        {
             this.playing = true;
             this.playStart = Time.time;
         }
 
-        public void Stop() {
+        public void Stop()
+        {
             this.playing = false;
         }
     }
 
-    public sealed class ParticleSystem : Component {
+    public sealed class ParticleSystem : Component
+    {
         bool playing;
         bool paused;
 
@@ -113,28 +134,33 @@ namespace UnityEngine {
 
         public float time { get; set; }
 
-        public bool isPaused {
+        public bool isPaused
+        {
             get { return this.paused; }
         }
 
-        public void Play() {
+        public void Play()
+        {
             this.playing = true;
             this.paused = false;
             this.playCount++;
         }
 
-        public void Stop() {
+        public void Stop()
+        {
             this.playing = false;
             this.paused = false;
             this.time = 0f;
         }
 
-        public void Pause() {
+        public void Pause()
+        {
             this.paused = this.playing;
         }
 
         // Jumps to a time and leaves the system paused there.
-        public void Simulate(float t) {
+        public void Simulate(float t)
+        {
             this.time = t;
             this.playing = true;
             this.paused = true;

@@ -1,15 +1,19 @@
 // Stands in for UnityEngine.Keyframe: one key of an AnimationCurve (tangents are slopes per unit of time).
-namespace UnityEngine {
-    public struct Keyframe {
+namespace UnityEngine
+{
+    public struct Keyframe
+    {
         public float time;
         public float value;
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) {
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
+        {
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent) {
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
             this.time = time;
             this.value = value;
             this.inTangent = inTangent;

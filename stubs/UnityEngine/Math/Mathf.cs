@@ -1,8 +1,10 @@
 // Stands in for UnityEngine.Mathf: float maths helpers with Unity's semantics.
 using System;
 
-namespace UnityEngine {
-    public static class Mathf {
+namespace UnityEngine
+{
+    public static class Mathf
+    {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Epsilon = float.Epsilon;
@@ -24,36 +26,44 @@ namespace UnityEngine {
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
 
-        public static float Clamp(float value, float min, float max) {
+        public static float Clamp(float value, float min, float max)
+        {
             return value < min ? min : (value > max ? max : value);
         }
 
-        public static int Clamp(int value, int min, int max) {
+        public static int Clamp(int value, int min, int max)
+        {
             return value < min ? min : (value > max ? max : value);
         }
 
-        public static float Clamp01(float value) {
+        public static float Clamp01(float value)
+        {
             return Clamp(value, 0f, 1f);
         }
 
-        public static bool Approximately(float a, float b) {
+        public static bool Approximately(float a, float b)
+        {
             return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
 
-        public static float Lerp(float a, float b, float t) {
+        public static float Lerp(float a, float b, float t)
+        {
             return a + (b - a) * Clamp01(t);
         }
 
-        public static float Repeat(float t, float length) {
+        public static float Repeat(float t, float length)
+        {
             return Clamp(t - Floor(t / length) * length, 0f, length);
         }
 
-        public static float PingPong(float t, float length) {
+        public static float PingPong(float t, float length)
+        {
             t = Repeat(t, length * 2f);
             return length - Math.Abs(t - length);
         }
 
-        public static float DeltaAngle(float current, float target) {
+        public static float DeltaAngle(float current, float target)
+        {
             float delta = Repeat(target - current, 360f);
             return delta > 180f ? delta - 360f : delta;
         }

@@ -1,16 +1,21 @@
 // Stands in for UnityEngine.Matrix4x4: a 4x4 transform matrix (mRowColumn fields).
 using System;
 
-namespace UnityEngine {
-    public struct Matrix4x4 {
+namespace UnityEngine
+{
+    public struct Matrix4x4
+    {
         public float m00, m01, m02, m03;
         public float m10, m11, m12, m13;
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
 
-        public float this[int row, int column] {
-            get {
-                switch (row * 4 + column) {
+        public float this[int row, int column]
+        {
+            get
+            {
+                switch (row * 4 + column)
+                {
                     case 0: return this.m00; case 1: return this.m01; case 2: return this.m02; case 3: return this.m03;
                     case 4: return this.m10; case 5: return this.m11; case 6: return this.m12; case 7: return this.m13;
                     case 8: return this.m20; case 9: return this.m21; case 10: return this.m22; case 11: return this.m23;
@@ -18,8 +23,10 @@ namespace UnityEngine {
                     default: throw new IndexOutOfRangeException("Invalid matrix index!");
                 }
             }
-            set {
-                switch (row * 4 + column) {
+            set
+            {
+                switch (row * 4 + column)
+                {
                     case 0: this.m00 = value; break; case 1: this.m01 = value; break; case 2: this.m02 = value; break; case 3: this.m03 = value; break;
                     case 4: this.m10 = value; break; case 5: this.m11 = value; break; case 6: this.m12 = value; break; case 7: this.m13 = value; break;
                     case 8: this.m20 = value; break; case 9: this.m21 = value; break; case 10: this.m22 = value; break; case 11: this.m23 = value; break;
@@ -29,15 +36,18 @@ namespace UnityEngine {
             }
         }
 
-        public static Matrix4x4 identity {
-            get {
+        public static Matrix4x4 identity
+        {
+            get
+            {
                 Matrix4x4 m = new Matrix4x4();
                 m.m00 = m.m11 = m.m22 = m.m33 = 1f;
                 return m;
             }
         }
 
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) {
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
             Vector3 cx = q * new Vector3(s.x, 0f, 0f);
             Vector3 cy = q * new Vector3(0f, s.y, 0f);
             Vector3 cz = q * new Vector3(0f, 0f, s.z);
@@ -49,10 +59,13 @@ namespace UnityEngine {
             return m;
         }
 
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
             Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++) {
-                for (int j = 0; j < 4; j++) {
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
                     r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
                 }
             }

@@ -1,29 +1,36 @@
 // Stands in for UnityEngine.Ray: an origin and a normalized direction.
-namespace UnityEngine {
-    public struct Ray {
+namespace UnityEngine
+{
+    public struct Ray
+    {
         private Vector3 m_Origin;
         private Vector3 m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction) {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
             this.m_Origin = origin;
             this.m_Direction = direction.normalized;
         }
 
-        public Vector3 origin {
+        public Vector3 origin
+        {
             get { return this.m_Origin; }
             set { this.m_Origin = value; }
         }
 
-        public Vector3 direction {
+        public Vector3 direction
+        {
             get { return this.m_Direction; }
             set { this.m_Direction = value.normalized; }
         }
 
-        public Vector3 GetPoint(float distance) {
+        public Vector3 GetPoint(float distance)
+        {
             return this.m_Origin + this.m_Direction * distance;
         }
 
-        public override string ToString() {
+        public override string ToString()
+        {
             return "Origin: " + this.m_Origin + ", Dir: " + this.m_Direction;
         }
     }

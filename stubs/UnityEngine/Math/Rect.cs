@@ -1,21 +1,25 @@
 // Stands in for UnityEngine.Rect: an axis-aligned 2D rectangle from (x, y) with width and height.
 using System.Globalization;
 
-namespace UnityEngine {
-    public struct Rect {
+namespace UnityEngine
+{
+    public struct Rect
+    {
         public float x;
         public float y;
         public float width;
         public float height;
 
-        public Rect(float x, float y, float width, float height) {
+        public Rect(float x, float y, float width, float height)
+        {
             this.x = x;
             this.y = y;
             this.width = width;
             this.height = height;
         }
 
-        public override string ToString() {
+        public override string ToString()
+        {
             return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", this.x, this.y, this.width, this.height);
         }
     }

@@ -2,21 +2,25 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine {
-    public struct Vector3 : IEquatable<Vector3> {
+namespace UnityEngine
+{
+    public struct Vector3 : IEquatable<Vector3>
+    {
         public const float kEpsilon = 1e-5f;
 
         public float x;
         public float y;
         public float z;
 
-        public Vector3(float x, float y, float z) {
+        public Vector3(float x, float y, float z)
+        {
             this.x = x;
             this.y = y;
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0f) {
+        public Vector3(float x, float y) : this(x, y, 0f)
+        {
         }
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
@@ -29,103 +33,128 @@ namespace UnityEngine {
         public float sqrMagnitude { get { return this.x * this.x + this.y * this.y + this.z * this.z; } }
         public float magnitude { get { return (float)Math.Sqrt(this.sqrMagnitude); } }
 
-        public Vector3 normalized {
-            get {
+        public Vector3 normalized
+        {
+            get
+            {
                 float mag = this.magnitude;
                 return mag > kEpsilon ? this / mag : zero;
             }
         }
 
-        public void Normalize() {
+        public void Normalize()
+        {
             this = this.normalized;
         }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
         }
 
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) {
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+        {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
             Vector3 diff = target - current;
             float sqr = diff.sqrMagnitude;
-            if (sqr == 0f || (maxDistanceDelta >= 0f && sqr <= maxDistanceDelta * maxDistanceDelta)) {
+            if (sqr == 0f || (maxDistanceDelta >= 0f && sqr <= maxDistanceDelta * maxDistanceDelta))
+            {
                 return target;
             }
             return current + diff / (float)Math.Sqrt(sqr) * maxDistanceDelta;
         }
 
-        public static float SqrMagnitude(Vector3 v) {
+        public static float SqrMagnitude(Vector3 v)
+        {
             return v.sqrMagnitude;
         }
 
-        public static float Dot(Vector3 a, Vector3 b) {
+        public static float Dot(Vector3 a, Vector3 b)
+        {
             return a.x * b.x + a.y * b.y + a.z * b.z;
         }
 
-        public static Vector3 Cross(Vector3 a, Vector3 b) {
+        public static Vector3 Cross(Vector3 a, Vector3 b)
+        {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) {
+        public static Vector3 Scale(Vector3 a, Vector3 b)
+        {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
 
-        public static Vector3 Min(Vector3 a, Vector3 b) {
+        public static Vector3 Min(Vector3 a, Vector3 b)
+        {
             return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
         }
 
-        public static Vector3 Max(Vector3 a, Vector3 b) {
+        public static Vector3 Max(Vector3 a, Vector3 b)
+        {
             return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) {
+        public static Vector3 operator +(Vector3 a, Vector3 b)
+        {
             return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         }
 
-        public static Vector3 operator -(Vector3 a, Vector3 b) {
+        public static Vector3 operator -(Vector3 a, Vector3 b)
+        {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3 operator -(Vector3 a) {
+        public static Vector3 operator -(Vector3 a)
+        {
             return new Vector3(-a.x, -a.y, -a.z);
         }
 
-        public static Vector3 operator *(Vector3 a, float d) {
+        public static Vector3 operator *(Vector3 a, float d)
+        {
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
-        public static Vector3 operator *(float d, Vector3 a) {
+        public static Vector3 operator *(float d, Vector3 a)
+        {
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
-        public static Vector3 operator /(Vector3 a, float d) {
+        public static Vector3 operator /(Vector3 a, float d)
+        {
             return new Vector3(a.x / d, a.y / d, a.z / d);
         }
 
-        public static bool operator ==(Vector3 a, Vector3 b) {
+        public static bool operator ==(Vector3 a, Vector3 b)
+        {
             return (a - b).sqrMagnitude < kEpsilon * kEpsilon;
         }
 
-        public static bool operator !=(Vector3 a, Vector3 b) {
+        public static bool operator !=(Vector3 a, Vector3 b)
+        {
             return !(a == b);
         }
 
-        public bool Equals(Vector3 other) {
+        public bool Equals(Vector3 other)
+        {
             return this.x.Equals(other.x) && this.y.Equals(other.y) && this.z.Equals(other.z);
         }
 
-        public override bool Equals(object other) {
+        public override bool Equals(object other)
+        {
             return other is Vector3 && this.Equals((Vector3)other);
         }
 
-        public override int GetHashCode() {
+        public override int GetHashCode()
+        {
             return HashCode.Combine(this.x, this.y, this.z);
         }
 
-        public override string ToString() {
+        public override string ToString()
+        {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", this.x, this.y, this.z);
         }
     }
