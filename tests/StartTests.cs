@@ -111,18 +111,19 @@ public class StartTests : GameTest
     public void J19_SyncWaitsWhileARunIsPlayed()
     {
         Game game = Start();
-        ServerConfiguration(1, "GearBox");
+        DailyEventPrize before = game.Director.UserSettings.DailyEvent.CurrentEvent.Prize;
+        ServerConfiguration(1);
 
         Assert.True(Press("Play"));
         ActivityManager.RaiseResume();
         HostScene.RunFrames(10);
         Assert.Equal(Game.State.Playing, game.CurrentState);
-        Assert.Equal(DailyEventPrize.Coins, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
+        Assert.Equal(before, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
 
         // Back at the menu, as the game-over view's Next button leaves the run.
         game.CurrentState = Game.State.MainMenu;
         HostScene.RunFrames(2);
-        Assert.Equal(DailyEventPrize.GearBox, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
+        Assert.Equal(DailyEventPrize.Bucks, game.Director.UserSettings.DailyEvent.CurrentEvent.Prize);
     }
 
     [Fact]
