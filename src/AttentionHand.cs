@@ -68,11 +68,8 @@ public class AttentionHand : MonoBehaviour
     public void Begin(Vector3 source, Vector3 target, bool loopMovement)
     {
         // Moving right mirrors the sprite through the pivot so the hand points in its direction of
-        // travel; the scale is never set back to 1.
-        if (target.x > source.x)
-        {
-            flipPivot.transform.localScale = new Vector3(-1, 1, 1);
-        }
+        // travel.
+        flipPivot.transform.localScale = new Vector3(target.x > source.x ? -1 : 1, 1, 1);
         this.loopMovement = loopMovement;
         // The fiber is manual, so it only advances from this component's Update.
         fiber = new Fiber(Animate(source, target), FiberBucket.Manual);
@@ -103,9 +100,7 @@ public class AttentionHand : MonoBehaviour
             while (time <= duration)
             {
                 float progress = Mathf.Clamp01(time / duration);
-                // Easing uses the field curve, not the movementCurve parameter, so the parameter
-                // has no effect on the motion.
-                float angle = startAngle + (endAngle - startAngle) * this.movementCurve.Evaluate(progress);
+                float angle = startAngle + (endAngle - startAngle) * movementCurve.Evaluate(progress);
                 transform.position = center + new Vector3(Mathf.Sin(angle) * radius, Mathf.Cos(angle) * radius, 0.0f);
                 time += Time.deltaTime;
                 yield return null;

@@ -35,14 +35,18 @@ public class BackgroundEffect : MonoBehaviour
 		{
 			if (behaviours[i] != null)
 			{
-				// Behaviours are only toggled when still present, since children can be destroyed
-				// while the effect lives.
+				// Behaviours, particle systems and animations are only touched when still present,
+				// since children can be destroyed while the effect lives.
 				behaviours[i].enabled = !pause;
 			}
 		}
 
 		for (int i = 0; i < particleSystems.Length; ++i)
 		{
+			if (particleSystems[i] == null)
+			{
+				continue;
+			}
 			if (pause)
 			{
 				particleSystems[i].Pause();
@@ -57,7 +61,10 @@ public class BackgroundEffect : MonoBehaviour
 
 		for (int i = 0; i < animations.Length; ++i)
 		{
-			animations[i].enabled = !pause;
+			if (animations[i] != null)
+			{
+				animations[i].enabled = !pause;
+			}
 		}
 	}
 }

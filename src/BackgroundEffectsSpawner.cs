@@ -270,6 +270,7 @@ public class BackgroundEffectsSpawner : MonoBehaviour
 		{
 			effect.Deinitialize();
 		}
+		this.game.PausedChanged -= HandlePausedChanged;
 	}
 
 	void HandlePausedChanged(Game obj)
@@ -290,7 +291,7 @@ public class BackgroundEffectsSpawner : MonoBehaviour
 		}
 
 		_transform = transform;
-		// The pause handler is attached here and never detached in the code shown.
+		// The pause handler is attached here and detached by Deinitialize.
 		this.game.PausedChanged += HandlePausedChanged;
 	}
 

@@ -63,7 +63,7 @@ public class BoardDefinition : EntityDefinition<BoardDefinition>, ITokenizable
 	}
 	/// <summary>
 	/// Sort order: same currency compares by price; with mixed currencies a coin board sorts before
-	/// a non-coin board.
+	/// a non-coin board, and a free board before one that costs bucks.
 	/// </summary>
 	public int ComparePurchasePrices(BoardDefinition other)
 	{
@@ -79,7 +79,11 @@ public class BoardDefinition : EntityDefinition<BoardDefinition>, ITokenizable
 		{
 			return -1;
 		}
-		return 1;
+		if (other.Price.CoinPrice > 0)
+		{
+			return 1;
+		}
+		return this.Price.BucksPrice.CompareTo(other.Price.BucksPrice);
 	}
 	public float GetModifierValue(Game game, int level)
 	{

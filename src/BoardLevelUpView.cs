@@ -197,8 +197,8 @@ public class BoardLevelUpView : View, IGameView
 		this.boardTotalLabel.text = string.Format("/ {0}%", Mathf.CeilToInt(modifierValue2));
 		// Localisation keys are built from the enum name, e.g. Coin gives "COIN_BONUS" and
 		// "COIN_BONUS_TOTAL".
-		this.bonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpper() + "_BONUS");
-		this.totalBonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpper() + "_BONUS_TOTAL");
+		this.bonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpperInvariant() + "_BONUS");
+		this.totalBonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpperInvariant() + "_BONUS_TOTAL");
 		string categoryID = board.Definition.CategoryID;
 		ThemeTypes themeTypes;
 		if (ThemeLocalizations.TryGetThemeFromID(categoryID, out themeTypes))

@@ -200,6 +200,8 @@ public class BoostMenu : MonoBehaviour
                     num++;
                 }
             }
+            // A video can only grant a boost while one is left unactivated.
+            this.isFreeBoostAvailable = num < this.buttons.Count;
         }
         this.freeBoost.SetActive(this.isFreeBoostAvailable);		
     }

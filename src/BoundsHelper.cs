@@ -168,7 +168,11 @@ public static class BoundsHelper
 		Vector3 vector = Vector3.zero;
 		int amount = 0;
 		BoundsHelper.AddCenter(go.transform, ref vector, ref amount);
-		vector /= (float)amount;
+		// Without renderers the bounds stay empty at the origin.
+		if (amount > 0)
+		{
+			vector /= (float)amount;
+		}
 		Bounds result = new Bounds(vector, Vector3.zero);
 		BoundsHelper.AddBounds(go.transform, ref result);
 		return result;

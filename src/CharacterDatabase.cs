@@ -93,8 +93,9 @@ public class CharacterDatabase : EntityDatabase<CharacterDefinition>
     {
         float value = GetPowerupValueInternal(powerup, game);
 
-        // The bonus comes only from config and is 0 before OnInitialize has run.
-        float powerupDurationBonus = configurationManager != null ? configurationManager.Config.PowerupDurations.GetAdditionalPowerupValue(powerup) : 0;
+        // The bonus comes only from config and is 0 before OnInitialize has run or without a
+        // powerup durations section.
+        float powerupDurationBonus = configurationManager != null && configurationManager.Config.PowerupDurations != null ? configurationManager.Config.PowerupDurations.GetAdditionalPowerupValue(powerup) : 0;
 
         // The bonus is added only while the matching special ability is active. Other powerup
         // types never get it.

@@ -52,6 +52,7 @@ public class CurrencyBar : MonoBehaviour {
         yield return new Fiber.OnExit (delegate () {
             stringBuilder.Length = 0; 
             stringBuilder.AppendWithThousandsSeparatorNoAlloc(dest);  
+            label.text = stringBuilder.ToString();
             label.MarkAsChanged(); 
             
         });
@@ -67,7 +68,7 @@ public class CurrencyBar : MonoBehaviour {
             float value = Mathf.Lerp ((float)source, (float)dest, progress);
             sb.Length = 0;
             sb.AppendWithThousandsSeparatorNoAlloc (Mathf.RoundToInt(value));
-            l.text = string.Empty + (int)value;
+            l.text = sb.ToString();
             l.MarkAsChanged();
             // Runs one more pass after timer passes duration, so the end value is always drawn.
             if (timer <= duration) {

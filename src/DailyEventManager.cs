@@ -83,7 +83,7 @@ public class DailyEventManager
     /// <returns></returns>
     private DailyEventDefinition GetDailyEventFromDayID(int dayID)
     {
-        // An empty list yields null, which SwitchDailyEvent does not guard against.
+        // An empty list yields null, and SwitchDailyEvent then keeps the current event.
         if (configurationManager.Config.DailyEvents.Count == 0)
             return null;
 
@@ -183,7 +183,7 @@ public class DailyEventManager
     /// </summary>
     private void SwitchDailyEvent(DailyEventDefinition dailyEvent)
     {
-        if (currentEvent == null || !currentEvent.Equals(dailyEvent))
+        if (dailyEvent != null && (currentEvent == null || !currentEvent.Equals(dailyEvent)))
         {
             Missions.End();
 

@@ -355,6 +355,8 @@ public class DailyEventTab : MainMenuTab
 
         UpdateBadge();
         endTimer.gameObject.SetActive(game.Director.UserSettings.DailyEvent.HasEndTime);
+        // A claim or a new event redraws the timer, whatever the day count.
+        lastDays = -1;
         UpdateTimer();
 
         // The prize menu moves to the claim position once all missions are complete.

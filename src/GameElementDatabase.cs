@@ -101,12 +101,11 @@ public class GameElementDatabase : MonoBehaviour
 			{
 				using (new BasicProfilerTimer("GameElementDatabase : " + g.Prefab.name + " count : " + g.InitialPoolCount))
 				{
-					// The pool is built before the duplicate check, so a repeated ID still
-					// instantiates its objects, but only the first pool is kept.
-					var pool = new GameElementPool(g.Prefab, forceInitialObjectCount > 0 ? forceInitialObjectCount : g.InitialPoolCount, parentObject);
-
+					// Only the first pool of an ID is built and kept; a repeated ID instantiates
+					// nothing.
 					if (!typeIdToIndex.ContainsKey(g.ID))
 					{
+						var pool = new GameElementPool(g.Prefab, forceInitialObjectCount > 0 ? forceInitialObjectCount : g.InitialPoolCount, parentObject);
 						// the index is the pool's position in objectPools
 						typeIdToIndex.Add(g.ID, objectPools.Count);
 						objectPools.Add(pool);

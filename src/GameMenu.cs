@@ -43,9 +43,15 @@ public class GameMenu : MonoBehaviour {
                     }
                 }
 
-                // The clone copies the template's current state and is initialized like the
-                // template. It starts inactive so it stays hidden until a layer shows it.
+                // The clone copies the template's current state and is initialized and placed
+                // under the UI root like the template. It starts inactive so it stays hidden until
+                // a layer shows it.
                 GameObject prefab = (GameObject)Instantiate(view.gameObject);
+                if (gameMenu.uiRoot != null) {
+                    prefab.transform.parent = gameMenu.uiRoot.transform;
+                    prefab.transform.localScale = Vector3.one;
+                    prefab.transform.localPosition = Vector3.zero;
+                }
                 View newView = prefab.GetComponent<View>();
                 IGameView iGameView = newView as IGameView;
                 if (iGameView != null) {

@@ -394,7 +394,7 @@ public class GameOverView : View, IGameView
         }
 
         var modifierValueOfType = this.game.Director.UserSettings.Boards.GetModifierValueOfType(this.game, boardDef);
-        this.boardBarLabel.text = string.Format("+{0}% {1}", Mathf.CeilToInt(modifierValueOfType), Language.Get(boardDef.boardType.ModifierType.ToString().ToUpper()));
+        this.boardBarLabel.text = string.Format("+{0}% {1}", Mathf.CeilToInt(modifierValueOfType), Language.Get(boardDef.boardType.ModifierType.ToString().ToUpperInvariant()));
         this.boardPivot.localPosition = Vector3.zero;
         this.boardPivot.localRotation = Quaternion.identity;
         this.boardPivot.gameObject.SetActive(true);
@@ -630,8 +630,8 @@ public class GameOverView : View, IGameView
     }
 
     /// <summary>
-    /// nextWasClicked guards against double taps starting two fade-outs. Unlike NextButtonClicked,
-    /// this path leaves board_temp in place.
+    /// nextWasClicked guards against double taps starting two fade-outs. Like NextButtonClicked,
+    /// this path removes board_temp, so the next game over shows only its own board.
     /// </summary>
     public void NextClicked(UIEvent e)
     {
@@ -642,6 +642,12 @@ public class GameOverView : View, IGameView
             if (this.flowFiber != null)
             {
                 this.flowFiber.Terminate();
+            }
+
+            if (this.board_temp != null)
+            {
+                UnityEngine.Object.Destroy(this.board_temp);
+                this.board_temp = null;
             }
 
             // The fade-out runs on the shared pool because flowFiber has just been terminated.

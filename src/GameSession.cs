@@ -199,6 +199,7 @@ public class GameSession
 		StreakScore = 0;
 		GrindScore = 0;
 		grindBonusTimer = 0;
+		grindBonusDuration = 0;
 		// The backing field is set directly so Reset does not raise GrindBonusActiveChanged.
 		grindBonusActive = false;
 		ScoreMultiplier = 1;
@@ -283,11 +284,13 @@ public class GameSession
 					GrindBonusCompleted(this, grindScore);
 				}
 			}
-	        else { grindBonusTimer += Time.deltaTime; }
-	
-	        // Duration keeps growing across repeated grinds until the bonus ends, raising later
-	        // grind amounts.
-	        grindBonusDuration += Time.deltaTime;
+	        else
+	        {
+		        grindBonusTimer += Time.deltaTime;
+		        // Duration keeps growing across repeated grinds until the bonus ends, raising
+		        // later grind amounts.
+		        grindBonusDuration += Time.deltaTime;
+	        }
         }
 	}
 	

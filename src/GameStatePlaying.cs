@@ -1075,6 +1075,13 @@ public class GameStatePlaying : GameState
       }
     };
     game.PausedChanged += handlePause;
+    // Leaving the state mid-flight still unhooks the handler and removes the streaks.
+    yield return new Fibers.Fiber.OnExit(delegate()
+    {
+      game.PausedChanged -= handlePause;
+      if (speedStreaks != null)
+        game.Director.ParticleEffects.superSkateSpeedField.Despawn(speedStreaks);
+    });
     yield return FiberHelper.Compound(
       SuperSkateMoveCamera(moveOffset, 1.0f, AnimationCurve.EaseInOut(0, 0, 1, 1), false),
       FiberAnimations.TimedEvent(0.5f, delegate()
@@ -1346,6 +1353,8 @@ public class GameStatePlaying : GameState
           }
           if (anyButCloud)
             game.Director.GameEventManager.FireEvent(GameEventType.GetScoreWithoutPower, 0, true);
+          else
+            game.Director.GameEventManager.FireEvent(GameEventType.GetScoreWithoutPower, diff);
         }
         else
           game.Director.GameEventManager.FireEvent(GameEventType.GetScoreWithoutPower, diff);

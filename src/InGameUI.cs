@@ -96,7 +96,7 @@ public class InGameUI : View, IGameView
             {
                 builder.Append(' ');
             }
-            builder.Append(Language.Get(game.Player.ActivePowerups[i].powerupType.ToString().ToUpper()));
+            builder.Append(Language.Get(game.Player.ActivePowerups[i].powerupType.ToString().ToUpperInvariant()));
         }
         powerupsLabel.text = builder.ToString();
     }

@@ -166,7 +166,12 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
     /// </summary>
     private void SetOwned(bool isOwned)
     {
-        // A new material is made on every call and the previous one is not destroyed here.
+        // A new material is made on every call; the previous one went with the board that
+        // UpdateVisualBoard replaced, so it is destroyed here.
+        if (material != null)
+        {
+            Destroy(material);
+        }
         material = new Material(isOwned
                                 ? originalShader
                                 : notOwnedShader);
@@ -220,7 +225,7 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
         
         nameLabel.text  = boardDefinition.Name;
         // The percent is rounded up, e.g. 12.1 shows as 13.
-        bonusLabel.text = string.Format("{0}% {1}", Mathf.CeilToInt(value), Language.Get(boardDefinition.boardType.ModifierType.ToString().ToUpper()).ToUpper());
+        bonusLabel.text = string.Format("{0}% {1}", Mathf.CeilToInt(value), Language.Get(boardDefinition.boardType.ModifierType.ToString().ToUpperInvariant()).ToUpper());
         
         if(ThemeLocalizations.TryGetThemeFromID(categoryID, out theme))
         {
@@ -302,7 +307,7 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
 		abilityPivot.SetActive(hasAbility);
 		if(hasAbility)
 		{
-			abilityDescription.text = Language.Get(boardDefinition.ability.ToString().ToUpper());
+			abilityDescription.text = Language.Get(boardDefinition.ability.ToString().ToUpperInvariant());
 		}
     }
 

@@ -38,6 +38,8 @@ public class MainMenuCharacter : MonoBehaviour
 
 	private System.Collections.IEnumerator BuyLogic()
 	{
+		// A move or outfit change that ends the logic early still allows the next buy.
+		yield return new Fibers.Fiber.OnExit(delegate() { isBuying = false; });
 		skinner.skin.animationPlayer.Play(buyAnimation, false, 0, false);
 		skinner.skin.animationPlayer.Play(idle, true, 0, false);
 		// Idle is queued behind the buy clip, so the loop ends once the player moves on to idle.

@@ -84,6 +84,7 @@ public class MainMenuCharactersTab : MainMenuTab
 	
 	protected override void MainMenuExit()
 	{
+		outfitsButton.BadgeChanged -= HandleOutfitsButtonBadgeChanged;
 		game.Director.UserSettings.Missions.MissionComplete -= HandleMissionComplete;
 	}
 
@@ -200,7 +201,7 @@ public class MainMenuCharactersTab : MainMenuTab
 		notPurchasedPivot.SetActive(selectedCharacter == null);
 		if (selectedCharacter == null)
 		{
-			specialAbilityLabel.text = Language.Get(characterDefinition.Ability.ToString().ToUpper());
+			specialAbilityLabel.text = Language.Get(characterDefinition.Ability.ToString().ToUpperInvariant());
 			specialAbilityLabel2.text = specialAbilityLabel.text;
 			abilityDescription.text = Language.Get(characterDefinition.Ability + "_description");
 			genericCharacterPivot.SetActive(true);

@@ -54,6 +54,7 @@ public class MainMenuScoreBoardYes : MonoBehaviour
         endTimer.text = string.Empty;
 
         usersInList = new List<CloudUser>();
+        localUserIndex = -1;
 
         this.virtualScrollList = new VirtualScrollList();
         // The last argument is passed as 1 to the list's Initialize; its meaning is not visible
@@ -218,12 +219,12 @@ public class MainMenuScoreBoardYes : MonoBehaviour
                 if (localUserIndex != -1 && nextPlayerToBeat != null)
                 {
                     // The next player to beat is the entry one higher in score, which sits at the
-                    // next index; the top player has none.
-                    bool showNextPlayerToBeat = localUserIndex < usersInList.Count - 1 && usersInList.Count > 1;
+                    // next index, past the invite placeholder; the top player has none.
+                    int nextPlayerIdx = localUserIndex + 1 == InviteButtonIndex ? localUserIndex + 2 : localUserIndex + 1;
+                    bool showNextPlayerToBeat = nextPlayerIdx < usersInList.Count;
                     nextPlayerToBeat.gameObject.SetActive(showNextPlayerToBeat);
                     if (showNextPlayerToBeat)
                     {
-                        int nextPlayerIdx = localUserIndex + 1;
                         CloudUser userToBeat = usersInList[nextPlayerIdx];
                         nextPlayerToBeat.UpdateUI(userToBeat, GetScoreFunction(userToBeat), game.Director.FacebookClient);
                     }
@@ -271,8 +272,8 @@ public class MainMenuScoreBoardYes : MonoBehaviour
             }
 
             // UsersInList are ordered smallest to
-            // biggest
-            return usersInList.Count - 1 - localUserIndex;
+            // biggest; an invite placeholder above the local user is no player
+            return usersInList.Count - 1 - localUserIndex - (localUserIndex < InviteButtonIndex ? 1 : 0);
         }
     }
 }

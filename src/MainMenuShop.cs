@@ -368,13 +368,12 @@ public class MainMenuShop : MainMenuTab
         }
     }
 
-    // The "next item" is focused upon because its the one after the tab header, which is what we want
+    // The tab header creates no item, so a tab index already points at the tab's first item
     void FocusOnItemIndex(int itemIndex)
     {
-        // Requires a following item, since a tab index points to where its first item starts.
-        if (itemIndex >= 0 && itemIndex < items.Count - 1)
+        if (itemIndex >= 0 && itemIndex < items.Count)
         {
-            MainMenuShopItem item = items[itemIndex + 1];
+            MainMenuShopItem item = items[itemIndex];
             SetScrollToItem(item.gameObject);
         }
     }

@@ -69,8 +69,8 @@ public class MainMenuShopItem : MonoBehaviour
         {
             if (obj == shopItem.Type)
             {
-                // Watch-ad items never refresh from this event; they subscribe in neither OnEnable
-                // nor OnDisable.
+                // Watch-ad items never refresh from this event; once initialized they do not
+                // subscribe in OnEnable.
                 if (obj != ShopItemType.WatchAd)
                 {
                     UpdateUI(this.game);
@@ -112,6 +112,8 @@ public class MainMenuShopItem : MonoBehaviour
     {
         if (shopItem != null && shopItem.Type == ShopItemType.WatchAd)
         {
+            // Enabled before Initialize, a watch-ad row subscribed like any other.
+            ShopItem.ShopItemTypePurchased -= HandleShopItemShopItemTypePurchased;
         }
         else
         {

@@ -67,7 +67,7 @@ public class MissionItem : MonoBehaviour
         MissionDefinition definition = currentMission.Definition;
         // Text keys are named after the objective, e.g. MISSION_COINSSPEND, with {0} the goal and
         // {1} the mission data.
-        descriptionLabel.text = string.Format(Language.Get("MISSION_" + definition.Objective.ToString().ToUpper()), Language.FormatNumber(definition.Goal), definition.Data);
+        descriptionLabel.text = string.Format(Language.Get("MISSION_" + definition.Objective.ToString().ToUpperInvariant()), Language.FormatNumber(definition.Goal), definition.Data);
         progressLabel.text = string.Format("{0}/{1}", Language.FormatNumber(currentMission.Progress), Language.FormatNumber(definition.Goal));
         bool complete = currentMission.IsComplete;
         completedPivot.SetActive(complete);

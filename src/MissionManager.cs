@@ -325,10 +325,12 @@ public class MissionManager
 	{
 		List<MissionDefinition> list = new List<MissionDefinition>();
 		// Loops until candidates exist, clearing completions for every database mission when none
-		// qualify, so a finished cycle starts over. If nothing qualifies even with an empty
-		// completion set (all Order 0, or the evaluator rejects all), this never exits.
+		// qualify, so a finished cycle starts over. If nothing qualifies even with no completion
+		// left to clear (all Order 0, or the evaluator rejects all), no mission is returned.
+		bool cleared;
 		do
 		{
+			cleared = false;
 			list.Clear();
 			AddMissionCandidates(list, database.missions);
 			if (list.Count <= 0)
@@ -338,11 +340,12 @@ public class MissionManager
 					if (CompletedMissions.ContainsKey(mission.ID))
 					{
 						CompletedMissions.Remove(mission.ID);
+						cleared = true;
 					}
 				}
 			}
 		}
-		while (list.Count <= 0);
+		while (list.Count <= 0 && cleared);
 		// Ascending Order after the sort; Insert(0, ...) in AddMissionCandidates reverses database
 		// order, so among equal orders the later database entry wins only if the sort keeps it
 		// first, which List.Sort does not promise.

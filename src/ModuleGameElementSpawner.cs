@@ -347,7 +347,7 @@ public class ModuleGameElementSpawner
 		{
 			if (lastSpawnedModule == null)
 			{
-                lastSpawnedModule = ModuleFeeder(spawnedElements.size);
+                lastSpawnedModule = ModuleFeeder(moduleCounter);
                 CalcModuleBoundingBoxes();
 			}
 			if (lastSpawnedModule == null)
@@ -557,6 +557,7 @@ public class ModuleGameElementSpawner
 		{
 			gameObject = new GameObject();
 			meshFilter = gameObject.AddComponent<MeshFilter>();
+			this.material = material;
 			gameObject.AddComponent<MeshRenderer>().sharedMaterial = material;
 			gameObject.isStatic = true;
 			gameObject.SetActive(false);
@@ -587,7 +588,10 @@ public class ModuleGameElementSpawner
 			}
 			else
 			{
+				// A recycled object may still hold a replacement's materials and rotation.
 				meshFilter.sharedMesh = mesh;
+				gameObject.GetComponent<MeshRenderer>().sharedMaterial = material;
+				transform.localEulerAngles = Vector3.zero;
 			}
 
 			gameObject.SetActive(visible);
@@ -599,8 +603,7 @@ public class ModuleGameElementSpawner
 			{
 				meshFilter.sharedMesh = _replaceObj.GetComponent<MeshFilter>().sharedMesh;
 				gameObject.GetComponent<MeshRenderer>().sharedMaterials = _replaceObj.GetComponent<MeshRenderer>().sharedMaterials;
-				// Replacement meshes are rotated -90 degrees about x. A recycled object keeps that
-				// rotation, because ordinary spawns never reset it.
+				// Replacement meshes are rotated -90 degrees about x; ordinary spawns turn it back.
 				gameObject.transform.localEulerAngles = new Vector3(-90f, 0f, 0f);
 			}
 		}

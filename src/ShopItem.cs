@@ -415,6 +415,7 @@ public class ShopItem
         else {
             int actualCoinPrice = GetActualCoinPrice(game);
             InAppProduct product = GetInAppProduct(game.Director.InAppPurchaseManager);
+            // One payment is taken, in the order the price is shown: store, coins, diamonds.
             if (product != null) {
                 yield return game.Director.InAppPurchaseManager.DoInAppPurchase(product, delegate (InAppPurchaseStatus obj) {
                     success = obj == InAppPurchaseStatus.Succeeded;
@@ -427,7 +428,7 @@ public class ShopItem
                 if (success)
                     PurchaseSucceded(game);
             }
-            if (actualCoinPrice > 0) {
+            else if (actualCoinPrice > 0) {
                 yield return game.Director.InAppPurchaseManager.DoSoftCurrencyPurchase(actualCoinPrice, delegate (object obj) {
                     // A null result object means the currency payment went through.
                     success = obj == null;
@@ -435,7 +436,7 @@ public class ShopItem
                 if (success)
                     PurchaseSucceded(game);
             }
-            if (DiamondPrice > 0) {
+            else if (DiamondPrice > 0) {
                 yield return game.Director.InAppPurchaseManager.DoHardCurrencyPurchase(DiamondPrice, delegate (object obj) {
                     success = obj == null;
                 });

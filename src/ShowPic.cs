@@ -56,14 +56,15 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 			rect.anchoredPosition = new Vector2(dotCount / 2 * 720, -30);
 		sRect = transform.GetComponent<ScrollRect>();
 
-		// Evenly spaced normalized stops, e.g. 3 pages give 0, 0.5, 1. Grid needs at least one
-		// child for dot 0.
+		// Evenly spaced normalized stops, e.g. 3 pages give 0, 0.5, 1, and one page gives 0 alone.
+		// Grid needs at least one child for dot 0.
 		page.Add (0f);  //起始点位置
 		for (int i = 1; i < dotCount-1; i++) {
 			float v = i / (dotCount - 1f);
 			page.Add(v);
 		}
-		page.Add (1f);
+		if (dotCount > 1)
+			page.Add (1f);
 
 		index_dot[0].transform.Find("dot").gameObject.SetActive(true);
 	}
@@ -105,14 +106,17 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	// 定时自动滚动
 	void UpdateAutoMove()
 	{
-		// The index wraps after 2 and only dots 0-2 are cleared, so the step assumes three pages.
-		if (Time.time - last_time > 3) {
+		// The index wraps after the last page. A drag holds the timer, so the step waits a full 3
+		// seconds after it.
+		if (isDrag)
+			last_time = Time.time;
+		else if (Time.time - last_time > 3) {
 			last_time = Time.time;
 			index ++;
-			if(index > 2)
+			if(index >= dotCount)
 				index = 0;
 			
-			for(int i = 0;i < 3;i++)
+			for(int i = 0;i < dotCount;i++)
 			{
 				index_dot[i].transform.Find("dot").gameObject.SetActive(false);
 			}
@@ -126,10 +130,10 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		while (true) {
 						yield return new WaitForSeconds (3);
 						index ++;
-						if (index > 2)
+						if (index >= dotCount)
 								index = 0;
 	
-				for(int i = 0;i < 3;i++)
+				for(int i = 0;i < dotCount;i++)
 				{
 					index_dot[i].transform.Find("dot").gameObject.SetActive(false);
 				}

@@ -51,13 +51,14 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 			rect.anchoredPosition = new Vector2(dotCount / 2 * 430, 100);
 		sRect = transform.GetComponent<ScrollRect>();
 		
-		// Stops are the same as in ShowPic: 3 pages give 0, 0.5, 1.
+		// Stops are the same as in ShowPic: 3 pages give 0, 0.5, 1, and one page gives 0 alone.
 		page.Add (0f);  //起始点位置
 		for (int i = 1; i < dotCount-1; i++) {
 			float v = i / (dotCount - 1f);
 			page.Add(v);
 		}
-		page.Add (1f);
+		if (dotCount > 1)
+			page.Add (1f);
 		
 		index_dot[0].transform.Find("dot").gameObject.SetActive(true);
 	}
@@ -102,13 +103,16 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	{
 		while (true) {
 			yield return new WaitForSeconds (3);
+			// A drag in progress keeps its page; the next tick comes 3 seconds later.
+			if (isDrag)
+				continue;
 			index ++;
-			// The index wraps after 2 and only three dots are reset, so three pages are assumed.
-			if (index > 2)
+			// The index wraps after the last page.
+			if (index >= dotCount)
 				index = 0;
 			
 
-			for(int i = 0;i < 3;i++)
+			for(int i = 0;i < dotCount;i++)
 			{
 				index_dot[i].transform.Find("dot").gameObject.SetActive(false);
 			}

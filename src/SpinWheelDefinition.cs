@@ -23,11 +23,12 @@ public class SpinWheelDefinition
 	
 	/// <summary>
 	/// Fallback wheel costing 1000 coins with one blank slot paying 1000 to 5000 coins; it has no
-	/// BoardSlots, so its board category must stay as the caller passes it.
+	/// BoardSlots, and its board category is the one the caller passes.
 	/// </summary>
 	public static SpinWheelDefinition CreateDefaultWheel(string boardCategory)
 	{
 		SpinWheelDefinition spinWheel = new SpinWheelDefinition();
+		spinWheel.BoardCategory = boardCategory;
 		
 		PriceDefinition priceDefinition = new PriceDefinition();
 		priceDefinition.NormalCoinPrice = 1000;

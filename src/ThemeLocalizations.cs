@@ -25,6 +25,6 @@ public static class ThemeLocalizations
     /// </summary>
     public static string GetName(ThemeTypes theme)
     {
-        return Language.Get("THEME_" + theme.ToString().ToUpper());
+        return Language.Get("THEME_" + theme.ToString().ToUpperInvariant());
     }
 }

@@ -182,10 +182,10 @@ public class TravelWorld : MonoBehaviour
 
             int characterProgress = ( character.EndRank - character.StartRank ) - character.Themes.Count - 1;
 
-            // A character counts as unlocked once progress reaches its StartRank plus the steps of
-            // all earlier characters.
+            // A character counts as unlocked once progress reaches its node, after the steps of all
+            // earlier characters, where GetMission offers to buy it.
             if (character == characterToTest)
-                return progress >= character.StartRank + accumulativeProgress;
+                return progress >= accumulativeProgress;
 
             accumulativeProgress += characterProgress;
         }

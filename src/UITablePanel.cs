@@ -304,6 +304,8 @@ public class UITablePanel : UIContainer
 				if (si != null)
 				{
 					var background = (UITableSection)Instantiate(sectionBackground);
+					// Start hid the template, so its copies are shown here.
+					background.gameObject.SetActiveRecursively(true);
 					
 					if (background.rightButton != null)
 					{
@@ -411,8 +413,13 @@ public class UITablePanel : UIContainer
 			
 			if (!dragging)
 			{
-				// While not dragging, the fling decays by 2% a frame and moves the target.
+				// While not dragging, the fling decays by 2% a frame and moves the target; below a
+				// hundredth of a unit a frame it has stopped.
 				speed *= 0.98f;
+				if (Mathf.Abs(speed) < 0.01f)
+				{
+					speed = 0.0f;
+				}
 				wantedOffset += speed;
 			}
 			
@@ -598,6 +605,7 @@ public class UITablePanel : UIContainer
 	
 	public class SectionInfo
 	{
+		public int section;
 		public string title;
 		public bool buttonActive;
 		public float startOffset;

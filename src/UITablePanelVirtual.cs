@@ -160,7 +160,8 @@ public class UITablePanelVirtual : UIScrollablePanelBase
 				
 				for (var r = firstRow; r < section.numRows; r++)
 				{
-					var path = new UITablePanel.IndexPath(s_, r);
+					// Sections without rows are not listed, so the path takes the data's section.
+					var path = new UITablePanel.IndexPath(section.section, r);
 					
 					var row = Data.CreateRowForIndexPath(path);
 					
@@ -273,6 +274,7 @@ public class UITablePanelVirtual : UIScrollablePanelBase
 				
 				if (sectionInfo != null)
 				{
+					sectionInfo.section = s;
 					sectionInfo.startOffset = yOffset;
 					sectionInfo.numRows = numRows;
 

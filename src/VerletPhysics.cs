@@ -118,6 +118,7 @@ public class VerletPhysics
 
             dist.x *= invm;
             dist.y *= invm;
+            dist.z *= invm;
 
             // e is half the stretch because each enabled end moves by it. For example, rest 1,
             // length 1.4 and elasticity 1 give e = 0.2, and both ends move 0.2 inward. With one
@@ -146,6 +147,7 @@ public class VerletPhysics
             float invm = 1.0f/m;
             dist.x *= invm;
             dist.y *= invm;
+            dist.z *= invm;
 
             // The lighter point moves more. With masses 1 and 3, A takes 0.75 of delta and B takes
             // 0.25. The total mass must not be zero.

@@ -50,7 +50,7 @@ public class ViewFadeAnimatorAsset : ScriptableObject {
 
                 case AnimationType.Alpha:
                     // Components are checked in order: UISprite, then TextureQuad, then UILabel.
-                    // If none of them is found, the enumerator stays null.
+                    // If none of them is found, the enumerator stays null and nothing animates.
                     UISprite sprite = transform.GetComponent<UISprite>();
                     if (sprite == null) {
                         TextureQuad textureQuad = transform.GetComponent<TextureQuad>();
@@ -75,6 +75,9 @@ public class ViewFadeAnimatorAsset : ScriptableObject {
                 case AnimationType.ShowHide:
                     enumerator = this.ShowHide(transform, this.Curve);
                     break;
+            }
+            if (enumerator == null) {
+                return null;
             }
             // Advanced once at once so the animation's first frame is applied before any delay.
             enumerator.MoveNext();

@@ -229,6 +229,12 @@ public class CharacterBoardTests : GameTest
         Assert.Equal("d", manager.CreateMission().ID);
         Assert.Equal("a", manager.CreateMission().ID);
         Assert.Equal("c", manager.CreateMission().ID);
+
+        // Once every mission left is active or rejected, even with the completions cleared, the
+        // call returns no mission.
+        var next = System.Threading.Tasks.Task.Run(() => manager.CreateMission());
+        Assert.True(next.Wait(5000));
+        Assert.Null(next.Result);
     }
 
     [Fact]

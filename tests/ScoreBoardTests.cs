@@ -127,6 +127,16 @@ public class ScoreBoardTests : GameTest
         Assert.Contains("NextToBeat: Anna\n  Score: 1,200", screen);
         Assert.Contains("EndTimer: Ends in 7 days", screen);
 
+        // An invite slot between the player and the next friend up is no player to beat or to
+        // count in the player's placement.
+        MainMenuScoreBoardYes board = game.GameMenu.GetView<MainMenuView>().GetComponentsInChildren<MainMenuScoreBoardYes>(true)[0];
+        board.InviteButtonPositionFromTop = 1;
+        ReopenScoreBoard();
+        Assert.Contains("NextToBeat: Anna\n  Score: 1,200", HostScene.Screen());
+        Assert.Equal(1, board.LocalUserPlacement);
+        Assert.Empty(UnityEngine.EngineLoop.Exceptions);
+        board.InviteButtonPositionFromTop = -1;
+
         // On top, nobody is left to beat.
         game.Director.TournamentManager.SubmitScore(5000);
         ReopenScoreBoard();

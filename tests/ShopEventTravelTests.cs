@@ -145,9 +145,15 @@ public class ShopEventTravelTests : GameTest
     [Fact]
     public void StoreItemsCreditOnlyWhenPaid()
     {
+        ServerConfiguration(c => c["shopItems"][9]["CoinPrice"] = 100);
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
         Assert.True(Press("Shop"));
+
+        // A store item with a coin price too is paid in the store alone: unpaid, no coins go.
+        Assert.True(PressShopItem(game, "Handful of bucks"));
+        HostScene.RunFrames(2);
+        Assert.Equal((1000, 5), (settings.Currency.Coins, settings.Currency.Diamonds));
 
         Assert.True(PressShopItem(game, "Remove ads"));
         HostScene.RunFrames(2);
@@ -252,9 +258,12 @@ public class ShopEventTravelTests : GameTest
         HostScene.RunFrames(40);
         Assert.Contains("Name: Feng\n  Bucks: 3\n  Bucks: 25\n  Name: Mila\n  Locked: Locked", HostScene.Screen());
 
-        // At the end of Feng's stretch Mila is offered; buying leads to her on the characters tab.
+        // At the end of Feng's stretch Mila is offered, also where her ranks go on from Feng's;
+        // buying leads to her on the characters tab.
         EditSave(s => s["travel"]["progress"] = 7);
         game = Start();
+        TravelCharacter mila = game.GameMenu.GetView<MainMenuView>().GetComponentsInChildren<TravelWorld>(true)[0].Characters[1];
+        (mila.StartRank, mila.EndRank) = (10, 20);
         Assert.True(Press("Travel"));
         HostScene.RunFrames(40);
         Assert.True(Press("BuyCharacter"));
@@ -291,6 +300,16 @@ public class ShopEventTravelTests : GameTest
         game = Start();
         Assert.Equal(750, game.Director.UserSettings.Currency.Coins);
         Assert.True(game.Director.UserSettings.Boosts.Entities.TrueForAll(b => b.Amount == 0));
+
+        // With every boost in stock and on, a video has nothing left to give: no free boost.
+        foreach (ShopItemType type in new[] { ShopItemType.Headstart, ShopItemType.Shield, ShopItemType.FinalBlast })
+        {
+            game.Director.UserSettings.Boosts.AddAmountFromShopItemType(type, 1);
+        }
+        game.Director.UserSettings.TutorialActive = false;
+        Assert.True(Press("Play"));
+        RunUntil(() => game.GameMenu.OverlayViews.ActiveView is BoostView);
+        Assert.False(HostScene.Press("FreeBoost"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -372,6 +391,13 @@ public class ShopEventTravelTests : GameTest
         daily = game.Director.UserSettings.DailyEvent;
         Assert.Equal(DailyEventPrize.GearBox, daily.CurrentEvent.Prize);
         Assert.True(daily.PrizeClaimed);
+
+        // A configuration that lists no events keeps the event the player has.
+        ServerConfiguration(c => c["dailyEvents"] = new JsonArray());
+        game = Start();
+        Assert.Empty(game.Director.ConfigurationManager.Config.DailyEvents);
+        Assert.NotNull(game.Director.UserSettings.DailyEvent.CurrentEvent);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -398,7 +424,12 @@ public class ShopEventTravelTests : GameTest
         Assert.Same(mila, settings.Tokens.TokenPickedUp);
         Assert.Contains("Daily: Daily\n  Badge: !", HostScene.Screen());
         Assert.True(Press("Daily"));
-        Assert.IsType<MessageBoxView>(game.GameMenu.OverlayViews.ActiveView);
+        MessageBoxView message = Assert.IsType<MessageBoxView>(game.GameMenu.OverlayViews.ActiveView);
+        // A second message box while this one shows is a copy, placed under the UI root too.
+        MessageBoxView copy = game.GameMenu.OverlayViews.PushView<MessageBoxView>();
+        Assert.NotSame(message, copy);
+        Assert.Same(message.transform.parent, copy.transform.parent);
+        game.GameMenu.OverlayViews.PopView();
         Assert.True(Press("Button0"));
         Assert.Contains("ClaimPrize: Claim", HostScene.Screen());
 

@@ -51,10 +51,13 @@ public class ToolsAndPartsTests : GameTest
         return child;
     }
 
-    // A table's data: one section of thirty rows, from the virtual table's pool when there is one.
+    // A table's data: one section of thirty rows, after an empty one when emptyFirst, from the
+    // virtual table's pool when there is one.
     class TableRows : MonoBehaviour, UITablePanel.ITableData
     {
         public UITablePanelVirtual pool;
+        public bool emptyFirst;
+        public UITablePanel.SectionInfo info;
         public List<UITableRow> made = new List<UITableRow>();
 
         public UITableRow CreateRowForIndexPath(UITablePanel.IndexPath path)
@@ -64,9 +67,9 @@ public class ToolsAndPartsTests : GameTest
         }
 
         public UITableRow CreateRowForSectionHeader(int section) => null;
-        public int GetNumberOfRows(int section) => 30;
-        public int GetNumberOfSections() => 1;
-        public UITablePanel.SectionInfo GetSectionInfo(int section) => null;
+        public int GetNumberOfRows(int section) => this.emptyFirst && section == 0 ? 0 : 30;
+        public int GetNumberOfSections() => this.emptyFirst ? 2 : 1;
+        public UITablePanel.SectionInfo GetSectionInfo(int section) => this.info;
     }
 
     [Fact]
@@ -136,6 +139,20 @@ public class ToolsAndPartsTests : GameTest
         Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
         games.OpenMoreGame();
         Assert.True(games.moreGameObj.activeInHierarchy && !games.quitGameObj.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+
+        // The banners turn through as many pages as they have: four here, two on the quit panel.
+        EngineLoop.Reset();
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MoreGames/MoreGames"));
+        games = MoreGames.Instance;
+        Transform grid = games.moreGameObj.transform.Find("Banners/Grid");
+        ((GameObject)UnityEngine.Object.Instantiate(grid.GetChild(0).gameObject)).transform.parent = grid;
+        HostScene.RunFrames(280);
+        Assert.True(dot(games.moreGameObj.transform.Find("Banners"), 3));
+        UnityEngine.Object.DestroyImmediate(games.quitGameObj.transform.Find("Banners/Grid").GetChild(2).gameObject);
+        games.OpenQuitGame();
+        HostScene.RunFrames(190);
+        Assert.True(dot(games.quitGameObj.transform.Find("Banners"), 0));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -306,6 +323,8 @@ public class ToolsAndPartsTests : GameTest
             t.rowHeight = 2;
             t.dataProvider = rows.gameObject;
             t.refreshRow = refresh;
+            t.sectionBackground = new GameObject("Background").AddComponent<UITableSection>();
+            t.sectionBackground.titleLabel = Child<UILabel>(t.sectionBackground, "Title");
         });
         var events = new List<string>();
         table.Clicked += path => events.Add(path.ToString());
@@ -334,6 +353,10 @@ public class ToolsAndPartsTests : GameTest
         Assert.True(inner.localPosition.y > 25f);
         HostScene.RunFrames(120);
         Assert.Equal(40f, inner.localPosition.y, 1);
+        // Once it has come to rest, a tap is a click again.
+        table.OnPress(true);
+        table.OnReleaseAtPos(Vector2.zero);
+        Assert.Equal(new[] { "[-1,-1]", "[0,3]", "[-1,-1]" }, events);
 
         // Pulled down from the top: pull, release to refresh, refreshing; meanwhile the list rests
         // pulled down by the refresh row's height.
@@ -348,12 +371,20 @@ public class ToolsAndPartsTests : GameTest
         HostScene.RunFrames(1);
         Assert.Equal("Release to refresh...", refresh.label.text);
         table.OnReleaseAtPos(Vector2.zero);
-        Assert.Equal("refresh", events[2]);
+        Assert.Equal("refresh", events[3]);
         Assert.True(refresh.label.text == "Refreshing..." && refresh.indicator.gameObject.activeSelf);
         HostScene.RunFrames(60);
         Assert.Equal(-4f, inner.localPosition.y, 1);
         table.Reload();
         Assert.Equal(UITableRefreshRow.VisualState.None, refresh.State);
+
+        // A section with its info gets a copy of the background, which Start hid, shown and titled.
+        rows.info = new UITablePanel.SectionInfo { title = "Friends" };
+        table.Reload();
+        HostScene.RunFrames(1);
+        UITableSection section = inner.Find("Section0").GetComponent<UITableSection>();
+        Assert.True(section.gameObject.activeInHierarchy && section.titleLabel.gameObject.activeSelf);
+        Assert.Equal("Friends", section.titleLabel.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -385,6 +416,12 @@ public class ToolsAndPartsTests : GameTest
         Assert.Equal(9f, shown[0].transform.localPosition.y + 40f);
         Assert.Equal(12, rows.pool.GetTotalRowsInPool());
         Assert.False(template.gameObject.activeSelf);
+
+        // An empty section is left out; the rows shown are asked for by the data's own section.
+        rows.emptyFirst = true;
+        rows.pool.Reload();
+        Assert.Equal(7, rows.pool.ActiveRows.Count);
+        Assert.All(rows.pool.ActiveRows, row => Assert.Equal(1, row.indexPath.section));
     }
 
     [Fact]
