@@ -40,8 +40,7 @@ public class BoardBoughtView : View, IGameView
 		// The share button is created here on demand, so Initialize must run before Show uses the
 		// instance.
 		this.shareButton.DisableAutomaticInstanceCreation = true;
-		ShareButton instanceAs = this.shareButton.GetInstanceAs<ShareButton>();
-		instanceAs.Initialize(this.game);
+		this.shareButton.GetInstanceAs<ShareButton>().Initialize(this.game);
 	}
 	public void Show(Board board)
 	{
@@ -74,9 +73,9 @@ public class BoardBoughtView : View, IGameView
 			// Coin price wins when set; otherwise the bucks price is used, and the reward is 10%
 			// of it, e.g. 250 coins gives 25.
 			bool useCoins = board.Definition.Price.CoinPrice > 0;
-			int num = (!useCoins) ? board.Definition.Price.BucksPrice : board.Definition.Price.CoinPrice;
-			num = Mathf.RoundToInt((float)num * 0.1f);
-			this.shareButton.GetInstanceAs<ShareButton>().Refresh(num, useCoins, (SocialSharingHelper.ServiceType serviceType, Action<bool> didShareCallback) => SocialSharingHelper.PostPurchaseBoardStory(this.game, board, serviceType, didShareCallback), true);
+			int price = (!useCoins) ? board.Definition.Price.BucksPrice : board.Definition.Price.CoinPrice;
+			int shareReward = Mathf.RoundToInt(price * 0.1f);
+			this.shareButton.GetInstanceAs<ShareButton>().Refresh(shareReward, useCoins, (SocialSharingHelper.ServiceType serviceType, Action<bool> didShareCallback) => SocialSharingHelper.PostPurchaseBoardStory(this.game, board, serviceType, didShareCallback), true);
 		}
 		// Runs after the share button is refreshed so controller navigation groups include it.
 		ControllerInputManager.Instance.RefreshGroups();

@@ -44,15 +44,15 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 	/// </summary>
 	public int BoardsInCategory(string categoryID)
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < this.entities.Count; i++)
 		{
 			if (this.entities[i].CategoryID == categoryID)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 	public void BuyBoard(Game game, BoardDefinition boardDefinition, Action<bool> callback)
 	{
@@ -117,28 +117,28 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 	/// </summary>
 	public int CountBoardsOfType(BoardDefinition boardDefinition)
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < this.entities.Count; i++)
 		{
 			if (boardDefinition.boardType.Name == this.entities[i].boardType.Name)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 	/// <summary>
 	/// The "Newbie" category is always counted in addition to the owned themes.
 	/// </summary>
 	public int CountTotalNumberOfBoardsInUnlockedThemes(TravelManager travelManager)
 	{
-		int num = 0;
-		num += this.BoardsInCategory("Newbie");
+		int count = 0;
+		count += this.BoardsInCategory("Newbie");
 		for (int i = 0; i < travelManager.ThemesOwned.Count; i++)
 		{
-			num += this.BoardsInCategory(travelManager.ThemesOwned[i]);
+			count += this.BoardsInCategory(travelManager.ThemesOwned[i]);
 		}
-		return num;
+		return count;
 	}
 	public BoardDefinition FindBoardDefinitionWithPartialInAppId(string id)
 	{
@@ -191,15 +191,15 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 	}
 	public List<BoardDefinition> GetBoardsInCategory(string categoryID)
 	{
-		List<BoardDefinition> list = new List<BoardDefinition>();
+		List<BoardDefinition> boards = new List<BoardDefinition>();
 		for (int i = 0; i < this.entities.Count; i++)
 		{
 			if (this.entities[i].CategoryID == categoryID)
 			{
-				list.Add(this.entities[i]);
+				boards.Add(this.entities[i]);
 			}
 		}
-		return list;
+		return boards;
 	}
 	public float GetDeltaValue(PowerupType powerup)
 	{
@@ -211,39 +211,37 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 	/// </summary>
 	public BoardDefinition GetFirstBoardOfClass(BoardManager boardManager, BoardDefinition.BoardClass boardClass)
 	{
-		List<BoardDefinition> list = new List<BoardDefinition>();
+		List<BoardDefinition> boards = new List<BoardDefinition>();
 		for (int i = 0; i < this.entities.Count; i++)
 		{
 			if (this.entities[i].boardClass == boardClass)
 			{
-				list.Add(this.entities[i]);
+				boards.Add(this.entities[i]);
 			}
 		}
-		if (list.Count == 0)
+		if (boards.Count == 0)
 		{
 			return null;
 		}
-		if (list.Count > 1)
+		if (boards.Count > 1)
 		{
-			list.Sort(delegate(BoardDefinition a, BoardDefinition b)
+			boards.Sort(delegate(BoardDefinition a, BoardDefinition b)
 			{
-				Board entityFromDefinition = boardManager.GetEntityFromDefinition(a);
-				Board entityFromDefinition2 = boardManager.GetEntityFromDefinition(b);
-				bool flag = entityFromDefinition != null;
-				bool flag2 = entityFromDefinition2 != null;
-				if (flag == flag2)
+				bool ownsA = boardManager.GetEntityFromDefinition(a) != null;
+				bool ownsB = boardManager.GetEntityFromDefinition(b) != null;
+				if (ownsA == ownsB)
 				{
 					// Arguments are swapped for owned boards, reversing the price order.
-					return (!flag) ? a.ComparePurchasePrices(b) : b.ComparePurchasePrices(a);
+					return (!ownsA) ? a.ComparePurchasePrices(b) : b.ComparePurchasePrices(a);
 				}
-				if (flag)
+				if (ownsA)
 				{
 					return -1;
 				}
 				return 1;
 			});
 		}
-		return list[0];
+		return boards[0];
 	}
 	public Vector2 GetMinMaxPowerupValue(PowerupType powerUpType)
 	{
@@ -255,15 +253,15 @@ public class BoardDatabase : EntityDatabase<BoardDefinition>
 	/// </summary>
 	public float GetModifierTotalOfType(Game game, BoardDefinition boardDefinition, int maxLevel = 24)
 	{
-		float num = 0f;
+		float total = 0f;
 		for (int i = 0; i < this.entities.Count; i++)
 		{
 			if (this.entities[i].boardType.Name == boardDefinition.boardType.Name)
 			{
-				num += this.entities[i].GetModifierValue(game, maxLevel);
+				total += this.entities[i].GetModifierValue(game, maxLevel);
 			}
 		}
-		return num;
+		return total;
 	}
 	public int GetOrder(PowerupType powerup)
 	{

@@ -88,17 +88,17 @@ public class BoardDefinition : EntityDefinition<BoardDefinition>, ITokenizable
 	public float GetModifierValue(Game game, int level)
 	{
 		// Linear in level, e.g. start 5, delta 0.5 and level 4 gives 7.
-		float num = this.startingValue + (float)level * this.deltaValue;
+		float value = this.startingValue + level * this.deltaValue;
 		if (this.ability == SpecialAbility.FriendX10 && game.Director.FacebookClient.IsSessionValid)
 		{
 			List<CloudUser> cachedFriends = game.Director.CloudClient.CachedFriends;
 			if (cachedFriends != null)
 			{
 				// Adds 10 per cached friend, e.g. 12 friends add 120.
-				num += (float)cachedFriends.Count * 10f;
+				value += cachedFriends.Count * 10f;
 			}
 		}
-		return num;
+		return value;
 	}
 	public string GetOpenGraphObjectId()
 	{

@@ -63,7 +63,7 @@ public class BoardLevelUpView : View, IGameView
 		{
 			// Clamped so the last frame, where timer passes duration, shows exactly dest.
 			float progress = Mathf.Clamp01(timer / duration);
-			float value = Mathf.Lerp((float)source, (float)dest, progress);
+			float value = Mathf.Lerp(source, dest, progress);
 			int intValue = Mathf.RoundToInt(value);
 			label.text = intValue + "%";
 			if (timer > duration)
@@ -128,8 +128,8 @@ public class BoardLevelUpView : View, IGameView
 		yield return FiberHelper.RunParallel(enums);
 		// Replaces the rounded animated value with the exact float value.
 		this.typeValueLabel.text = totalDest + "%";
-		float dandu_Dest = board.Definition.GetModifierValue(this.game, board.Level);
-		this.boardValueLabel.text = dandu_Dest + "%";
+		float boardValue = board.Definition.GetModifierValue(this.game, board.Level);
+		this.boardValueLabel.text = boardValue + "%";
 		yield break;
 	}
 	public void Initialize(GameMenu gameMenu)
@@ -191,19 +191,18 @@ public class BoardLevelUpView : View, IGameView
 		}
 		this.boardObject.gameObject.SetActive(true);
 		this.boardNameLabel.text = board.Definition.Name;
-		float modifierValue = board.Definition.GetModifierValue(this.game, board.Level);
 		// Level 24 is used as the maximum, matching GetModifierTotalOfType's default.
-		float modifierValue2 = board.Definition.GetModifierValue(this.game, 24);
-		this.boardTotalLabel.text = string.Format("/ {0}%", Mathf.CeilToInt(modifierValue2));
+		float maxModifierValue = board.Definition.GetModifierValue(this.game, 24);
+		this.boardTotalLabel.text = string.Format("/ {0}%", Mathf.CeilToInt(maxModifierValue));
 		// Localisation keys are built from the enum name, e.g. Coin gives "COIN_BONUS" and
 		// "COIN_BONUS_TOTAL".
 		this.bonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpperInvariant() + "_BONUS");
 		this.totalBonusLabel.text = NGUILocalization.Get(board.Definition.boardType.ModifierType.ToString().ToUpperInvariant() + "_BONUS_TOTAL");
 		string categoryID = board.Definition.CategoryID;
-		ThemeTypes themeTypes;
-		if (ThemeLocalizations.TryGetThemeFromID(categoryID, out themeTypes))
+		ThemeTypes theme;
+		if (ThemeLocalizations.TryGetThemeFromID(categoryID, out theme))
 		{
-			this.categoryName.text = ThemeLocalizations.GetName(themeTypes);
+			this.categoryName.text = ThemeLocalizations.GetName(theme);
 		}
 		else
 		{
@@ -212,24 +211,23 @@ public class BoardLevelUpView : View, IGameView
 		this.CenterLabels(this.boardValueLabel, this.boardTotalLabel);
 		// A type with only one board is a special board: show its ability text instead of type
 		// totals.
-		bool flag = this.game.Director.boardDatabase.CountBoardsOfType(board.Definition) > 1;
-		this.normalPivot.SetActive(flag);
-		this.specialPivot.SetActive(!flag);
-		if (!flag)
+		bool isTypeShared = this.game.Director.boardDatabase.CountBoardsOfType(board.Definition) > 1;
+		this.normalPivot.SetActive(isTypeShared);
+		this.specialPivot.SetActive(!isTypeShared);
+		if (!isTypeShared)
 		{
 			this.specialAbilityLabel.text = this.game.Director.boardDatabase.GetAbilityData(board.Definition.ability).Description;
 		}
 		else
 		{
-			float modifierValueOfType = this.game.Director.UserSettings.Boards.GetModifierValueOfType(this.game, board.Definition);
 			float modifierTotalOfType = this.game.Director.boardDatabase.GetModifierTotalOfType(this.game, board.Definition, 24);
 			this.typeTotalLabel.text = string.Format("/ {0}%", Mathf.CeilToInt(modifierTotalOfType));
 			this.CenterLabels(this.typeValueLabel, this.typeTotalLabel);
 		}
 		this.flowFiber.Start(this.FlowLogic(board, 1f));
 		// Share reward is 10% of the upgrade price in coins, e.g. 1500 gives 150.
-		int num = Mathf.RoundToInt((float)upgradePrice * 0.1f);
-		this.shareButton.GetInstanceAs<ShareButton>().Refresh(num, true, (SocialSharingHelper.ServiceType service, Action<bool> didShareCallback) => SocialSharingHelper.PostUpgradeBoardStory(this.game, board, service, didShareCallback), false);
+		int shareReward = Mathf.RoundToInt(upgradePrice * 0.1f);
+		this.shareButton.GetInstanceAs<ShareButton>().Refresh(shareReward, true, (SocialSharingHelper.ServiceType service, Action<bool> didShareCallback) => SocialSharingHelper.PostUpgradeBoardStory(this.game, board, service, didShareCallback), false);
 		ControllerInputManager.Instance.RefreshGroups();
 		this.background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TabToContinueState.Left);
 	}

@@ -23,10 +23,10 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         BoardDatabase boardDatabase, TravelManager travelManager
     )
     {
-        int num =
+        int boardCount =
             boardDatabase.CountTotalNumberOfBoardsInUnlockedThemes (	travelManager);
 
-        return this.NumberOfMaxedOutBoardsInUnlockedThemes (boardDatabase, travelManager) == num;
+        return this.NumberOfMaxedOutBoardsInUnlockedThemes (boardDatabase, travelManager) == boardCount;
     }
 
     /// <summary>
@@ -36,10 +36,10 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         BoardDatabase boardDatabase, TravelManager travelManager
     )
     {
-        int num =
+        int boardCount =
             boardDatabase.CountTotalNumberOfBoardsInUnlockedThemes (	travelManager);
 
-        return this.CountTotalNumberOfOwnedBoardsInUnlockedThemes (travelManager) == num;
+        return this.CountTotalNumberOfOwnedBoardsInUnlockedThemes (travelManager) == boardCount;
     }
 
     /// <summary>
@@ -47,28 +47,28 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     /// </summary>
     public int BoardsMaxedOutInCategory(string categoryID, BoardDatabase boardDatabase)
     {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < this.entities.Count; i++) {
             if (this.entities [i].Definition.CategoryID == categoryID && this.IsBoardMaxedOut (this.entities [i], boardDatabase)) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int BoardsOwnedInCategory(string categoryID)
     {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < this.entities.Count; i++) {
             if (this.entities [i].Definition.CategoryID == categoryID) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -77,28 +77,28 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     /// </summary>
     public int CountBoardsOfType(BoardDefinition boardDefinition)
     {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < this.entities.Count; i++) {
             if (this.entities [i].Definition.boardType.Name == boardDefinition.boardType.Name) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int CountTotalNumberOfOwnedBoardsInUnlockedThemes(TravelManager travelManager)
     {
         // "Newbie" is always counted on top of ThemesOwned. If ThemesOwned also lists "Newbie",
         // its boards are added twice.
-        int num = this.BoardsOwnedInCategory ("Newbie");
+        int count = this.BoardsOwnedInCategory ("Newbie");
 
         for (int i = 0; i < travelManager.ThemesOwned.Count; i++) {
-            num += this.BoardsOwnedInCategory (travelManager.ThemesOwned [i]);
+            count += this.BoardsOwnedInCategory (travelManager.ThemesOwned [i]);
         }
 
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -109,19 +109,19 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         Board currentBoard, BoardDatabase boardDatabase
     )
     {
-        var boardMap = new List<BoardDefinition> ();
+        var candidates = new List<BoardDefinition> ();
 
         for (var i = 0; i < boardDatabase.entities.Count; i++) {
             if (this.GetEntityFromDefinition (boardDatabase.entities [i]) == null)
-                boardMap.Add (boardDatabase.entities [i]);
+                candidates.Add (boardDatabase.entities [i]);
         }
 
-        if (boardMap.Count == 0)
+        if (candidates.Count == 0)
             return null;
 
         // Type only decides the order when exactly one side matches the current type. Both
         // matching or neither falls through to price.
-        boardMap.Sort ((x, y) => {
+        candidates.Sort ((x, y) => {
             // First compare by if its the same class
             if (!x.boardType.Name.Equals (currentBoard.Definition.boardType.Name)
 				|| !y.boardType.Name.Equals (currentBoard.Definition.boardType.Name))
@@ -135,7 +135,7 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
             return x.ComparePurchasePrices (y);
         });
 
-        return boardMap [0];
+        return candidates [0];
     }
 
     /// <summary>
@@ -146,18 +146,18 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         Board currentBoard, BoardDatabase boardDatabase
     )
     {
-        var boardMap = new List<Board> ();
+        var candidates = new List<Board> ();
 
         for (var i = 0; i < this.entities.Count; i++) {
             Board entity = this.entities [i];
             if (boardDatabase.GetUpgradePrice (entity.Definition.rarity, entity.Level) > 0)
-                boardMap.Add (entity);
+                candidates.Add (entity);
         }
 
-        if (boardMap.Count == 0)
+        if (candidates.Count == 0)
             return null;
 
-        boardMap.Sort ((x, y) => {
+        candidates.Sort ((x, y) => {
             // First compare by if its the same class
             if (!x.Definition.boardType.Name.Equals (currentBoard.Definition.boardType.Name)
 				|| !y.Definition.boardType.Name.Equals (currentBoard.Definition.boardType.Name))
@@ -171,7 +171,7 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
             return x.Level.CompareTo (y.Level);
         });
 
-        return boardMap [0];
+        return candidates [0];
     }
 
     /// <summary>
@@ -180,45 +180,45 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     /// </summary>
     private BoardDefinition FindRandomBoard(BoardDatabase database)
     {
-        var arrayList = new List<BoardDefinition> ();
+        var candidates = new List<BoardDefinition> ();
 
         foreach (BoardDefinition boardDefinition in database.entities) {
-            bool flag = boardDefinition.Price.CoinPrice > 0 || boardDefinition.Price.BucksPrice > 0;
+            bool hasPrice = boardDefinition.Price.CoinPrice > 0 || boardDefinition.Price.BucksPrice > 0;
 
-            if (flag && string.IsNullOrEmpty (boardDefinition.PartialIAPIdentifier) && this.GetEntityFromDefinition (boardDefinition) == null) {
-                arrayList.Add (boardDefinition);
+            if (hasPrice && string.IsNullOrEmpty (boardDefinition.PartialIAPIdentifier) && this.GetEntityFromDefinition (boardDefinition) == null) {
+                candidates.Add (boardDefinition);
             }
         }
 
-        if (arrayList.Count == 0) {
+        if (candidates.Count == 0) {
             return null;
         }
 
         // Weighted pick: with weights 1 and 3 and a roll of 2.5, the running sum goes 1, then 4,
         // so the second board wins.
-        if (arrayList.Count != 1) {
-            float num = 0.0f;
+        if (candidates.Count != 1) {
+            float totalWeight = 0.0f;
 
-            for (int i = 0; i < arrayList.Count; i++) {
-                num += arrayList [i].ProbabilityWeight;
+            for (int i = 0; i < candidates.Count; i++) {
+                totalWeight += candidates [i].ProbabilityWeight;
             }
 
             // Float Range includes the upper bound. With all weights zero the roll is 0 and the
             // first candidate wins.
-            float num2 = UnityEngine.Random.Range (0f, num);
-            float num3 = 0.0f;
+            float roll = UnityEngine.Random.Range (0f, totalWeight);
+            float cumulativeWeight = 0.0f;
 
-            for (int j = 0; j < arrayList.Count; j++) {
-                num3 += arrayList [j].ProbabilityWeight;
+            for (int j = 0; j < candidates.Count; j++) {
+                cumulativeWeight += candidates [j].ProbabilityWeight;
 
-                if (num2 <= num3) {
-                    return arrayList [j];
+                if (roll <= cumulativeWeight) {
+                    return candidates [j];
                 }
             }
         }
 
         // Reached with a single candidate.
-        return arrayList [0];
+        return candidates [0];
     }
 
     /// <summary>
@@ -226,15 +226,15 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     /// </summary>
     public float GetModifierValueOfType(Game game, BoardDefinition boardDefinition)
     {
-        float num = 0.0f;
+        float total = 0.0f;
 
         for (int i = 0; i < this.entities.Count; i++) {
             if (this.entities [i].Definition.boardType.Name == boardDefinition.boardType.Name) {
-                num += this.entities [i].GetModifierValue (game);
+                total += this.entities [i].GetModifierValue (game);
             }
         }
 
-        return num;
+        return total;
     }
 
     /// <summary>
@@ -244,21 +244,21 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         Game game, BoardDefinition boardDefinition, int boardLevel
     )
     {
-        float num = 0.0f;
+        float total = 0.0f;
 
         for (int i = 0; i < this.entities.Count; i++) {
             if (this.entities [i].Definition.boardType.Name == boardDefinition.boardType.Name) {
                 // Reference comparison: the passed definition must be the same instance the owned
                 // board holds.
                 if (this.entities [i].Definition == boardDefinition) {
-                    num += this.entities [i].Definition.GetModifierValue (game, boardLevel);
+                    total += this.entities [i].Definition.GetModifierValue (game, boardLevel);
                 } else {
-                    num += this.entities [i].GetModifierValue (game);
+                    total += this.entities [i].GetModifierValue (game);
                 }
             }
         }
 
-        return num;
+        return total;
     }
 
     /// <summary>
@@ -331,18 +331,18 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
         BoardDatabase boardDatabase, TravelManager travelManager
     )
     {
-        int num = 0;
+        int count = 0;
 
-        num += this.BoardsMaxedOutInCategory ("Newbie", boardDatabase);
+        count += this.BoardsMaxedOutInCategory ("Newbie", boardDatabase);
 
         for (int i = 0; i < travelManager.ThemesOwned.Count; i++) {
-            num += this.BoardsMaxedOutInCategory (
+            count += this.BoardsMaxedOutInCategory (
 				travelManager.ThemesOwned [i],
 				boardDatabase
 			);
         }
 
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -427,13 +427,13 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     public void UpgradeAll(BoardDatabase boardDatabase)
     {
         for (int i = 0; i < boardDatabase.entities.Count; i++) {
-            Board entityFromDefinition = this.GetEntityFromDefinition (boardDatabase.entities [i]);
+            Board board = this.GetEntityFromDefinition (boardDatabase.entities [i]);
 
-            if (entityFromDefinition == null) {
-                entityFromDefinition = this.Create (boardDatabase.entities [i]);
+            if (board == null) {
+                board = this.Create (boardDatabase.entities [i]);
             }
 
-            entityFromDefinition.Level = (i != boardDatabase.entities.Count - 1) ? 24 : 24;
+            board.Level = 24;
         }
     }
 
@@ -444,13 +444,13 @@ public class BoardManager : EntityManager<BoardDefinition, Board>
     {
         for (int i = 0; i < boardDatabase.entities.Count; i++) {
             if (boardDatabase.entities [i].CategoryID == category) {
-                Board entityFromDefinition = this.GetEntityFromDefinition (boardDatabase.entities [i]);
+                Board board = this.GetEntityFromDefinition (boardDatabase.entities [i]);
 
-                if (entityFromDefinition == null) {
-                    entityFromDefinition = this.Create (boardDatabase.entities [i]);
+                if (board == null) {
+                    board = this.Create (boardDatabase.entities [i]);
                 }
 
-                entityFromDefinition.Level = (i != boardDatabase.entities.Count - 1) ? 24 : 24;
+                board.Level = 24;
             }
         }
     }

@@ -47,9 +47,7 @@ public class BoostMenu : MonoBehaviour
         this.isFreeBoostAvailable = false;
         this.isFreeBoostClicked = false;
 
-        ControllerInputManager controllerInputManager = ControllerInputManager.Instance;
-
-        controllerInputManager.movedEvent += this.MovedEventHandler;
+        ControllerInputManager.Instance.movedEvent += this.MovedEventHandler;
     }
 
     public void PreWarm()
@@ -96,11 +94,11 @@ public class BoostMenu : MonoBehaviour
             // Refreshed before the animation, so the button already shows the new amount.
             UpdateButtons ();
 
-            BoostMenuButton boostButtonFromBoostDefinition = this.GetBoostButtonFromBoostDefinition (unActivatedRandomBoost.Definition);
+            BoostMenuButton button = this.GetBoostButtonFromBoostDefinition (unActivatedRandomBoost.Definition);
 
-            if (boostButtonFromBoostDefinition != null) {
+            if (button != null) {
                 gameMenu.Game.Director.Sounds.purchaseButtonClick.Play ();
-                FiberCtrl.Pool.Run (boostButtonFromBoostDefinition.AnimateReceivedForFree ());
+                FiberCtrl.Pool.Run (button.AnimateReceivedForFree ());
             }
         }
 
@@ -192,16 +190,16 @@ public class BoostMenu : MonoBehaviour
         this.isFreeBoostAvailable = true;
         if (isFreeBoostAvailable)
         {
-            int num = 0;
+            int activatedCount = 0;
             for (int i = 0; i < this.buttons.Count; i++)
             {
                 if (this.buttons[i].Boost.IsActivated)
                 {
-                    num++;
+                    activatedCount++;
                 }
             }
             // A video can only grant a boost while one is left unactivated.
-            this.isFreeBoostAvailable = num < this.buttons.Count;
+            this.isFreeBoostAvailable = activatedCount < this.buttons.Count;
         }
         this.freeBoost.SetActive(this.isFreeBoostAvailable);		
     }

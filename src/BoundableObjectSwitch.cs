@@ -48,15 +48,15 @@ public class BoundableObjectSwitch : MonoBehaviour, IGameElementHelper
 	{
 		if (this.pivots != null)
 		{
-			float x = this.boundable.Bounds.size.x;
-			int num = (this.selectedSwitch >= 0) ? this.selectedSwitch : 0;
-			if (num >= this.pivots.Length)
+			float width = this.boundable.Bounds.size.x;
+			int index = (this.selectedSwitch >= 0) ? this.selectedSwitch : 0;
+			if (index >= this.pivots.Length)
 			{
-				num = this.pivots.Length - 1;
+				index = this.pivots.Length - 1;
 			}
 			for (int i = 0; i < this.pivots.Length; i++)
 			{
-				this.pivots[i].SetActive(i == num, x);
+				this.pivots[i].SetActive(i == index, width);
 			}
 		}
 	}

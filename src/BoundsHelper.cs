@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,23 +9,9 @@ public static class BoundsHelper
 		{
 			bounds.Encapsulate(root.GetComponent<Renderer>().bounds);
 		}
-		IEnumerator enumerator = root.GetEnumerator();
-		try
+		foreach (Transform child in root)
 		{
-			while (enumerator.MoveNext())
-			{
-				object obj = enumerator.Current;
-				Transform root2 = (Transform)obj;
-				BoundsHelper.AddBounds(root2, ref bounds);
-			}
-		}
-		finally
-		{
-			IDisposable disposable;
-			if ((disposable = (enumerator as IDisposable)) != null)
-			{
-				disposable.Dispose();
-			}
+			BoundsHelper.AddBounds(child, ref bounds);
 		}
 	}
 
@@ -38,23 +22,9 @@ public static class BoundsHelper
 			center += root.GetComponent<Renderer>().bounds.center;
 			amount++;
 		}
-		IEnumerator enumerator = root.GetEnumerator();
-		try
+		foreach (Transform child in root)
 		{
-			while (enumerator.MoveNext())
-			{
-				object obj = enumerator.Current;
-				Transform root2 = (Transform)obj;
-				BoundsHelper.AddCenter(root2, ref center, ref amount);
-			}
-		}
-		finally
-		{
-			IDisposable disposable;
-			if ((disposable = (enumerator as IDisposable)) != null)
-			{
-				disposable.Dispose();
-			}
+			BoundsHelper.AddCenter(child, ref center, ref amount);
 		}
 	}
 
@@ -82,79 +52,65 @@ public static class BoundsHelper
 		{
 			bounds.Encapsulate(transform.GetComponent<Renderer>().bounds);
 		}
-		IEnumerator enumerator = transform.GetEnumerator();
-		try
+		foreach (Transform child in transform)
 		{
-			while (enumerator.MoveNext())
-			{
-				object obj = enumerator.Current;
-				Transform transform2 = (Transform)obj;
-				BoundsHelper.FindBounds(transform2, ref bounds);
-			}
-		}
-		finally
-		{
-			IDisposable disposable;
-			if ((disposable = (enumerator as IDisposable)) != null)
-			{
-				disposable.Dispose();
-			}
+			BoundsHelper.FindBounds(child, ref bounds);
 		}
 	}
 
 	public static Bounds GetBoundsFromGameObject(bool includeColliders, params GameObject[] gos)
 	{
-		List<Renderer> list = new List<Renderer>();
+		List<Renderer> renderers = new List<Renderer>();
 		for (int i = 0; i < gos.Length; i++)
 		{
-			list.AddRange(gos[i].GetComponentsInChildren<Renderer>(true));
+			renderers.AddRange(gos[i].GetComponentsInChildren<Renderer>(true));
 		}
 		Bounds result = new Bounds(gos[0].transform.position, Vector3.zero);
-		bool flag = true;
-		for (int j = 0; j < list.Count; j++)
+		bool isFirst = true;
+		for (int j = 0; j < renderers.Count; j++)
 		{
 			// Only enabled MeshRenderers count, so skinned and particle renderers are left out; a
 			// size near zero on all three axes is skipped so a point does not drag the box toward
 			// it.
-			if (list[j] is MeshRenderer && list[j].enabled)
+			if (renderers[j] is MeshRenderer && renderers[j].enabled)
 			{
-				Vector3 size = list[j].bounds.size;
+				Vector3 size = renderers[j].bounds.size;
 				if (!Mathf.Approximately(size.x, 0f) || !Mathf.Approximately(size.y, 0f) || !Mathf.Approximately(size.z, 0f))
 				{
-					if (flag)
+					if (isFirst)
 					{
-						flag = false;
-						result = list[j].bounds;
+						isFirst = false;
+						result = renderers[j].bounds;
 					}
 					else
 					{
-						result.Encapsulate(list[j].bounds);
+						result.Encapsulate(renderers[j].bounds);
 					}
 				}
 			}
 		}
 		if (includeColliders)
 		{
-			List<Collider> list2 = new List<Collider>();
+			List<Collider> colliders = new List<Collider>();
 			for (int k = 0; k < gos.Length; k++)
 			{
-				list2.AddRange(gos[k].GetComponentsInChildren<Collider>(true));
+				colliders.AddRange(gos[k].GetComponentsInChildren<Collider>(true));
 			}
-			for (int l = 0; l < list2.Count; l++)
+			for (int l = 0; l < colliders.Count; l++)
 			{
-				if (list2[l].enabled)
+				if (colliders[l].enabled)
 				{
-					Vector3 size2 = list2[l].bounds.size;
-					if (!Mathf.Approximately(size2.x, 0f) || !Mathf.Approximately(size2.y, 0f) || !Mathf.Approximately(size2.z, 0f))
+					Vector3 size = colliders[l].bounds.size;
+					if (!Mathf.Approximately(size.x, 0f) || !Mathf.Approximately(size.y, 0f) || !Mathf.Approximately(size.z, 0f))
 					{
-						if (flag)
+						if (isFirst)
 						{
-							flag = false;
-							result = list2[l].bounds;
+							isFirst = false;
+							result = colliders[l].bounds;
 						}
 						else
 						{
-							result.Encapsulate(list2[l].bounds);
+							result.Encapsulate(colliders[l].bounds);
 						}
 					}
 				}
@@ -165,15 +121,15 @@ public static class BoundsHelper
 
 	public static Bounds GetCompleteBounds(GameObject go)
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 center = Vector3.zero;
 		int amount = 0;
-		BoundsHelper.AddCenter(go.transform, ref vector, ref amount);
+		BoundsHelper.AddCenter(go.transform, ref center, ref amount);
 		// Without renderers the bounds stay empty at the origin.
 		if (amount > 0)
 		{
-			vector /= (float)amount;
+			center /= amount;
 		}
-		Bounds result = new Bounds(vector, Vector3.zero);
+		Bounds result = new Bounds(center, Vector3.zero);
 		BoundsHelper.AddBounds(go.transform, ref result);
 		return result;
 	}

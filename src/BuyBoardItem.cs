@@ -71,10 +71,10 @@ public class BuyBoardItem : MonoBehaviour
 		else
 		{
 			// Owned means the user's boards hold an entity for this definition.
-			bool flag = this.gameMenu.Game.Director.UserSettings.Boards.GetEntityFromDefinition(boardDefinition) != null;
-			this.bought.SetActive(flag);
-			this.notBought.SetActive(!flag);
-			if (!flag)
+			bool isOwned = this.gameMenu.Game.Director.UserSettings.Boards.GetEntityFromDefinition(boardDefinition) != null;
+			this.bought.SetActive(isOwned);
+			this.notBought.SetActive(!isOwned);
+			if (!isOwned)
 			{
 				ShopItem shopItem = this.FindShopItemWithPartialIAPIdentifier(this.partialIAPIdentifier);
 				this.uiItem.Initialize(shopItem);
@@ -82,10 +82,10 @@ public class BuyBoardItem : MonoBehaviour
 				InAppProductTactileInfo inAppProductTactileInfo = this.gameMenu.Game.Director.ConfigurationManager.Config.FindInAppProductInfoFromPartialId(this.partialIAPIdentifier);
 				// A sale needs both the product info and its OnSale data; without a sale the
 				// background resets to white, so reuse leaves no sale colour.
-				bool flag2 = inAppProductTactileInfo != null && inAppProductTactileInfo.OnSale != null;
-				this.background.color = ((!flag2) ? Color.white : ShopItem.SaleBackgroundColor);
-				this.salePivot.SetActive(flag2);
-				if (flag2)
+				bool isOnSale = inAppProductTactileInfo != null && inAppProductTactileInfo.OnSale != null;
+				this.background.color = ((!isOnSale) ? Color.white : ShopItem.SaleBackgroundColor);
+				this.salePivot.SetActive(isOnSale);
+				if (isOnSale)
 				{
 					this.salePriceLabel.text = inAppProductTactileInfo.FormattedPrice;
 					// For example, 30 shows as "-30%".

@@ -66,18 +66,17 @@ public class MissionManager
 	{
 		get
 		{
-			List<Mission> list = ActiveMissions;
-			int num = 0;
-			for (int i = 0; i < list.Count; i++)
+			int claimedCount = 0;
+			for (int i = 0; i < ActiveMissions.Count; i++)
 			{
 				// Counts only missions both complete and claimed; completed but unclaimed ones are
 				// not progress.
-				if (list[i].IsComplete && list[i].IsClaimed)
+				if (ActiveMissions[i].IsComplete && ActiveMissions[i].IsClaimed)
 				{
-					num++;
+					claimedCount++;
 				}
 			}
-			return num;
+			return claimedCount;
 		}
 	}
 
@@ -96,8 +95,7 @@ public class MissionManager
 		for (int i = 0; i < ActiveMissions.Count; i++)
 		{
 			Mission mission = ActiveMissions[i];
-			MissionDefinition definition = database.Get(mission.ID);
-			mission.Definition = definition;
+			mission.Definition = database.Get(mission.ID);
 			mission.Started(this);
 			// Unsubscribe before subscribing so repeated activation never attaches the handler
 			// twice.
@@ -129,36 +127,31 @@ public class MissionManager
 			MissionDefinition missionDefinition = database.missions[j];
 			if (!CompletedMissions.ContainsKey(missionDefinition.ID) && !IsMissionDefinitionActive(missionDefinition))
 			{
-				Mission mission2 = new Mission();
-				mission2.Definition = missionDefinition;
-				ActiveMissions.Add(mission2);
+				Mission newMission = new Mission();
+				newMission.Definition = missionDefinition;
+				ActiveMissions.Add(newMission);
 			}
 		}
 		for (int k = 0; k < ActiveMissions.Count; k++)
 		{
-			Mission mission3 = ActiveMissions[k];
-			MissionDefinition definition2 = database.Get(mission3.ID);
-			mission3.Definition = definition2;
-			mission3.Started(this);
-			mission3.ProgressChanged -= HandleMissionProgressChanged;
-			mission3.ProgressChanged += HandleMissionProgressChanged;
+			Mission mission = ActiveMissions[k];
+			mission.Definition = database.Get(mission.ID);
+			mission.Started(this);
+			mission.ProgressChanged -= HandleMissionProgressChanged;
+			mission.ProgressChanged += HandleMissionProgressChanged;
 		}
 	}
 
-	private void AddMissionCandidates(List<MissionDefinition> availableMissions, IEnumerable<MissionDefinition> database)
+	private void AddMissionCandidates(List<MissionDefinition> availableMissions, IEnumerable<MissionDefinition> candidates)
 	{
-		using (IEnumerator<MissionDefinition> enumerator = database.GetEnumerator())
+		foreach (MissionDefinition definition in candidates)
 		{
-			while (enumerator.MoveNext())
+			// Order 0 marks a definition that is never picked automatically. A candidate must
+			// not be active by ID or by definition, not completed, and pass MissionEvaluator
+			// when one is set.
+			if (definition.Order != 0 && !IsMissionIDActive(definition.ID) && !CompletedMissions.ContainsKey(definition.ID) && !IsMissionDefinitionActive(definition) && (MissionEvaluator == null || MissionEvaluator(definition)))
 			{
-				MissionDefinition current = enumerator.Current;
-				// Order 0 marks a definition that is never picked automatically. A candidate must
-				// not be active by ID or by definition, not completed, and pass MissionEvaluator
-				// when one is set.
-				if (current.Order != 0 && !IsMissionIDActive(current.ID) && !CompletedMissions.ContainsKey(current.ID) && !IsMissionDefinitionActive(current) && (MissionEvaluator == null || MissionEvaluator(current)))
-				{
-					availableMissions.Insert(0, current);
-				}
+				availableMissions.Insert(0, definition);
 			}
 		}
 	}
@@ -192,10 +185,9 @@ public class MissionManager
 
 	public bool AnyUnclaimedMissions()
 	{
-		List<Mission> list = ActiveMissions;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < ActiveMissions.Count; i++)
 		{
-			if (list[i].IsComplete && !list[i].IsClaimed)
+			if (ActiveMissions[i].IsComplete && !ActiveMissions[i].IsClaimed)
 			{
 				return true;
 			}
@@ -224,12 +216,11 @@ public class MissionManager
 		}
 		for (int i = 0; i < ActiveMissions.Count; i++)
 		{
-			Mission mission2 = ActiveMissions[i];
-			MissionDefinition definition = database.Get(mission2.ID);
-			mission2.Definition = definition;
-			mission2.Started(this);
-			mission2.ProgressChanged -= HandleMissionProgressChanged;
-			mission2.ProgressChanged += HandleMissionProgressChanged;
+			Mission mission = ActiveMissions[i];
+			mission.Definition = database.Get(mission.ID);
+			mission.Started(this);
+			mission.ProgressChanged -= HandleMissionProgressChanged;
+			mission.ProgressChanged += HandleMissionProgressChanged;
 		}
 	}
 
@@ -250,10 +241,10 @@ public class MissionManager
 		Mission mission = null;
 		for (int i = 0; i < ActiveMissions.Count; i++)
 		{
-			Mission mission2 = ActiveMissions[i];
-			if (!mission2.IsComplete)
+			Mission candidate = ActiveMissions[i];
+			if (!candidate.IsComplete)
 			{
-				mission = mission2;
+				mission = candidate;
 				break;
 			}
 		}
@@ -323,7 +314,7 @@ public class MissionManager
 
 	private MissionDefinition GetNextMission()
 	{
-		List<MissionDefinition> list = new List<MissionDefinition>();
+		List<MissionDefinition> candidates = new List<MissionDefinition>();
 		// Loops until candidates exist, clearing completions for every database mission when none
 		// qualify, so a finished cycle starts over. If nothing qualifies even with no completion
 		// left to clear (all Order 0, or the evaluator rejects all), no mission is returned.
@@ -331,9 +322,9 @@ public class MissionManager
 		do
 		{
 			cleared = false;
-			list.Clear();
-			AddMissionCandidates(list, database.missions);
-			if (list.Count <= 0)
+			candidates.Clear();
+			AddMissionCandidates(candidates, database.missions);
+			if (candidates.Count <= 0)
 			{
 				foreach (MissionDefinition mission in database.missions)
 				{
@@ -345,12 +336,12 @@ public class MissionManager
 				}
 			}
 		}
-		while (list.Count <= 0 && cleared);
+		while (candidates.Count <= 0 && cleared);
 		// Ascending Order after the sort; Insert(0, ...) in AddMissionCandidates reverses database
 		// order, so among equal orders the later database entry wins only if the sort keeps it
 		// first, which List.Sort does not promise.
-		list.Sort(OrderMethod);
-		if (list.Count == 0)
+		candidates.Sort(OrderMethod);
+		if (candidates.Count == 0)
 		{
 			return null;
 		}
@@ -358,9 +349,9 @@ public class MissionManager
 		// passes the filters is returned ahead of any database mission.
 		if (CustomAvailableMissions != null && CustomAvailableMissions.GetInvocationList().Length > 0)
 		{
-			AddMissionCandidates(list, CustomAvailableMissions());
+			AddMissionCandidates(candidates, CustomAvailableMissions());
 		}
-		return list[0];
+		return candidates[0];
 	}
 
 	private void HandleMissionProgressChanged(Mission obj)
