@@ -67,11 +67,10 @@ public class AudioPool : MonoBehaviour
         GameObject soundManager = new GameObject("_SoundManager");
         for (int i = 0; i < maxSounds; ++i)
         {
-            SoundEntry entry = new SoundEntry();
+            SoundEntry sound = new SoundEntry();
             // Sources are parented under one holder object so they stay grouped in the scene.
-            entry.audioSource = new GameObject("sound").AddComponent<AudioSource>();
+            sound.audioSource = new GameObject("sound").AddComponent<AudioSource>();
 
-            SoundEntry sound = entry;
             sound.audioSource.playOnAwake = false;
             sound.audioSource.transform.parent = soundManager.transform;
 

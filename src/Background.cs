@@ -40,8 +40,7 @@ public class Background : GameElementTraits
 	{
 		if (Pivot != null)
 		{
-			Vector3 b = boundable.Bounds.center;
-			Pivot.transform.localPosition = new Vector3(b.x, b.y, b.z);
+			Pivot.transform.localPosition = boundable.Bounds.center;
 			Pivot.localScale = boundable.Bounds.size;
 		}
 	}

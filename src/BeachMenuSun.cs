@@ -16,7 +16,7 @@ public class BeachMenuSun : MonoBehaviour
 	void Update()
 	{
 		// Rotation speed is in degrees per second around z.
-		transform.Rotate(0,0,(float)(TurnSpeed * Time.deltaTime));
+		transform.Rotate(0,0,TurnSpeed * Time.deltaTime);
 		// Scale is based on the size recorded at Start, so it pulses around that size and does not
 		// compound.
 		transform.localScale = scale * GlowCurve.Evaluate(Time.time * GlowSpeed) * GlowStrength;

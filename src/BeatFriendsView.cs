@@ -79,14 +79,12 @@ public class BeatFriendsView : View, IGameView
         cellItem.SetActive(false);
         shareButton.DisableAutomaticInstanceCreation = true;
         shareButton.GetInstanceAs<ShareButton>().Initialize(game);
-        background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TabToContinueState.Center);
+        background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TapToContinueState.Center);
     }
 
     public void Show(CloudScore yourScore, CloudScore friendScore, int friendRank, int newScore)
     {
         finished = false;
-        Character character = game.Director.UserSettings.Characters.Current;
-
         game.Director.Sounds.levelUp.Play();
 
         // start confetti

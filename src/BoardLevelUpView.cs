@@ -229,7 +229,7 @@ public class BoardLevelUpView : View, IGameView
 		int shareReward = Mathf.RoundToInt(upgradePrice * 0.1f);
 		this.shareButton.GetInstanceAs<ShareButton>().Refresh(shareReward, true, (SocialSharingHelper.ServiceType service, Action<bool> didShareCallback) => SocialSharingHelper.PostUpgradeBoardStory(this.game, board, service, didShareCallback), false);
 		ControllerInputManager.Instance.RefreshGroups();
-		this.background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TabToContinueState.Left);
+		this.background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TapToContinueState.Left);
 	}
 	private void Update()
 	{

@@ -5,9 +5,7 @@ public static class BoardModifierTypeExtensions
     /// </summary>
     public static string LocalizedName(this BoardDatabase.BoardModifierType type)
     {
-        BoardDatabase.BoardModifierType boardModifierType = type;
-
-        switch (boardModifierType) {
+        switch (type) {
             case BoardDatabase.BoardModifierType.Score:
                 return NGUILocalization.Get ("MODIFIER_SCORE");
             case BoardDatabase.BoardModifierType.Coin:

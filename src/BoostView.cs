@@ -52,8 +52,6 @@ public class BoostView : View, IGameView
         this.boostMenu.PreWarm ();
         this.isFinished = false;
 
-        UIWidget[] widgets = base.gameObject.GetComponentsInChildren<UIWidget> (true);
-
         this.tapToSkip.SetActive (false);
         this.SkipButton.SetActive (false);
     }

@@ -69,8 +69,8 @@ public class ButtonGroup : AbstractGroup
 				{
 					this.LastSelected = this.activeSelectables[this.buttonIndex];
 				}
-				Vector3 vector = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
-				return new Vector2(vector.x, vector.y);
+				Vector3 screenPoint = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
+				return new Vector2(screenPoint.x, screenPoint.y);
 			}
 			if (direction == ControllerInputManager.Direction.RIGHT)
 			{
@@ -84,8 +84,8 @@ public class ButtonGroup : AbstractGroup
 				{
 					this.LastSelected = this.activeSelectables[this.buttonIndex];
 				}
-				Vector3 vector2 = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
-				return new Vector2(vector2.x, vector2.y);
+				Vector3 screenPoint = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
+				return new Vector2(screenPoint.x, screenPoint.y);
 			}
 		}
 		if (this.groupType == ButtonGroup.GroupType.VERTICAL)
@@ -102,9 +102,9 @@ public class ButtonGroup : AbstractGroup
 				{
 					this.LastSelected = this.activeSelectables[this.buttonIndex];
 				}
-				Vector3 vector3 = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
-				Debug.DrawRay(this.CurrentCamera.ScreenToWorldPoint(vector3), Vector3.up);
-				return new Vector2(vector3.x, vector3.y);
+				Vector3 screenPoint = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
+				Debug.DrawRay(this.CurrentCamera.ScreenToWorldPoint(screenPoint), Vector3.up);
+				return new Vector2(screenPoint.x, screenPoint.y);
 			}
 			if (direction == ControllerInputManager.Direction.UP)
 			{
@@ -118,15 +118,15 @@ public class ButtonGroup : AbstractGroup
 				{
 					this.LastSelected = this.activeSelectables[this.buttonIndex];
 				}
-				Vector3 vector4 = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
-				return new Vector2(vector4.x, vector4.y);
+				Vector3 screenPoint = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
+				return new Vector2(screenPoint.x, screenPoint.y);
 			}
 		}
 		// A direction across the group's axis, or any direction in a CUSTOM group, always leaves
 		// the group.
 		this.IsInGroup = false;
-		Vector3 vector5 = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
-		return new Vector2(vector5.x, vector5.y);
+		Vector3 selectedPoint = this.CurrentCamera.WorldToScreenPoint(this.LastSelected.position);
+		return new Vector2(selectedPoint.x, selectedPoint.y);
 	}
 
 	protected override void OnIsInGroupChanged()
@@ -155,24 +155,24 @@ public class ButtonGroup : AbstractGroup
 
 	public override void Refresh()
 	{
-		UICamera uICamera = UICamera.FindCameraForLayer(base.gameObject.layer);
-		if (uICamera != null)
+		UICamera uiCamera = UICamera.FindCameraForLayer(base.gameObject.layer);
+		if (uiCamera != null)
 		{
-			this.CurrentCamera = uICamera.cachedCamera;
+			this.CurrentCamera = uiCamera.cachedCamera;
 		}
 		// A camera found under a selection root overrides the UI camera, which matters to both
 		// sorting and the screen points.
 		Camera camera = null;
 		this.activeSelectables.Clear();
-		foreach (Transform transform in this.selectionRoots)
+		foreach (Transform root in this.selectionRoots)
 		{
-			if (transform != null && camera == null)
+			if (root != null && camera == null)
 			{
-				camera = transform.gameObject.GetComponentInChildren<Camera>();
+				camera = root.gameObject.GetComponentInChildren<Camera>();
 			}
-			if (transform != null)
+			if (root != null)
 			{
-				foreach (UIButton button in transform.GetComponentsInChildren<UIButton>())
+				foreach (UIButton button in root.GetComponentsInChildren<UIButton>())
 				{
 					this.activeSelectables.Add(button.transform);
 				}
@@ -247,11 +247,11 @@ public class ButtonGroup : AbstractGroup
 	{
 		buttons.Sort(delegate (Transform b1, Transform b2)
 		{
-			Vector3 vector = this.CurrentCamera.WorldToScreenPoint(b1.position);
-			Vector3 vector2 = this.CurrentCamera.WorldToScreenPoint(b2.position);
+			Vector3 screenA = this.CurrentCamera.WorldToScreenPoint(b1.position);
+			Vector3 screenB = this.CurrentCamera.WorldToScreenPoint(b2.position);
 			// Truncated to int, so buttons less than one pixel apart compare as equal and their
 			// order is not kept.
-			return (int)(vector.x - vector2.x);
+			return (int)(screenA.x - screenB.x);
 		});
 	}
 
@@ -259,9 +259,9 @@ public class ButtonGroup : AbstractGroup
 	{
 		buttons.Sort(delegate (Transform b1, Transform b2)
 		{
-			Vector3 vector = this.CurrentCamera.WorldToScreenPoint(b1.position);
-			Vector3 vector2 = this.CurrentCamera.WorldToScreenPoint(b2.position);
-			return (int)(vector.y - vector2.y);
+			Vector3 screenA = this.CurrentCamera.WorldToScreenPoint(b1.position);
+			Vector3 screenB = this.CurrentCamera.WorldToScreenPoint(b2.position);
+			return (int)(screenA.y - screenB.y);
 		});
 	}
 

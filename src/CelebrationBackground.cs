@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class CelebrationBackground : MonoBehaviour
 {
-    public enum TabToContinueState
+    public enum TapToContinueState
     {
         Left,
         Center
@@ -14,9 +14,9 @@ public class CelebrationBackground : MonoBehaviour
     public GameObject tapToContinueLeft;
     public GameObject tapToContinueCenter;
 
-    public void UpdateUI(TabToContinueState state)
+    public void UpdateUI(TapToContinueState state)
     {
-        tapToContinueLeft.SetActive(state == TabToContinueState.Left);
-        tapToContinueCenter.SetActive(state == TabToContinueState.Center);
+        tapToContinueLeft.SetActive(state == TapToContinueState.Left);
+        tapToContinueCenter.SetActive(state == TapToContinueState.Center);
     }
 }

@@ -3,11 +3,11 @@ using UnityEngine;
 public class ChangeAnchorPos : MonoBehaviour {
 
 	RectTransform rect;
-	MoreGames MG;
+	MoreGames moreGames;
 
 	void Start () {
 		rect = GetComponent<RectTransform>();
-		MG = GetComponent<MoreGames>();
+		moreGames = GetComponent<MoreGames>();
 		// This fixed offset is applied once, at Start.
 		rect.anchoredPosition = new Vector2(-310,-335);
 	}

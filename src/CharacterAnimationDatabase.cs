@@ -98,9 +98,9 @@ public class CharacterAnimationDatabase : UnityEngine.MonoBehaviour
     {
         // This is only valid after a game load, because gameAnimationDatabase is null otherwise.
         gameAnimationDatabase.DetachFromAnimation(animation);
-        foreach(AnimationDatabase.AnimationEntry parentGameObject in gameAnimationDatabase.animations)
+        foreach(AnimationDatabase.AnimationEntry entry in gameAnimationDatabase.animations)
         {
-            UnityEngine.Resources.UnloadAsset(parentGameObject.clip);
+            UnityEngine.Resources.UnloadAsset(entry.clip);
         }
         gameAnimationDatabase.animations.Clear();
         UnityEngine.Resources.UnloadAsset(gameAnimationDatabase);

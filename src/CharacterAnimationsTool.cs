@@ -122,11 +122,11 @@ public class CharacterAnimationsTool : UnityEngine.MonoBehaviour
         CurrentBoard = boardDatabase.entities[0];
     }
     
-    private BoardDefinition FindBoardDefinitionWithClass(BoardDefinition.BoardClass klass)
+    private BoardDefinition FindBoardDefinitionWithClass(BoardDefinition.BoardClass boardClass)
     {
         for (int i = 0; i < boardDatabase.entities.Count; i++)
         {
-            if (boardDatabase.entities[i].boardClass == klass)
+            if (boardDatabase.entities[i].boardClass == boardClass)
                 return boardDatabase.entities[i];
         }
 

@@ -29,7 +29,7 @@ public class CharacterBoughtView : View, IGameView
 
     private int skinLayer;
 
-    private AnimationDatabase.AnimationEntry yeah;
+    private AnimationDatabase.AnimationEntry claim;
 
     public void CloseClicked()
     {
@@ -93,8 +93,8 @@ public class CharacterBoughtView : View, IGameView
         NGUITools.SetLayer(skin.gameObject, gameObject.layer);
         skin.gameObject.SetActive(true);
         idle = skin.animationPlayer.GetAnimation("LevelUpIdle");
-        yeah = skin.animationPlayer.GetAnimation("LevelUpClaim");
-        skin.animationPlayer.Play(yeah, false, 0f, false);
+        claim = skin.animationPlayer.GetAnimation("LevelUpClaim");
+        skin.animationPlayer.Play(claim, false, 0f, false);
         skin.animationPlayer.Play(idle, true, 0f, false);
 
         // Characters bought through IAP's do not have a price.
@@ -119,7 +119,7 @@ public class CharacterBoughtView : View, IGameView
         }
         
         // Background.
-        background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TabToContinueState.Left);
+        background.GetInstanceAs<CelebrationBackground>().UpdateUI(CelebrationBackground.TapToContinueState.Left);
     }
 
     private IEnumerator SkipSharing(SocialSharingHelper.ServiceType service, Action<bool> didShareCallback)

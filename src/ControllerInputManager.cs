@@ -92,7 +92,7 @@ public class ControllerInputManager : MonoBehaviour
         if (selectedGroup != null)
         {
             Vector3 screenPos = selectedGroup.CurrentCamera.WorldToScreenPoint(selectedGroup.prioritySelectable.position);
-            Vector2 dir = selectedGroup.EnterGroup(screenPos);
+            selectedGroup.EnterGroup(screenPos);
         }
         else
         {
@@ -109,7 +109,7 @@ public class ControllerInputManager : MonoBehaviour
 
             if (selectedGroup != null)
             {
-                Vector3 dir = selectedGroup.EnterGroup(Vector2.zero);
+                selectedGroup.EnterGroup(Vector2.zero);
             }
         }
     }
@@ -150,7 +150,7 @@ public class ControllerInputManager : MonoBehaviour
                 }
 
                 AbstractGroup closestGroup = null;
-                float closersDistance = float.MaxValue;
+                float closestDistance = float.MaxValue;
                 // Distance is measured in screen space from the last selected button to each
                 // candidate's centre, squared to skip the root; the smallest wins.
                 foreach (AbstractGroup g in groups)
@@ -161,9 +161,9 @@ public class ControllerInputManager : MonoBehaviour
                         Vector2 lastScreenPos = selectedGroup.CurrentCamera.WorldToScreenPoint(selectedGroup.LastSelected.transform.position);
                         Vector2 diff = screenPos - lastScreenPos;
                         float distance = diff.sqrMagnitude;
-                        if (distance < closersDistance)
+                        if (distance < closestDistance)
                         {
-                            closersDistance = distance;
+                            closestDistance = distance;
                             closestGroup = g;
                         }
                     }
@@ -175,7 +175,7 @@ public class ControllerInputManager : MonoBehaviour
                     selectedGroup = closestGroup;
                 }
 
-                Vector3 screenPosDir = selectedGroup.EnterGroup(dir);
+                selectedGroup.EnterGroup(dir);
             }
         }
     }
@@ -218,17 +218,17 @@ public class ControllerInputManager : MonoBehaviour
         {
             buttonGroups.Clear();
 
-            AbstractGroup[] buttons = currentView.gameObject.GetComponentsInChildren<AbstractGroup>(true);
+            AbstractGroup[] groups = currentView.gameObject.GetComponentsInChildren<AbstractGroup>(true);
 
-            if (buttons != null)
+            if (groups != null)
             {
-                foreach (AbstractGroup Button in buttons)
+                foreach (AbstractGroup group in groups)
                 {
-                    Button.Refresh();
+                    group.Refresh();
 
-                    if (Button.gameObject.activeInHierarchy == true && Button.HasActiveSelectables == true)
+                    if (group.gameObject.activeInHierarchy == true && group.HasActiveSelectables == true)
                     {
-                        buttonGroups.Add(Button);
+                        buttonGroups.Add(group);
                     }
                 }
 
@@ -255,8 +255,7 @@ public class ControllerInputManager : MonoBehaviour
 
         // Fills the latch for every direction; Update indexes hasMoved directly and would throw
         // without these keys.
-        System.Array temp = System.Enum.GetValues(typeof(Direction));
-        foreach(Direction d in temp)
+        foreach(Direction d in System.Enum.GetValues(typeof(Direction)))
         {
             hasMoved.Add(d, false);
         }

@@ -57,19 +57,16 @@ public class CurrencyBar : MonoBehaviour {
             
         });
         
-        StringBuilder sb = stringBuilder;
-        UILabel l = label;
-
         float timer = 0f;
         while (true) {
             // Progress is clamped, so the final pass shows exactly dest; e.g. 100 to 200 over 0.5s
             // at 0.25s shows 150.
             float progress = Mathf.Clamp01 (timer / duration);
-            float value = Mathf.Lerp ((float)source, (float)dest, progress);
-            sb.Length = 0;
-            sb.AppendWithThousandsSeparatorNoAlloc (Mathf.RoundToInt(value));
-            l.text = sb.ToString();
-            l.MarkAsChanged();
+            float value = Mathf.Lerp (source, dest, progress);
+            stringBuilder.Length = 0;
+            stringBuilder.AppendWithThousandsSeparatorNoAlloc (Mathf.RoundToInt(value));
+            label.text = stringBuilder.ToString();
+            label.MarkAsChanged();
             // Runs one more pass after timer passes duration, so the end value is always drawn.
             if (timer <= duration) {
                 timer += Time.deltaTime;
@@ -125,36 +122,36 @@ public class CurrencyBar : MonoBehaviour {
     /// lastCoins here is the event's previous value and shadows the field; the field is set
     /// separately.
     /// </summary>
-    private void HandleCurrencyCoinsChanged (CurrencyManager obj, int lastCoins, int newCoins) {
+    private void HandleCurrencyCoinsChanged (CurrencyManager currency, int lastCoins, int newCoins) {
         int sourceCoins = lastCoins;
-        if (obj.Coins != lastCoins) {
-            this.lastCoins = obj.Coins;
+        if (currency.Coins != lastCoins) {
+            this.lastCoins = currency.Coins;
             if (!animateCurrency) {
                 sbCache.Length = 0;
-                sbCache.AppendWithThousandsSeparatorNoAlloc(obj.Coins);
+                sbCache.AppendWithThousandsSeparatorNoAlloc(currency.Coins);
                 coinsLabel.MarkAsChanged();
             } else {
-                coinFiber.Start (AnimateLabel (coinsLabel, sbCache, sourceCoins, obj.Coins, 0.5f));
+                coinFiber.Start (AnimateLabel (coinsLabel, sbCache, sourceCoins, currency.Coins, 0.5f));
             }
             // CoinsOwned is fired with the new total on every change, animated or not.
-            game.Director.GameEventManager.FireEvent (GameEventType.CoinsOwned, obj.Coins);
+            game.Director.GameEventManager.FireEvent (GameEventType.CoinsOwned, currency.Coins);
         }
     }
 
-    private void HandleCurrencyDiamondChanged (CurrencyManager obj, int lastDiamonds, int newDiamonds) {
+    private void HandleCurrencyDiamondChanged (CurrencyManager currency, int lastDiamonds, int newDiamonds) {
         int sourceDiamonds = lastDiamonds;
         // Compared against the field, which OnEnable resets to -1, so the first event after
         // enabling always passes.
-        if (obj.Diamonds != lastBucks) {
-            this.lastBucks = obj.Diamonds;
+        if (currency.Diamonds != lastBucks) {
+            this.lastBucks = currency.Diamonds;
             if (!animateCurrency) {
                 sbCache.Length = 0;
-                sbCache.AppendWithThousandsSeparatorNoAlloc(obj.Diamonds);
+                sbCache.AppendWithThousandsSeparatorNoAlloc(currency.Diamonds);
                 diamondsLabel.MarkAsChanged();
             } else {
-                bucksFiber.Start (AnimateLabel (diamondsLabel, sbCache, sourceDiamonds, obj.Diamonds, 0.5f));
+                bucksFiber.Start (AnimateLabel (diamondsLabel, sbCache, sourceDiamonds, currency.Diamonds, 0.5f));
             }
-            game.Director.GameEventManager.FireEvent (GameEventType.BucksOwned, obj.Diamonds);
+            game.Director.GameEventManager.FireEvent (GameEventType.BucksOwned, currency.Diamonds);
         }
     }
 

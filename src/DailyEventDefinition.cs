@@ -95,7 +95,7 @@ public class DailyEventDefinition {
 		return DateHelper.GetDayIDFromDate (new DateTime(Year, Month, Day, 0, 0, 0, DateTimeKind.Local));
 	}
 
-    public string GetPrizeDesription(List<TokenDefinition> tokens, TokenManager tokenManager)
+    public string GetPrizeDescription(List<TokenDefinition> tokens, TokenManager tokenManager)
     {
         switch (Prize)
         {

@@ -108,7 +108,7 @@ public class DailyEventManager
     /// <summary>
     /// Runs on every configuration update and on each day change, re-picking today's event.
     /// </summary>
-    private void HandleConfigurationUpdated(Configuration obj)
+    private void HandleConfigurationUpdated(Configuration config)
     {
         DailyEventDefinition newEvent = GetDailyEventFromDayID(DateHelper.GetDayID());
 
@@ -120,7 +120,7 @@ public class DailyEventManager
         endTime = DateHelper.GetLocalTimeFromDayID(DateHelper.GetDayID() + 1);
 
         // Missions are reactivated only when the special event is off.
-        if (!obj.EnableSpecialEvent)
+        if (!config.EnableSpecialEvent)
             Missions.ActivateAllActiveMissions();
 
         ScheduleNotifications();
@@ -146,7 +146,7 @@ public class DailyEventManager
     /// Reuses notificationID so rescheduling replaces the earlier reminder instead of stacking a
     /// new one.
     /// </summary>
-    private void ScheduleNotfication(string notificationID, int daysFromNow)
+    private void ScheduleNotification(string notificationID, int daysFromNow)
     {
         DailyEventDefinition dayEvent = GetDailyEventFromDayID(DateHelper.GetDayID() + daysFromNow);
 
@@ -162,7 +162,7 @@ public class DailyEventManager
         time = time.AddHours(24 * daysFromNow + 9).ToUniversalTime();
         LocalNotificationManager.Notification notif = new LocalNotificationManager.Notification();
         notif.WhenEpochSeconds = time.ToUtcEpoch();
-        notif.AlertBody = string.Format(Language.Get("DAILY_EVENT_PUSH_NOTIFICATION"), dayEvent.GetPrizeDesription(configurationManager.Config.Tokens, tokenManager));
+        notif.AlertBody = string.Format(Language.Get("DAILY_EVENT_PUSH_NOTIFICATION"), dayEvent.GetPrizeDescription(configurationManager.Config.Tokens, tokenManager));
         notif.AlertAction = Language.Get("DAILY_EVENT_CLAIM_NOTIFICATION");
         notif.BadgeCount = 1;
         LocalNotificationManager.Schedule(notificationID, notif);
@@ -172,8 +172,8 @@ public class DailyEventManager
     {
         if (configurationManager.Config != null)
         {
-            ScheduleNotfication("dailyEvent1Day", 1);
-            ScheduleNotfication("dailyEvent7Days", 7);
+            ScheduleNotification("dailyEvent1Day", 1);
+            ScheduleNotification("dailyEvent7Days", 7);
         }
     }
 

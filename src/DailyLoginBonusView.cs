@@ -91,11 +91,11 @@ public class DailyLoginBonusView : View, IGameView
 
         // Currency notifications are turned off around the credit so it does not raise its own
         // popup.
-        game.DisableCurrecyNotification = true;
+        game.DisableCurrencyNotification = true;
         CurrencyManager currency = game.Director.UserSettings.Currency;
         currency.Diamonds += reward;
         game.Director.UserSettings.Save();
-        game.DisableCurrecyNotification = false;
+        game.DisableCurrencyNotification = false;
 
         flowFiber.Start(FlowLogic(reward));
         ControllerInputManager.Instance.RefreshGroups();

@@ -101,7 +101,7 @@ public class Game : MonoBehaviour
     public float MovementMultiplier { get; set; }
     public bool ControlsEnabled { get; set; }
     public bool InBoostSelectionMode { get; set; }
-    public bool DisableCurrecyNotification { get; set; }
+    public bool DisableCurrencyNotification { get; set; }
 
     public bool Paused
     {

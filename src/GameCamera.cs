@@ -172,19 +172,18 @@ public class GameCamera : MonoBehaviour
     float enter;
     // Three points sharing z make a plane facing along the z axis at depth zPos.
     Plane plane = new Plane(new Vector3(0f, 0f, zPos), new Vector3(0f, 1f, zPos), new Vector3(1f, 0f, zPos));
-    Ray ray = camera.ViewportPointToRay(new Vector3(0, 0.5f, 1));
-    Ray ray2 = camera.ViewportPointToRay(new Vector3(1, 0.5f, 1));
-    Vector2 zero = new Vector2(camera.transform.position.x - 4f, camera.transform.position.x + 4f);
-    if (plane.Raycast(ray, out enter))
+    Ray leftRay = camera.ViewportPointToRay(new Vector3(0, 0.5f, 1));
+    Ray rightRay = camera.ViewportPointToRay(new Vector3(1, 0.5f, 1));
+    Vector2 leftAndRight = new Vector2(camera.transform.position.x - 4f, camera.transform.position.x + 4f);
+    if (plane.Raycast(leftRay, out enter))
     {
-      Vector3 point = ray.GetPoint(enter);
-      zero.x = point.x;
+      leftAndRight.x = leftRay.GetPoint(enter).x;
     }
-    if (plane.Raycast(ray2, out enter))
+    if (plane.Raycast(rightRay, out enter))
     {
-      zero.y = ray2.GetPoint(enter).x;
+      leftAndRight.y = rightRay.GetPoint(enter).x;
     }
-    return zero;
+    return leftAndRight;
   }
   
   /// <summary>
@@ -224,7 +223,7 @@ public class GameCamera : MonoBehaviour
   public void Reset()
   {
     // Aspect is recomputed on every reset so it tracks the current screen size.
-    Aspect = (float)UnityEngine.Screen.width/(float)UnityEngine.Screen.height;
+    Aspect = (float)UnityEngine.Screen.width/UnityEngine.Screen.height;
     if (animateFiber != null)
     {
       animateFiber.Terminate();

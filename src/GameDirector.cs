@@ -32,21 +32,21 @@ public class GameDirector : MonoBehaviour
 	private bool isFullyInitialized;
 	private bool syncCloudInProgress;
 	private TournamentManager tournamentManager;
-	private bool wasUsersettingsLoaded;
+	private bool wasUserSettingsLoaded;
 	private ReviewManager reviewManager;
       
   public GameEventManager GameEventManager { get; set; }
   private bool hasSyncedFullThisSession;
   private InAppPurchaseManager iapManager;
-  private UserSettingsManager UserSettingsM;
+  private UserSettingsManager userSettings;
   public UserSettingsManager UserSettings {
   	get
   	{
-  		return UserSettingsM;
+  		return userSettings;
   	}
   	set
   	{
-  		UserSettingsM = value;
+  		userSettings = value;
   	}
   }
   private AdProviderManager adProviderManager;
@@ -157,24 +157,24 @@ public class GameDirector : MonoBehaviour
 		{
 			isFullyInitialized = true;
       
-			using (var timer = new BasicProfilerTimer("GameDirector 7"))
+			using (new BasicProfilerTimer("GameDirector 7"))
 			{
 			facebookOpenGraphManager = new FacebookOpenGraphManager(game.Director);
 			}
-			using (var timer = new BasicProfilerTimer("GameDirector 8"))
+			using (new BasicProfilerTimer("GameDirector 8"))
 			{
 			facebookLoginNagManager = new FacebookLoginNagManager();
 			}
       
-			using (var timer = new BasicProfilerTimer("GameDirector 13"))
+			using (new BasicProfilerTimer("GameDirector 13"))
 			{
 			reviewManager = new ReviewManager(this);
 			}
-			using (var timer = new BasicProfilerTimer("GameDirector 16"))
+			using (new BasicProfilerTimer("GameDirector 16"))
 			{
 			dailyLoginManager = new DailyLoginManager();
 			}
-			using (var timer = new BasicProfilerTimer("GameDirector 21"))
+			using (new BasicProfilerTimer("GameDirector 21"))
 			{
 			hasSyncedFullThisSession = false;
 			// The event handlers are attached after the first sync starts, and need facebookClient
@@ -191,7 +191,7 @@ public class GameDirector : MonoBehaviour
 	{
 		if (adProviderManager == null)
 		{
-			using (var timer = new BasicProfilerTimer("GameDirector InitializeAdProviders"))
+			using (new BasicProfilerTimer("GameDirector InitializeAdProviders"))
 			{
 				adProviderManager = new AdProviderManager(this.game);
 			}
@@ -274,7 +274,7 @@ public class GameDirector : MonoBehaviour
 
 	public void InitializePostMenus()
 	{
-		using (var timer = new BasicProfilerTimer("GameDirector 1"))
+		using (new BasicProfilerTimer("GameDirector 1"))
 		{
 		syncCloudInProgress = false;
 		}
@@ -306,9 +306,8 @@ public class GameDirector : MonoBehaviour
 		}
 		using (new BasicProfilerTimer("GameDirector 2.1"))
 		{
-		// Despite its name, true means saved settings were loaded; default items are given only
-		// when they were not.
-		var firstTime = wasUsersettingsLoaded;
+		// Default items are given only when no saved settings were loaded.
+		var settingsWereLoaded = wasUserSettingsLoaded;
 		UserSettings.Characters.SetMissionAndGameEventManagers(missionDatabase, GameEventManager, rankDatabase, configurationManager);
 		UserSettings.Characters.Initialize(characterDatabase);
 		UserSettings.Boards.Initialize(boardDatabase);
@@ -321,7 +320,7 @@ public class GameDirector : MonoBehaviour
 		// The static copy exposes these settings to code that has no GameDirector reference.
 		StaticUserSettings = UserSettings;
 	
-		if (!firstTime)
+		if (!settingsWereLoaded)
 		{
 			// Give default cards
 			for (int i = 0; i < 1; i++)
@@ -341,10 +340,10 @@ public class GameDirector : MonoBehaviour
 	
   public void LoadUserSettings()
   {
-    UserSettings = UserSettingsManager.Load(out wasUsersettingsLoaded);
+    UserSettings = UserSettingsManager.Load(out wasUserSettingsLoaded);
 
 		// A new profile starts with 1000 coins, 5 diamonds and the tutorial on.
-		if (!wasUsersettingsLoaded)
+		if (!wasUserSettingsLoaded)
     {
         UserSettings.Currency.Coins = 1000;
         UserSettings.Currency.Diamonds = 5;

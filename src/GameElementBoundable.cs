@@ -18,7 +18,7 @@ public class GameElementBoundable : MonoBehaviour, IGameElementHelper
 		// hidden
 	private Boundable boundable;
 	
-	private Vector3 fixPostion;
+	private Vector3 fixPosition;
 
 	void Awake()
 	{
@@ -26,7 +26,7 @@ public class GameElementBoundable : MonoBehaviour, IGameElementHelper
 		// by default
 		boundable.MovePivot = true;
 		// Awake runs before Refresh, so pivot must be assigned in the inspector.
-		fixPostion = pivot.transform.localPosition;			
+		fixPosition = pivot.transform.localPosition;			
 	}
 
 	public void Load(SerializerHelper serializer)

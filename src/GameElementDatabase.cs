@@ -68,9 +68,9 @@ public class GameElementDatabase : MonoBehaviour
 	{
 		 for (int i = 0; i < UsedGameElements.Count; ++i)
 		 {
-			GameObject obj = UsedGameElements[i].Prefab;
+			GameObject prefab = UsedGameElements[i].Prefab;
 
-			foreach (UIWidget widget in obj.GetComponentsInChildren<UIWidget>(true))
+			foreach (UIWidget widget in prefab.GetComponentsInChildren<UIWidget>(true))
             {
 				Renderer rend = widget.GetComponent<Renderer>();
 
@@ -78,10 +78,10 @@ public class GameElementDatabase : MonoBehaviour
 					 rend.sharedMaterial.mainTexture = atlas.texture;
             }
 
-            foreach (UISprite sprite in obj.GetComponentsInChildren<UISprite>(true))
+            foreach (UISprite sprite in prefab.GetComponentsInChildren<UISprite>(true))
                 sprite.atlas = atlas; 
 
-			foreach (UILabel label in obj.GetComponentsInChildren<UILabel>(true))
+			foreach (UILabel label in prefab.GetComponentsInChildren<UILabel>(true))
 				label.font = font;
 		 }
 	}
@@ -227,11 +227,11 @@ public class GameElementDatabase : MonoBehaviour
 				Resources.UnloadAsset(tex);
 			}
 
-			var nightTexture = ThemeManager.Instance.LoadAsset(atlasName, typeof(Texture2D)) as Texture2D;
+			var atlasTexture = ThemeManager.Instance.LoadAsset(atlasName, typeof(Texture2D)) as Texture2D;
 			
-			AtlasMaterial.mainTexture = nightTexture;
-			AtlasMaterialRimLight.mainTexture = nightTexture;
-			AtlasMaterialTransparent.mainTexture = nightTexture;
+			AtlasMaterial.mainTexture = atlasTexture;
+			AtlasMaterialRimLight.mainTexture = atlasTexture;
+			AtlasMaterialTransparent.mainTexture = atlasTexture;
         }
     }
     

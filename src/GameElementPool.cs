@@ -59,13 +59,6 @@ public class GameElementPool
 		if (disable)
 			go.SetActive(false);
 
-		UIWidget[] uiWidgets = go.GetComponentsInChildren<UIWidget>(true);
-	
-		for (int i = 0; i < uiWidgets.Length; ++i)
-		{
-            
-		}
-
 		trait.FindHelpers();
 		return trait;
 	}

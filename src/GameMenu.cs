@@ -46,19 +46,19 @@ public class GameMenu : MonoBehaviour {
                 // The clone copies the template's current state and is initialized and placed
                 // under the UI root like the template. It starts inactive so it stays hidden until
                 // a layer shows it.
-                GameObject prefab = (GameObject)Instantiate(view.gameObject);
+                GameObject clone = (GameObject)Instantiate(view.gameObject);
                 if (gameMenu.uiRoot != null) {
-                    prefab.transform.parent = gameMenu.uiRoot.transform;
-                    prefab.transform.localScale = Vector3.one;
-                    prefab.transform.localPosition = Vector3.zero;
+                    clone.transform.parent = gameMenu.uiRoot.transform;
+                    clone.transform.localScale = Vector3.one;
+                    clone.transform.localPosition = Vector3.zero;
                 }
-                View newView = prefab.GetComponent<View>();
+                View newView = clone.GetComponent<View>();
                 IGameView iGameView = newView as IGameView;
                 if (iGameView != null) {
                     iGameView.Initialize(gameMenu);
                 }
                 additionalViews.Add(newView);
-                prefab.SetActive(false);
+                clone.SetActive(false);
 
                 return newView;
             }
@@ -154,12 +154,12 @@ public class GameMenu : MonoBehaviour {
 
         // The notification layer counts as idle when it shows nothing or only the plain
         // NotificationView, so it does not block the layers beneath it.
-        bool notificationActive = (Notification.ActiveView == null) || (Notification.ActiveView == notificationView);
+        bool notificationIdle = (Notification.ActiveView == null) || (Notification.ActiveView == notificationView);
 
-        OverlayViews.UICamera.enabled = notificationActive &&(OverlayViews.ActiveView != null);
+        OverlayViews.UICamera.enabled = notificationIdle &&(OverlayViews.ActiveView != null);
         // Only the topmost busy layer keeps its UICamera enabled: an active overlay disables the
         // main camera, and a non-plain notification disables both.
-        MainViews.UICamera.enabled = (OverlayViews.ActiveView == null) && notificationActive;
+        MainViews.UICamera.enabled = (OverlayViews.ActiveView == null) && notificationIdle;
     }
 
     public Vector3 ConvertWorldPositionToHudCameraViewPort(Vector3 worldPosition) {

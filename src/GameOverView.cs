@@ -79,7 +79,7 @@ public class GameOverView : View, IGameView
 
     private Fiber flowFiber;
 
-    private GameObject board_temp;
+    private GameObject boardInstance;
 
 	private string BestDistanceLeaderboardId
 	{
@@ -313,13 +313,13 @@ public class GameOverView : View, IGameView
         this.missionPivot.transform.position = this.missionPivotStart.position;
         this.currencyBar.transform.position = this.currencyBarStart.position;
 
-        GameObject boardPrefab = (GameObject)Instantiate(game.Director.UserSettings.Boards.Current.Definition.prefab);
-        NGUITools.SetLayer(boardPrefab, this.gameObject.layer);
-        boardPrefab.transform.parent = this.boardLocation;
-        boardPrefab.transform.localPosition = Vector3.zero;
-        boardPrefab.transform.localRotation = Quaternion.identity;
-        boardPrefab.transform.localScale = Vector3.one;
-        this.board_temp = boardPrefab;
+        GameObject board = (GameObject)Instantiate(game.Director.UserSettings.Boards.Current.Definition.prefab);
+        NGUITools.SetLayer(board, this.gameObject.layer);
+        board.transform.parent = this.boardLocation;
+        board.transform.localPosition = Vector3.zero;
+        board.transform.localRotation = Quaternion.identity;
+        board.transform.localScale = Vector3.one;
+        this.boardInstance = board;
 
         // If the fiber is terminated early (for example by Next), controller input groups are
         // still refreshed when it exits.
@@ -349,7 +349,7 @@ public class GameOverView : View, IGameView
 
         duration = 0.5f;
         float rankScore = baseScore + (baseScore * rank * ScoreMultiplierPerRank);
-		IEnumerator[] value = new IEnumerator[]
+		IEnumerator[] rankBonusAnim = new IEnumerator[]
 		{
 			FiberHelper.Combine(new IEnumerator[]
 			{
@@ -368,7 +368,7 @@ public class GameOverView : View, IGameView
 				game.Director.Sounds.bonusScoreImpact.Play();
 			})
 		};
-		yield return this.SkippableCompound(value);
+		yield return this.SkippableCompound(rankBonusAnim);
 
 		this.rankPivot.gameObject.SetActive(false);
 
@@ -449,7 +449,7 @@ public class GameOverView : View, IGameView
 			});
         }
 
-		IEnumerator[] value2 = new IEnumerator[]
+		IEnumerator[] boardBonusAnim = new IEnumerator[]
 		{
 			FiberHelper.Combine(new IEnumerator[]
 			{
@@ -464,7 +464,7 @@ public class GameOverView : View, IGameView
 				game.Director.Sounds.bonusScoreImpact.Play();
 			})
 		};
-		yield return this.SkippableCompound(value2);
+		yield return this.SkippableCompound(boardBonusAnim);
 
         // When skipped, the bounce ran at 10x and so was not visible; it is replayed at normal
         // speed.
@@ -503,12 +503,12 @@ public class GameOverView : View, IGameView
 
         // Notifications are suppressed while run coins are added, so the coin bonus does not
         // trigger a currency popup on this screen.
-        game.DisableCurrecyNotification = true;
+        game.DisableCurrencyNotification = true;
 
         CurrencyManager currency = game.Director.UserSettings.Currency;
         currency.Coins += finalCoins;
 
-        game.DisableCurrecyNotification = false;
+        game.DisableCurrencyNotification = false;
 
         game.Director.UserSettings.Stats.RunCompleted(finalScoreInt, session.SkateDistanceDisplayValue, finalCoins);
 
@@ -631,7 +631,7 @@ public class GameOverView : View, IGameView
 
     /// <summary>
     /// nextWasClicked guards against double taps starting two fade-outs. Like NextButtonClicked,
-    /// this path removes board_temp, so the next game over shows only its own board.
+    /// this path removes boardInstance, so the next game over shows only its own board.
     /// </summary>
     public void NextClicked(UIEvent e)
     {
@@ -644,10 +644,10 @@ public class GameOverView : View, IGameView
                 this.flowFiber.Terminate();
             }
 
-            if (this.board_temp != null)
+            if (this.boardInstance != null)
             {
-                UnityEngine.Object.Destroy(this.board_temp);
-                this.board_temp = null;
+                UnityEngine.Object.Destroy(this.boardInstance);
+                this.boardInstance = null;
             }
 
             // The fade-out runs on the shared pool because flowFiber has just been terminated.
@@ -666,10 +666,10 @@ public class GameOverView : View, IGameView
                 this.flowFiber.Terminate();
             }
 
-            if (this.board_temp != null)
+            if (this.boardInstance != null)
             {
-                UnityEngine.Object.Destroy(this.board_temp);
-                this.board_temp = null;
+                UnityEngine.Object.Destroy(this.boardInstance);
+                this.boardInstance = null;
             }
 
             FiberCtrl.Pool.Run(this.WaitForFadeOut());

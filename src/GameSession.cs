@@ -114,7 +114,7 @@ public class GameSession
 	{
 		// Rank raises the score by one percent per rank, then rounds up: a score of 1000 at rank 5
 		// becomes 1050.
-		Score = Score * (1f + ((float) rank * 0.01f));
+		Score = Score * (1f + (rank * 0.01f));
 		Score = Mathf.CeilToInt(Score);
 	}
 	
@@ -143,7 +143,7 @@ public class GameSession
 		{
 			// Streak points step up once per 5.2 items, rounded up: a count of 11 gives 3 times
 			// StreakScoreMultiplier.
-			int score = Mathf.CeilToInt((float)count / 5.2f) * StreakScoreMultiplier;
+			int score = Mathf.CeilToInt(count / 5.2f) * StreakScoreMultiplier;
 			//We have a streak score now and a regular stream score
 			GiveStreakScore(score);
 			//Give the points as well

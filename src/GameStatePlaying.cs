@@ -11,8 +11,8 @@ public class GameStatePlaying : GameState
 
   float cameraOffset;
   Vector3 cameraStartPosition;
-  bool isRessurecting;
-  bool isRessurectingFromContinue;
+  bool isResurrecting;
+  bool isResurrectingFromContinue;
   Vector3 lastAlivePosition;
   int lastScore;
   Fibers.Fiber gameLoop;
@@ -214,8 +214,8 @@ public class GameStatePlaying : GameState
     game.MovementMultiplier = 1.0f;
     cameraOffset = 1.0f;
 
-    game.Director.UserSettings.Missions.GameStated(game);
-    game.Director.UserSettings.Achievements.GameStated(game);
+    game.Director.UserSettings.Missions.GameStarted(game);
+    game.Director.UserSettings.Achievements.GameStarted(game);
     game.Director.GameEventManager.FireEvent(GameEventType.GameStarted);
     if (game.ShouldUseNightAtlas())
       game.Director.GameEventManager.FireEvent(GameEventType.StartNightGame);
@@ -261,7 +261,7 @@ public class GameStatePlaying : GameState
   protected override void Initialize(Game game)
   {
     game.Player.MovementSpeed = PlayerMovementSpeed;
-    isRessurecting = false;
+    isResurrecting = false;
   }
 
   float PlayerMovementSpeed()
@@ -292,7 +292,7 @@ public class GameStatePlaying : GameState
     if (game.Director.AdProviderManager != null)
       game.Director.AdProviderManager.CacheVideo(AdProviderManager.FREE_CONTINUE_LOCATION);
 
-    if (isRessurecting)
+    if (isResurrecting)
     {
       game.gameCamera.SetEnabled(true);
       game.GameMenu.MainViews.ShowView<InGameUI>().Begin();
@@ -544,13 +544,13 @@ public class GameStatePlaying : GameState
 
   private IEnumerator NormalMode(bool showBoostSelection)
   {
-    if (!isRessurecting && showBoostSelection)
+    if (!isResurrecting && showBoostSelection)
       yield return RevealChopperState();
 
     game.Player.LimitsEnabled = false;
     game.Player.GravityMultiplier = 1.0f;
 
-    if (!isRessurecting)
+    if (!isResurrecting)
     {
       if (game.Director.UserSettings.TutorialActive)
         yield return Tutorial();
@@ -558,10 +558,10 @@ public class GameStatePlaying : GameState
         yield return BoostSelectionMode();
     }
     else
-      yield return Ressurecting();
+      yield return Resurrecting();
     // The revival flag is cleared only after the intro, tutorial or revival sequence, so a death
     // during them still sees it.
-    isRessurecting = false;
+    isResurrecting = false;
 
     while (true)
     {
@@ -571,8 +571,6 @@ public class GameStatePlaying : GameState
         pet.Step();
       UpdateCamera(true);
 
-      // This value is computed but not used below; time scale is reset to 1 each frame.
-      var scaler = Mathf.Clamp(Mathf.FloorToInt(game.Session.TimeScaleDistance / 250.0f), 0, 5);
       Time.timeScale = 1.0f;
 
       // Holding T speeds time five times and holding L slows it five times.
@@ -599,11 +597,11 @@ public class GameStatePlaying : GameState
     specialModulesLogic.Terminate();
   }
 
-  private IEnumerator Ressurecting()
+  private IEnumerator Resurrecting()
   {
     // Only a continue gets the rocket flight; a boost-based revival goes straight back to normal
     // play.
-    if (isRessurectingFromContinue)
+    if (isResurrectingFromContinue)
     {
       FlyLogic flyLogic = new FlyLogic(game, game.Player);
       game.Director.Sounds.continueClicked.Play();
@@ -772,7 +770,7 @@ public class GameStatePlaying : GameState
 
     // A revival that did not come from a continue loses its boosts if the player dies again during
     // it.
-    if (isRessurecting && !isRessurectingFromContinue)
+    if (isResurrecting && !isResurrectingFromContinue)
       game.Player.ClearBoosts();
 
     game.GameMenu.MainViews.ClearViews();
@@ -895,7 +893,7 @@ public class GameStatePlaying : GameState
     {
       // The death type is cleared before reviving so the next death is not judged by the old one.
       game.Session.ResetDeathType();
-      RessurectGame(repositionPlayer, continueClicked);
+      ResurrectGame(repositionPlayer, continueClicked);
       if (shield != null)
         shield.ShowVisuals(true);
     }
@@ -931,12 +929,12 @@ public class GameStatePlaying : GameState
     }
   }
 
-  void RessurectGame(bool repositionPlayer, bool fromContinue)
+  void ResurrectGame(bool repositionPlayer, bool fromContinue)
   {
-    // These flags make the next Playing state enable skip new-game setup and run Ressurecting
+    // These flags make the next Playing state enable skip new-game setup and run Resurrecting
     // instead of intro and boost selection.
-    isRessurecting = true;
-    isRessurectingFromContinue = fromContinue;
+    isResurrecting = true;
+    isResurrectingFromContinue = fromContinue;
     if (repositionPlayer)
     {
       // The player is placed one unit above the last grounded position, and the camera distance is
@@ -1179,7 +1177,7 @@ public class GameStatePlaying : GameState
 
     game.Player.StopGrinding();
     // The landing level is cleared six units behind where the camera ends after descending.
-    var endPositon = game.gameCamera.transform.position - moveOffset + new Vector3(-6, 0, 0);
+    var endPosition = game.gameCamera.transform.position - moveOffset + new Vector3(-6, 0, 0);
     game.Director.ParticleEffects.superSkateSpeedField.Despawn(speedStreaks);
     game.Player.trailEffect.TurnOff();
     game.gameCamera.AnimateCamera(game.gameCamera.SuperSkateFallDownView, 0.5f);
@@ -1189,7 +1187,7 @@ public class GameStatePlaying : GameState
       {
         game.Session.SuperSkate.SetWord(null);
         game.LevelSpawner.PopLevel();
-        game.LevelSpawner.GameElementSpawner.Clear(endPositon);
+        game.LevelSpawner.GameElementSpawner.Clear(endPosition);
         game.LevelSpawner.PushLevel(game.Settings.SuperSkateLandingLevel, 6);
         game.LevelSpawner.Update(game.gameCamera.camera, game.Player.transform.position.x);
         game.gameCamera.AnimateToNormal(1.5f);
@@ -1221,10 +1219,10 @@ public class GameStatePlaying : GameState
     var sourcePosition = game.gameCamera.transform.position;
     var destPosition = game.gameCamera.transform.position + moveOffset;
     var offset = game.Player.transform.position - sourcePosition;
-    var topLeft = sourcePosition + new Vector3(0, 2, 0);
-    topLeft.x = game.Player.transform.position.x;
-    topLeft.z = game.Player.transform.position.z;
-    var topLeftOffset = topLeft - sourcePosition;
+    var top = sourcePosition + new Vector3(0, 2, 0);
+    top.x = game.Player.transform.position.x;
+    top.z = game.Player.transform.position.z;
+    var topOffset = top - sourcePosition;
 
     var timer = 0.0f;
     while (true)
@@ -1240,7 +1238,7 @@ public class GameStatePlaying : GameState
       var playerPos = game.Player.transform.position;
       // On descent the player eases from its offset toward a point two units above the camera; x
       // and z are kept as they are.
-      playerPos = game.gameCamera.transform.position + (movePlayerToTop ? Vector3.Lerp(offset, topLeftOffset, progress) : offset);
+      playerPos = game.gameCamera.transform.position + (movePlayerToTop ? Vector3.Lerp(offset, topOffset, progress) : offset);
       playerPos.x = game.Player.transform.position.x;
       playerPos.z = game.Player.transform.position.z;
       game.Player.transform.position = playerPos;

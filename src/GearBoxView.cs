@@ -65,7 +65,7 @@ public class GearBoxView : View, IGameView
         finished = false;
         this.onClosed = onClosed;
 
-        game.DisableCurrecyNotification = true;
+        game.DisableCurrencyNotification = true;
         if (type == BoxType.Custom)
         {
             prizeLabel.text = GiveCustomPrize();
@@ -75,7 +75,7 @@ public class GearBoxView : View, IGameView
             prizeLabel.text = GiveBoxPrize(type == BoxType.Super || type == BoxType.SuperGearBox);
         }
         game.SaveUserSettings();
-        game.DisableCurrecyNotification = false;
+        game.DisableCurrencyNotification = false;
 
         game.Director.Sounds.levelUp.Play();
         confetti.Stop();
@@ -149,7 +149,7 @@ public class GearBoxView : View, IGameView
         float total = 0f;
         for (int i = 0; i < items.Count; i++)
         {
-            total += items[i].ProperbilityWeight;
+            total += items[i].ProbabilityWeight;
         }
         if (total <= 0f)
         {
@@ -162,8 +162,8 @@ public class GearBoxView : View, IGameView
         float sum = 0f;
         for (int i = 0; i < items.Count; i++)
         {
-            sum += items[i].ProperbilityWeight;
-            if (items[i].ProperbilityWeight > 0f && roll <= sum)
+            sum += items[i].ProbabilityWeight;
+            if (items[i].ProbabilityWeight > 0f && roll <= sum)
             {
                 return items[i];
             }

@@ -125,17 +125,17 @@ public class MainMenuBoardsList : MonoBehaviour
     
     private void CreateItem(BoardDefinition boardDefinition, Transform parent)
     {
-        GameObject newInstace = (GameObject)Instantiate(itemPrefab);
-        foreach (var collider in newInstace.GetComponentsInChildren<Collider>(true))
+        GameObject newInstance = (GameObject)Instantiate(itemPrefab);
+        foreach (var collider in newInstance.GetComponentsInChildren<Collider>(true))
         {
             collider.enabled = true;
         }
-        newInstace.transform.parent = parent;
-        newInstace.transform.localPosition = Vector3.zero;
+        newInstance.transform.parent = parent;
+        newInstance.transform.localPosition = Vector3.zero;
         // Tablets show items at 80% size.
-        newInstace.transform.localScale = (SystemInfoHelper.IsTablet()) ? Vector3.one*0.8f : Vector3.one;
+        newInstance.transform.localScale = (SystemInfoHelper.IsTablet()) ? Vector3.one*0.8f : Vector3.one;
         
-        MainMenuBoardsListItem listItem = newInstace.GetComponent<MainMenuBoardsListItem>();
+        MainMenuBoardsListItem listItem = newInstance.GetComponent<MainMenuBoardsListItem>();
         listItem.Clicked = ItemClicked;
         listItem.Initialize(game, boardDefinition);
 

@@ -109,8 +109,8 @@ public class MainMenuBoardsSpinButton : MonoBehaviour
 
         // Once every board in the category is owned the label switches from the win-a-board text
         // to try-your-luck.
-        bool hasAllBoardsined = game.Director.UserSettings.Boards.BoardsOwnedInCategory(boardCategory) == game.Director.boardDatabase.BoardsInCategory(boardCategory);
-        winABoardLabel.text = hasAllBoardsined ? Language.Get(Constants.TRY_YOUR_LUCK) : Language.Get(Constants.WIN_A_BOARD);
+        bool hasAllBoardsOwned = game.Director.UserSettings.Boards.BoardsOwnedInCategory(boardCategory) == game.Director.boardDatabase.BoardsInCategory(boardCategory);
+        winABoardLabel.text = hasAllBoardsOwned ? Language.Get(Constants.TRY_YOUR_LUCK) : Language.Get(Constants.WIN_A_BOARD);
 
         if(TryGetThemeFromCategory(boardCategory, out theme))
         {

@@ -24,7 +24,7 @@ public class MainMenuShop : MainMenuTab
     bool shouldFocusPowerUp;
     PowerupType powerupToFocus;
     int lastShownDay;
-    List<int> tabIndicies;
+    List<int> tabIndices;
     int ItemNum;
     #endregion
     
@@ -52,7 +52,7 @@ public class MainMenuShop : MainMenuTab
 
             items.Clear();
             // Tab indices point into items, so they are cleared together with it.
-            tabIndicies.Clear();
+            tabIndices.Clear();
         }
     }
 
@@ -203,7 +203,7 @@ public class MainMenuShop : MainMenuTab
             {
                 // Tab headers create no item; the header marks the index the next created item
                 // will take.
-                tabIndicies.Add(items.Count);
+                tabIndices.Add(items.Count);
             }
             else
             {
@@ -303,7 +303,7 @@ public class MainMenuShop : MainMenuTab
     protected override void OnInitialize(Game game)
     {
         this.game = game;
-        tabIndicies = new List<int>();
+        tabIndices = new List<int>();
 
         game.Director.FacebookClient.FacebookLogin += HandleFacebookLogin;
         ShopItem.ShopItemTypePurchased += HandleShopItemTypePurchased;
@@ -334,9 +334,9 @@ public class MainMenuShop : MainMenuTab
         float currentScrollPosition = localPosition.x;
 
         // Change tabs when scrolled to the left
-        for (int i = tabIndicies.Count - 1; i >= 0; i--)
+        for (int i = tabIndices.Count - 1; i >= 0; i--)
         {
-            int itemIndex = tabIndicies[i];
+            int itemIndex = tabIndices[i];
             if (itemIndex < 0 || itemIndex >= items.Count)
             {
                 continue;
@@ -360,9 +360,9 @@ public class MainMenuShop : MainMenuTab
         {
             // Only tab changes from the user scroll the panel; changes raised by ScrollLogic are
             // ignored.
-            if (index >= 0 && index < tabIndicies.Count)
+            if (index >= 0 && index < tabIndices.Count)
             {
-                int itemIndex = tabIndicies[index];
+                int itemIndex = tabIndices[index];
                 this.FocusOnItemIndex(itemIndex);
             }
         }

@@ -304,7 +304,7 @@ public class MissionManager
 		}
 	}
 
-	public void GameStated(Game game)
+	public void GameStarted(Game game)
 	{
 		for (int i = 0; i < ActiveMissions.Count; i++)
 		{

@@ -1003,17 +1003,17 @@ public class MissionPanel : MonoBehaviour
 		
 		// The button is looked up after the delay, so the hand points at whatever is claimable at
 		// that moment.
-		Transform claimbutton = FindClaimButton();
+		Transform claimButton = FindClaimButton();
 
 
 		// Check to see if there is a button.
-		if (claimbutton != null)
+		if (claimButton != null)
 		{
 			// Show the hand right on top.
 			AttentionHand hand = game.GameMenu.CreateHand(
  				gameObject,
-				claimbutton.position + new Vector3(1.3f, 0.3f, -1),
-				claimbutton.position + new Vector3(0.1f, 0, -1),
+				claimButton.position + new Vector3(1.3f, 0.3f, -1),
+				claimButton.position + new Vector3(0.1f, 0, -1),
 				false
 			);
 

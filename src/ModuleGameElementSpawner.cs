@@ -451,9 +451,9 @@ public class ModuleGameElementSpawner
 		float tanFovHalfRadians = Mathf.Tan(game.gameCamera.camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
 		// Builds the 2D perpendicular of the right frustum edge in the xz plane, used to test
 		// whether element corners fall beyond that edge.
-		Vector3 rightFrustrumEdge = (game.gameCamera.camera.transform.rotation * new Vector3(tanFovHalfRadians * game.gameCamera.Aspect, 0f, 1f));
-		rightFrustrumEdge2DPerp.x = -rightFrustrumEdge.z;
-		rightFrustrumEdge2DPerp.y = rightFrustrumEdge.x;
+		Vector3 rightFrustumEdge = (game.gameCamera.camera.transform.rotation * new Vector3(tanFovHalfRadians * game.gameCamera.Aspect, 0f, 1f));
+		rightFrustumEdge2DPerp.x = -rightFrustumEdge.z;
+		rightFrustumEdge2DPerp.y = rightFrustumEdge.x;
 		this.SpawnModules(camera);
         this.RemoveElements(camera);
 		this.UpdateModuleInfo(position);
@@ -511,7 +511,7 @@ public class ModuleGameElementSpawner
 			camToElementCorner2D.y = position.z - cameraPosition.z;
 			// A positive dot product with the edge perpendicular places the corner on one side of
 			// the right frustum edge. Only then is the element spawned.
-			if (rightFrustrumEdge2DPerp.x * camToElementCorner2D.x + rightFrustrumEdge2DPerp.y * camToElementCorner2D.y > 0f)
+			if (rightFrustumEdge2DPerp.x * camToElementCorner2D.x + rightFrustumEdge2DPerp.y * camToElementCorner2D.y > 0f)
 			{
 				this.AddElement(element, ref spawnPos, ref list.position, list.moduleIndex);
 				list.elements.RemoveAt(i--);
@@ -584,7 +584,7 @@ public class ModuleGameElementSpawner
 			var replaceObj = ChangeVersion.Instance.ReplaceMesh(mesh);
 			if(replaceObj != null)
 			{
-				ReplaceSepcialMesh(replaceObj);
+				ReplaceSpecialMesh(replaceObj);
 			}
 			else
 			{
@@ -597,7 +597,7 @@ public class ModuleGameElementSpawner
 			gameObject.SetActive(visible);
 		}
 
-		private void ReplaceSepcialMesh (GameObject _replaceObj)
+		private void ReplaceSpecialMesh (GameObject _replaceObj)
 		{
 			if(_replaceObj != null)
 			{
@@ -627,7 +627,7 @@ public class ModuleGameElementSpawner
 	int moduleCounter;
 	BetterList<ModuleList> moduleLists;
 	Vector3 position;
-	Vector2 rightFrustrumEdge2DPerp;
+	Vector2 rightFrustumEdge2DPerp;
 	SerializerHelper serializer;
 	Vector3 size;
 	BetterList<ModuleList> spawnedModules;

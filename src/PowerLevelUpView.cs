@@ -205,7 +205,7 @@ public class PowerLevelUpView : View, IGameView
             }
         }, true );
 
-        background.GetInstanceAs<CelebrationBackground>().UpdateUI( CelebrationBackground.TabToContinueState.Center );
+        background.GetInstanceAs<CelebrationBackground>().UpdateUI( CelebrationBackground.TapToContinueState.Center );
     }
 
     public bool Finished

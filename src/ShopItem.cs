@@ -33,7 +33,7 @@ public class ShopItem
     /// JSON key is "probability".
     /// </summary>
     [JsonSerializable("probability")]
-    public float ProperbilityWeight { get; set; }
+    public float ProbabilityWeight { get; set; }
     [JsonSerializable("CoinPrice")]
     public int CoinPrice { get; set; }
     private int _diamondPrice;

@@ -13,7 +13,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	public Transform parent;
 	private int dotCount;
 	private RectTransform rect;
-	private float targethorizontal;
+	private float targetHorizontal;
 	private ScrollRect sRect;
 	private 
 
@@ -74,7 +74,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	{
 		// Eases toward the target each frame, except while dragging.
 		if (!isDrag)
-			sRect.horizontalNormalizedPosition = Mathf.Lerp (sRect.horizontalNormalizedPosition, targethorizontal,
+			sRect.horizontalNormalizedPosition = Mathf.Lerp (sRect.horizontalNormalizedPosition, targetHorizontal,
 		                                                Time.deltaTime * smoothing);
 		UpdateAutoMove();
 	}
@@ -100,7 +100,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		}
 
 		index_dot[index].transform.Find("dot").gameObject.SetActive(true);
-		targethorizontal = page[index]; //将位置返回该索引
+		targetHorizontal = page[index]; //将位置返回该索引
 	}
 
 	// 定时自动滚动
@@ -121,7 +121,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 				index_dot[i].transform.Find("dot").gameObject.SetActive(false);
 			}
 			index_dot[index].transform.Find("dot").gameObject.SetActive(true);
-			targethorizontal = page[index];
+			targetHorizontal = page[index];
 		}
 	}
 
@@ -140,7 +140,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 
 						index_dot [index].transform.Find("dot").gameObject.SetActive(true);
 	
-						targethorizontal = page [index];
+						targetHorizontal = page [index];
 		}
 	}
 

@@ -13,7 +13,7 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	public Transform parent;
 	private int dotCount;
 	private RectTransform rect;
-	private float targethorizontal;
+	private float targetHorizontal;
 	private ScrollRect sRect;
 	private 
 		
@@ -68,7 +68,7 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 	{
 		// Paused while dragging so the user's drag isn't fought.
 		if (!isDrag)
-			sRect.horizontalNormalizedPosition = Mathf.Lerp (sRect.horizontalNormalizedPosition, targethorizontal,
+			sRect.horizontalNormalizedPosition = Mathf.Lerp (sRect.horizontalNormalizedPosition, targetHorizontal,
 			                                                 Time.deltaTime * smoothing);
 	}
 	
@@ -95,7 +95,7 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		
 		index_dot[index].transform.Find("dot").gameObject.SetActive(true);
 
-		targethorizontal = page[index]; //将位置返回该索引
+		targetHorizontal = page[index]; //将位置返回该索引
 	}
 	
 	// 定时自动滚动
@@ -119,7 +119,7 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 			
 			index_dot [index].transform.Find("dot").gameObject.SetActive(true);
 
-			targethorizontal = page [index];
+			targetHorizontal = page [index];
 		}
 	}
 

@@ -104,7 +104,7 @@ public class SpinTheWheelView : View, IGameView
             item.Amount = slot.CurrentAmount;
             item.PurchaseSucceded(game);
         }
-        return slot.GetPrizeDesription(game.Director.ConfigurationManager.Config.Tokens, tokens);
+        return slot.GetPrizeDescription(game.Director.ConfigurationManager.Config.Tokens, tokens);
     }
 
     private static ShopItemType GetShopItemType(DailyEventPrize prize)

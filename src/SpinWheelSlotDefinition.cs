@@ -45,7 +45,7 @@ public class SpinWheelSlotDefinition
 		return amount;
 	}
 	
-	public string GetPrizeDesription(List<TokenDefinition> tokens, TokenManager tokenManager)
+	public string GetPrizeDescription(List<TokenDefinition> tokens, TokenManager tokenManager)
 	{
 		int amount = CurrentAmount;
 		switch (Prize)

@@ -12,7 +12,7 @@ public class VerletPhysics
     public interface IDrawable
     {
         void Draw(BetterList<Vector3> vertices, BetterList<Vector3> normals, BetterList<Vector2> uvs,
-            BetterList<Color> colors, BetterList<int> indicies);
+            BetterList<Color> colors, BetterList<int> indices);
     }
 
     // Stick
@@ -53,7 +53,7 @@ public class VerletPhysics
 
 
         public void Draw(BetterList<Vector3> vertices, BetterList<Vector3> normals, BetterList<Vector2> uvs,
-            BetterList<Color> colors, BetterList<int> indicies)
+            BetterList<Color> colors, BetterList<int> indices)
         {
             int offset = vertices.size;
             // Assigning to Vector2 drops z. The strip extends w either side, so it is 0.2 wide.
@@ -82,13 +82,13 @@ public class VerletPhysics
             colors.Add(Color.white);
             colors.Add(Color.white);
 
-            indicies.Add(offset); // topleft
-            indicies.Add(offset + 1); // topright
-            indicies.Add(offset + 2); // bottomright
+            indices.Add(offset); // topleft
+            indices.Add(offset + 1); // topright
+            indices.Add(offset + 2); // bottomright
 
-            indicies.Add(offset); // topleft
-            indicies.Add(offset + 2); // bottomright
-            indicies.Add(offset + 3); // bottomleft
+            indices.Add(offset); // topleft
+            indices.Add(offset + 2); // bottomright
+            indices.Add(offset + 3); // bottomleft
         }
 
 
@@ -250,14 +250,14 @@ public class VerletPhysics
             // Points start at the top and go clockwise, because sin drives x and cos drives y.
             float inc = 2 * Mathf.PI / vertexCount;
 
-            Point[] verticies = new Point[vertexCount];
+            Point[] vertices = new Point[vertexCount];
 
             for (int i = 0; i < vertexCount; i++)
             {
                 Point p = new Point();
                 p.Move(center + new Vector3(Mathf.Sin(inc * i) * radius, Mathf.Cos(inc * i) * radius, 0));
 
-                verticies[i] = p;
+                vertices[i] = p;
                 p.Mass = 1;
                 AddPoint(p, true);
             }
@@ -267,7 +267,7 @@ public class VerletPhysics
                 Spring c3 = new Spring();
                 c3.Elasticity = .6f;
                 // The modulo joins the last vertex back to the first.
-                c3.SetPoints(verticies[i], verticies[(i + 1) % vertexCount]);
+                c3.SetPoints(vertices[i], vertices[(i + 1) % vertexCount]);
                 AddSpring(c3, true);
             }
 
@@ -276,19 +276,19 @@ public class VerletPhysics
                 Spring c4 = new Spring();
                 // These are weak cross braces to the vertex five ahead. vertexCount must exceed 5,
                 // or a spring joins a point to itself.
-                c4.SetPoints(verticies[i], verticies[(i + 5) % vertexCount]);
+                c4.SetPoints(vertices[i], vertices[(i + 5) % vertexCount]);
                 c4.Elasticity = 0.017f;
                 AddSpring(c4, true);
             }
         }
 
         public void Draw(BetterList<Vector3> vertices, BetterList<Vector3> normals, BetterList<Vector2> uvs,
-            BetterList<Color> colors, BetterList<int> indicies)
+            BetterList<Color> colors, BetterList<int> indices)
         {
             // Drawable order sets vertex and index order in the mesh.
             foreach (var drawable in drawables)
             {
-                drawable.Draw(vertices, normals, uvs, colors, indicies);
+                drawable.Draw(vertices, normals, uvs, colors, indices);
             }
         }
 
@@ -390,7 +390,7 @@ public class VerletPhysics
 
 
         public void Draw(BetterList<Vector3> vertices, BetterList<Vector3> normals, BetterList<Vector2> uvs,
-            BetterList<Color> colors, BetterList<int> indicies)
+            BetterList<Color> colors, BetterList<int> indices)
         {
             int offset = vertices.size;
             // The quad is one unit wide, centred on the point.
@@ -425,13 +425,13 @@ public class VerletPhysics
             int tr = offset + 2;
             int tl = offset + 3;
 
-            indicies.Add(bl); // bottom left
-            indicies.Add(br); // bottom right
-            indicies.Add(tr); // top right
+            indices.Add(bl); // bottom left
+            indices.Add(br); // bottom right
+            indices.Add(tr); // top right
 
-            indicies.Add(bl); // bottom left
-            indicies.Add(tr); // top right
-            indicies.Add(tl); // top left
+            indices.Add(bl); // bottom left
+            indices.Add(tr); // top right
+            indices.Add(tl); // top left
         }
 
 
