@@ -206,14 +206,13 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
 
         string category;
         ThemeTypes theme;
-        bool hasSpinButton;
+        bool isThemeUnlocked;
 
         Board board = game.Director.UserSettings.Boards.GetEntityFromDefinition(boardDefinition);
         
         // For an unowned board the level-0 modifier is added below, so the label previews what
         // owning it would give.
         float value = game.Director.UserSettings.Boards.GetModifierValueOfType(game, boardDefinition);				
-        float multiplierValue = game.Director.boardDatabase.GetModifierTotalOfType(game, boardDefinition);
 
         if(board == null)
         {
@@ -283,11 +282,11 @@ public class MainMenuBoardsInfoBox : MonoBehaviour
             bonusBox.SetActive(coin > 0);
             bonusBoxNotOwned.SetActive(false);
         }
-		bool hasSpin = spinButton.UpdateUI(categoryID, out hasSpinButton);
+		spinButton.UpdateUI(categoryID, out isThemeUnlocked);
 
         // Buying is only offered for unowned boards whose theme is unlocked; isThemeUnlocked is
         // true whenever no wheel or no matching theme exists.
-        bool hasBuyButton = board == null && hasSpinButton;
+        bool hasBuyButton = board == null && isThemeUnlocked;
         
         buyButtonPivot.SetActive(hasBuyButton);
 

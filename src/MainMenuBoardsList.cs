@@ -16,9 +16,9 @@ public class MainMenuBoardsList : MonoBehaviour
     public UILabel title            = null;
 
     /// <summary>
-    /// Keyed by category id; holds the selected definition, not an index.
+    /// Keyed by category id.
     /// </summary>
-    private Dictionary<string, BoardDefinition> categoryToSelectedBoardIndex;
+    private Dictionary<string, BoardDefinition> categoryToSelectedBoard;
     private string categoryID       = null;
     private Game game               = null;
     private List<MainMenuBoardsListItem> items = null;
@@ -48,7 +48,7 @@ public class MainMenuBoardsList : MonoBehaviour
             // A null selection keeps the previous remembered board for the category.
             if(selectedItem != null)
             {
-                categoryToSelectedBoardIndex[categoryID] = selectedItem.BoardDefinition;                        
+                categoryToSelectedBoard[categoryID] = selectedItem.BoardDefinition;                        
             }
             for (int index = 0; index < items.Count; index++)
             {
@@ -162,7 +162,7 @@ public class MainMenuBoardsList : MonoBehaviour
     {
         this.game = game;
         items = new List<MainMenuBoardsListItem>();
-        categoryToSelectedBoardIndex = new Dictionary<string, BoardDefinition>();
+        categoryToSelectedBoard = new Dictionary<string, BoardDefinition>();
         if(SystemInfoHelper.IsTablet())
         {
             Vector3 scale = title.transform.localScale*0.8f;
@@ -202,7 +202,7 @@ public class MainMenuBoardsList : MonoBehaviour
         
             // On first visit to a category the current board is selected if it is in it, otherwise
             // the first item.
-            if(!categoryToSelectedBoardIndex.ContainsKey(categoryID) && items.Count > 0)
+            if(!categoryToSelectedBoard.ContainsKey(categoryID) && items.Count > 0)
             {
                 bool set = false;
                 for(int index = 0; index < items.Count; index++)
@@ -210,22 +210,22 @@ public class MainMenuBoardsList : MonoBehaviour
                     // Assumes a current board is always set; a null current board throws here.
                     if(items[index].BoardDefinition == game.Director.UserSettings.Boards.Current.Definition)
                     {
-                        categoryToSelectedBoardIndex.Add(categoryID, items[index].BoardDefinition);
+                        categoryToSelectedBoard.Add(categoryID, items[index].BoardDefinition);
                         set = true;
                         break;
                     }
                 }
                 if(!set)
                 {
-                    categoryToSelectedBoardIndex.Add(categoryID, items[0].BoardDefinition);
+                    categoryToSelectedBoard.Add(categoryID, items[0].BoardDefinition);
                 }
             }
 
             if(items.Count > 0)
             {
-                if(categoryToSelectedBoardIndex.ContainsKey(categoryID))
+                if(categoryToSelectedBoard.ContainsKey(categoryID))
                 {
-                    SelectFromBoardDefinition(categoryToSelectedBoardIndex[categoryID]);
+                    SelectFromBoardDefinition(categoryToSelectedBoard[categoryID]);
                 }
                 else
                 {

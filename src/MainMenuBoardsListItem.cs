@@ -97,20 +97,20 @@ public class MainMenuBoardsListItem : MonoBehaviour
                 // not changed.
                 Mesh mesh = mf.mesh;
                 Vector3[] verts = mesh.vertices;
-                float min = 0.170457f;
-                float max = 0.02112871f;
+                float flattenZ = 0.170457f;
+                float ringRadius = 0.02112871f;
 
                 for(int i = 0; i < verts.Length; i++)
                 {
-                    // Vertices at or beyond min on z are flattened to that plane and pulled onto a
-                    // ring of radius max around the z axis.
-                    if(verts[i].z >= min)
+                    // Vertices at or beyond flattenZ on z are flattened to that plane and pulled
+                    // onto a ring of radius ringRadius around the z axis.
+                    if(verts[i].z >= flattenZ)
                     {
-                        verts[i].z = min;
+                        verts[i].z = flattenZ;
                     
                         Vector2 xy = new Vector2(verts[i].x, verts[i].y);
                         xy.Normalize();
-                        xy *= max;
+                        xy *= ringRadius;
                         
                         verts[i].x = xy.x;         
                         verts[i].y = xy.y;

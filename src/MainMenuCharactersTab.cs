@@ -150,7 +150,7 @@ public class MainMenuCharactersTab : MainMenuTab
 
 	public void ShowNormal()
 	{
-		outfits.DeleteItem();
+		outfits.DeleteItems();
 		panelPivot.SetActive(true);
 		outfitsPivot.SetActive(false);
 		// The outfits button is shown only for characters with at least one outfit.

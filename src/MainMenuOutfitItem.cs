@@ -112,7 +112,7 @@ public class MainMenuOutfitItem : MonoBehaviour {
 	public CharacterDefinition CurrentCharacterDefinition { get { return currentCharacterDefinition; } }
 	public CharacterDefinition.Outfit CurrentOutfit { get { return currentOutfit; } }
 
-	private void SetCharacter(CharacterDefinition character, int _idx) {
+	private void SetCharacter(CharacterDefinition character, int index) {
 		// Passing the same definition again keeps the existing skin and its running animation.
 		if (character != lastCharacter) {
 			lastCharacter = character;
@@ -136,11 +136,11 @@ public class MainMenuOutfitItem : MonoBehaviour {
 			// Each card draws on its own layer "MenuChar" + index, e.g. MenuChar2, and the camera
 			// culls to that layer only. Then cards don't render each other's models. The layer
 			// must exist in the project.
-			string charName = "MenuChar" + _idx;
+			string layerName = "MenuChar" + index;
 
-			playercamera3d.cullingMask = 1 << LayerMask.NameToLayer(charName);
-			NGUITools.SetLayer(characterSkin,LayerMask.NameToLayer(charName));
-			NGUITools.SetLayer(playershadow, LayerMask.NameToLayer(charName));
+			playercamera3d.cullingMask = 1 << LayerMask.NameToLayer(layerName);
+			NGUITools.SetLayer(characterSkin,LayerMask.NameToLayer(layerName));
+			NGUITools.SetLayer(playershadow, LayerMask.NameToLayer(layerName));
 			// SetOutfit searches for prop bones under this root's parent, so SetCharacter must run
 			// first.
 			rootTransform = characterSkin.GetComponent<AnimationAligner>().rootPivot;
@@ -185,7 +185,7 @@ public class MainMenuOutfitItem : MonoBehaviour {
 		}
 	}
 	
-	public void UpdateUI(Game game, Character character, CharacterDefinition characterDefinition, CharacterDefinition.Outfit outfit, bool isNextOutfit, bool showBackground, int _idx) {
+	public void UpdateUI(Game game, Character character, CharacterDefinition characterDefinition, CharacterDefinition.Outfit outfit, bool isNextOutfit, bool showBackground, int index) {
 		// The flag is set before the instance is fetched.
 		BuyButton.DisableAutomaticInstanceCreation = true;
 		buyButton = BuyButton.GetInstanceAs<BuyButton>();
@@ -194,7 +194,7 @@ public class MainMenuOutfitItem : MonoBehaviour {
 		this.game = game;
 		currentCharacter = character;
 		// Order matters: SetOutfit uses rootTransform, which SetCharacter sets.
-		SetCharacter(characterDefinition, _idx);
+		SetCharacter(characterDefinition, index);
 		SetOutfit(outfit);
 		
 		currentCharacterDefinition = characterDefinition;

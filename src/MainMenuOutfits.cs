@@ -32,7 +32,7 @@ public class MainMenuOutfits : MonoBehaviour
     {
         this.character = character;
         this.characterDefinition = characterDefinition;
-        DeleteItem();
+        DeleteItems();
         itemPrefab.SetActive(true);
         bool nextFound = false;
         for (int i = 0; i < characterDefinition.Outfits.Count; i++)
@@ -61,7 +61,7 @@ public class MainMenuOutfits : MonoBehaviour
     /// <summary>
     /// Removes every card.
     /// </summary>
-    public void DeleteItem()
+    public void DeleteItems()
     {
         for (int i = 0; i < items.Count; i++)
         {

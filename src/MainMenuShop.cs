@@ -224,7 +224,7 @@ public class MainMenuShop : MainMenuTab
         }
     }
 
-    private MainMenuShopItem GetMainMenuShopItemFromType(ShopItem shopItem)
+    private MainMenuShopItem GetMainMenuShopItem(ShopItem shopItem)
     {
         for (int i = 0; i < items.Count; i++)
         {
@@ -436,7 +436,7 @@ public class MainMenuShop : MainMenuTab
 
         // isBuying stays true until the purchase yields back, blocking further clicks.
         yield return shopItem.Purchase(game);
-        MainMenuShopItem item = GetMainMenuShopItemFromType(shopItem);
+        MainMenuShopItem item = GetMainMenuShopItem(shopItem);
         if (item != null)
         {
             item.UpdateUI(game);

@@ -684,12 +684,12 @@ public class MissionPanel : MonoBehaviour
 			rankBar.UpdateBar(game);
 
 			// The array is reused later for the move-in animations.
-			IEnumerator[] moveOutMethods = new IEnumerator[missions.Length];
+			IEnumerator[] moveMethods = new IEnumerator[missions.Length];
 			for (int i = 0; i < missions.Length; i++)
 			{
 				MissionItem item = missions[i].GetComponent<MissionItem>();
 				
-				moveOutMethods[i] = item.MoveOut();
+				moveMethods[i] = item.MoveOut();
 			}
 			// If the panel is disabled mid-animation, the items are snapped back instead of being
 			// left off-screen.
@@ -698,7 +698,7 @@ public class MissionPanel : MonoBehaviour
 				ResetMissionItemsPositions();
 			});
 			// Wait for move out.
-			yield return FiberHelper.RunParallel(moveOutMethods);
+			yield return FiberHelper.RunParallel(moveMethods);
 
 			yield return new Fiber.OnExit(delegate { });
 
@@ -731,7 +731,7 @@ public class MissionPanel : MonoBehaviour
 						item.gameObject.SetActive(false);
 					}
 
-					moveOutMethods[i] = item.MoveIn();
+					moveMethods[i] = item.MoveIn();
 				}
 
 				// Reset the item positions if the fiber exits.
@@ -740,7 +740,7 @@ public class MissionPanel : MonoBehaviour
 				});
 
 				// Move in the mission items.
-				yield return FiberHelper.RunParallel(moveOutMethods);
+				yield return FiberHelper.RunParallel(moveMethods);
 				
 				yield return new Fiber.OnExit(delegate { });
 			}

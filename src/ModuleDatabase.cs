@@ -34,8 +34,8 @@ public class ModuleDatabase : ScriptableObject
 		
 		// The layout is read strictly in order: pool table, mesh names, then modules. Any mismatch
 		// shifts every later field.
-		MemoryStream MS = new MemoryStream(bytes);
-		BinaryReader reader = new BinaryReader(MS);
+		MemoryStream stream = new MemoryStream(bytes);
+		BinaryReader reader = new BinaryReader(stream);
 
 		// General contents
 
@@ -68,16 +68,16 @@ public class ModuleDatabase : ScriptableObject
 			meshes = new Mesh[meshCount];
 			for (int i = 0; i < meshes.Length; i++)
 			{
-				string AssetPath = string.Format("Meshes/{0}", reader.ReadString());
+				string assetPath = string.Format("Meshes/{0}", reader.ReadString());
 				// A mesh that fails to load becomes null and gets shared by every module that uses
 				// it.
-				meshes[i] = ThemeManager.Instance.LoadAsset(AssetPath, typeof(Mesh)) as Mesh;
+				meshes[i] = ThemeManager.Instance.LoadAsset(assetPath, typeof(Mesh)) as Mesh;
 			}
 		}
 
 		// Foreach module
 		short moduleCount = reader.ReadInt16();
-		database.modules = new List<Module>((int)moduleCount);
+		database.modules = new List<Module>(moduleCount);
 		for (int m = 0; m < moduleCount; m++)
 		{
 			Module module = new Module();
@@ -111,7 +111,7 @@ public class ModuleDatabase : ScriptableObject
 
 			// And foreach element
 			short elementCount = reader.ReadInt16();
-			module.elements = new List<SerializedGameElement>((int)elementCount);
+			module.elements = new List<SerializedGameElement>(elementCount);
 			for (int e = 0; e < elementCount; e++)
 			{
 				SerializedGameElement element = new SerializedGameElement();

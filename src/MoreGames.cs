@@ -121,17 +121,17 @@ public class MoreGames : MonoBehaviour {
 
 		string sContent = gameInfo.text;
 
-		string[] sTempStrings = sContent.Split ('|');
-		for(int i = 0;i<sTempStrings.Length;i++)
+		string[] entries = sContent.Split ('|');
+		for(int i = 0;i<entries.Length;i++)
 		{
-			if(sTempStrings[i] != null &&sTempStrings[i] != string.Empty)
+			if(entries[i] != null &&entries[i] != string.Empty)
 			{
-				string[] temp2 = sTempStrings[i].Split ('\n');
-				if(temp2 != null && temp2.Length >= 3)
+				string[] lines = entries[i].Split ('\n');
+				if(lines != null && lines.Length >= 3)
 				{
-					_title.Add(temp2[0]);
-					_des.Add (temp2[1]);
-					_url.Add (temp2[2]);
+					_title.Add(lines[0]);
+					_des.Add (lines[1]);
+					_url.Add (lines[2]);
 				}
 				else
 				{

@@ -10,7 +10,7 @@ public class MorphAnimator : MonoBehaviour
 	public float[] channels;
 	
 	Mesh mesh = null;
-	Vector3 vector;
+	Vector3 vertex;
 	Vector3[] vertices;
 	
 	private void Initialize()
@@ -70,11 +70,11 @@ public class MorphAnimator : MonoBehaviour
 				{
 					var vert = target.vertices[j];
 					var target_index = target.mapping[j];
-					vector = vertices[target_index];
-					vector.x += vert.x * f;
-					vector.y += vert.y * f;
-					vector.z += vert.z * f;
-					vertices[target_index] = vector;
+					vertex = vertices[target_index];
+					vertex.x += vert.x * f;
+					vertex.y += vert.y * f;
+					vertex.z += vert.z * f;
+					vertices[target_index] = vertex;
 				}
 			}
 		}

@@ -64,8 +64,8 @@ public class PoorFramerateProfiler
         {
             string indexstring = string.Empty;
             // Example: 30 poor frames out of 900 prints as 3.3%.
-            double poorFramesPercent = (double) poorFramesCounter / (double) frameCounter * 100;
-            double poorExtremeFramesPercent = (double) poorExtremeFramesCounter / (double) frameCounter * 100;
+            double poorFramesPercent = (double) poorFramesCounter / frameCounter * 100;
+            double poorExtremeFramesPercent = (double) poorExtremeFramesCounter / frameCounter * 100;
             // The strings start null, and += treats null as empty. Each period appends one column,
             // separated by " | ".
             texts[ 0 ] += indexstring + frameCounter + " | ";
@@ -80,20 +80,20 @@ public class PoorFramerateProfiler
         public void Profile( TimeSpan deltaElapsed )
         {
             frameCounter++;
-            double deltaTime = deltaElapsed.TotalMilliseconds;
-            if ( deltaTime > maxTime )
+            double deltaMilliseconds = deltaElapsed.TotalMilliseconds;
+            if ( deltaMilliseconds > maxTime )
             {
-                maxTime = deltaTime;
+                maxTime = deltaMilliseconds;
             }
-            if ( deltaTime < minTime )
+            if ( deltaMilliseconds < minTime )
             {
-                minTime = deltaTime;
+                minTime = deltaMilliseconds;
             }
-            if ( deltaTime > timeConsideredPoorFramerate )
+            if ( deltaMilliseconds > timeConsideredPoorFramerate )
             {
                 poorFramesCounter++;
             }
-            if ( deltaTime > timeConsideredExtremePoorFramerate )
+            if ( deltaMilliseconds > timeConsideredExtremePoorFramerate )
             {
                 poorExtremeFramesCounter++;
             }

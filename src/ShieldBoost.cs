@@ -45,7 +45,7 @@ public class ShieldBoost : BoostBehaviour
         if (delay > 0)
             yield return FiberHelper.Wait(delay);
         yield
-			return FiberAnimations.ScaleTransform(scaler, Vector3.one * 0, Vector3.one * 1, appearCurve, 0.3f);
+			return FiberAnimations.ScaleTransform(scaler, Vector3.zero, Vector3.one, appearCurve, 0.3f);
 	}
 	
 	public void Deactivate()

@@ -359,8 +359,8 @@ public class ShopItem
                 game.Director.GameEventManager.FireEvent(GameEventType.LikeOnFacebook);
                 break;
             case ShopItemType.TwitterFollow:
-                Configuration config2 = game.Director.ConfigurationManager.Config;
-                GameDirector.OpenURL( config2.TwitterFollowNormalUrl, config2.TwitterFollowAppUrl );
+                Configuration configuration = game.Director.ConfigurationManager.Config;
+                GameDirector.OpenURL( configuration.TwitterFollowNormalUrl, configuration.TwitterFollowAppUrl );
                 game.Director.UserSettings.Currency.Coins += CoinPrice;
                 game.Director.UserSettings.FollowedOnTwitter = true;
                 game.Director.UserSettings.Save();
@@ -368,8 +368,8 @@ public class ShopItem
                 break;
             case ShopItemType.WatchAd:
                 // Reward is granted only inside the video callback if the video succeeded.
-                FiberCtrl.Pool.Run( ShowDailyVideo( game, delegate( bool succes ) {
-                    if ( succes )
+                FiberCtrl.Pool.Run( ShowDailyVideo( game, delegate( bool success ) {
+                    if ( success )
                     {
                         game.Director.UserSettings.DailyVideoLastSeenDay = DateHelper.GetDayID();
                         

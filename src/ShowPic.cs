@@ -51,7 +51,7 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 
 		// Integer division: 4 pages give x = 2*405-202 = 608, and 3 pages give x = 1*720 = 720.
 		if (dotCount % 2 == 0)  //如果有索引两部分向两边扩展
-			rect.anchoredPosition = new Vector2(dotCount / 2 * 405 + (-202), 0);
+			rect.anchoredPosition = new Vector2(dotCount / 2 * 405 - 202, 0);
 		else  //如果没有索引，两边同样扩展
 			rect.anchoredPosition = new Vector2(dotCount / 2 * 720, -30);
 		sRect = transform.GetComponent<ScrollRect>();
@@ -90,12 +90,12 @@ public class ShowPic : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		
 		float posX = sRect.horizontalNormalizedPosition;  //当前滚动位置
 		// The search starts from the current page, so a tie keeps it.
-		float tempF = Mathf.Abs(page[index] - posX);
+		float nearestDistance = Mathf.Abs(page[index] - posX);
 		for (int i = 0;i < page.Count;i++) {
 			float distance = Mathf.Abs (page[i] -posX);
-			if(distance < tempF){ //如果滑动大于一页，则取当前这页
+			if(distance < nearestDistance){ //如果滑动大于一页，则取当前这页
 				index = i;
-				tempF = distance;
+				nearestDistance = distance;
 			}
 		}
 

@@ -46,7 +46,7 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		
 		// Integer division: 4 pages give x = 2*430-202 = 658, and 3 pages give x = 430.
 		if (dotCount % 2 == 0)  //如果有索引两部分向两边扩展
-			rect.anchoredPosition = new Vector2(dotCount / 2 * 430 + (-202), 100);
+			rect.anchoredPosition = new Vector2(dotCount / 2 * 430 - 202, 100);
 		else  //如果没有索引，两边同样扩展
 			rect.anchoredPosition = new Vector2(dotCount / 2 * 430, 100);
 		sRect = transform.GetComponent<ScrollRect>();
@@ -84,12 +84,12 @@ public class ShowPic1 : MonoBehaviour, IBeginDragHandler,IEndDragHandler{
 		isDrag = false;
 		
 		float posX = sRect.horizontalNormalizedPosition;  //当前滚动位置
-		float tempF = Mathf.Abs(page[index] - posX);
+		float nearestDistance = Mathf.Abs(page[index] - posX);
 		for (int i = 0;i < page.Count;i++) {
 			float distance = Mathf.Abs (page[i] -posX);
-			if(distance < tempF){ //如果滑动大于一页，则取当前这页
+			if(distance < nearestDistance){ //如果滑动大于一页，则取当前这页
 				index = i;
-				tempF = distance;
+				nearestDistance = distance;
 			}
 		}
 		

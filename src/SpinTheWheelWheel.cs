@@ -260,12 +260,12 @@ public class SpinTheWheelWheel : MonoBehaviour
 			
 			if (timer > timeToSpin)
 			{
-				float avgRotationSpeed = 0;
+				float speedSum = 0;
 
 				for(int i=0;i<deltas.Count;i++)
-					avgRotationSpeed += deltas[i];
+					speedSum += deltas[i];
 
-				rotationSpeed = avgRotationSpeed / deltas.Count;
+				rotationSpeed = speedSum / deltas.Count;
 
 				float beginAngle = Lerp(sourceAngle, destAngle, curve.Evaluate(0.49f));
 				float endAngle = Lerp(sourceAngle, destAngle, curve.Evaluate(0.5f));
@@ -317,12 +317,12 @@ public class SpinTheWheelWheel : MonoBehaviour
 			rotationSpeed /= rotationSpeeds.Length;
 
 			// One tick per 15 degrees, and never closer than 0.05 seconds apart.
-			int divider = Mathf.FloorToInt(rotation / 15f);
-			if (divider > lastRotationPlayedSound && Time.time - lastPlayedSoundTime > 0.05f)
+			int tick = Mathf.FloorToInt(rotation / soundDivider);
+			if (tick > lastRotationPlayedSound && Time.time - lastPlayedSoundTime > 0.05f)
 			{
 				float pitch = rotationSpeedToPitch.Evaluate(rotationSpeed);
 				game.Director.Sounds.spinWheelTick.Play(pitch, false);
-				lastRotationPlayedSound = divider;
+				lastRotationPlayedSound = tick;
 				lastPlayedSoundTime = Time.time;
 			}
 		}

@@ -28,7 +28,7 @@ public class UITablePanel : UIContainer
 	protected float totalContentHeight;
 	protected Vector2 totalDelta;
 	protected float speed;
-	private UIButtonColor ButtonLastPressedk__BackingField;
+	private UIButtonColor buttonLastPressed;
 	private TextureQuad maskBottom;
 	private TextureQuad maskTop;
 	private Vector3 mLastPosition;
@@ -39,7 +39,7 @@ public class UITablePanel : UIContainer
 	protected ITableData Data;
 	protected bool animateToOffset;
 	public bool enableScrolling = true;
-	private bool DisableRowClickk__BackingField;
+	private bool disableRowClick;
 	
 	/// <summary>
 	/// Lays rows top to bottom, moving startY down by each row's top margin, height and bottom
@@ -123,11 +123,11 @@ public class UITablePanel : UIContainer
 			
 			if (depthMaskMaterial != null)
 			{
-				var maskTopgo = new GameObject("MaskTop", new[]
+				var maskTopObject = new GameObject("MaskTop", new[]
 				{
 					typeof(TextureQuad)
 				});
-				maskTop = maskTopgo.GetComponent<TextureQuad>();
+				maskTop = maskTopObject.GetComponent<TextureQuad>();
 				maskTop.renderer.material = depthMaskMaterial;
 				maskTop.transform.parent = transform;
 				// The depth-mask quads are 10 units tall and sit just above and just below the
@@ -136,11 +136,11 @@ public class UITablePanel : UIContainer
 				maskTop.transform.localPosition = new Vector3(0.0f, maskTop.transform.localScale.y * 0.5f + size.y * 0.5f, - 1.0f);
 				maskTop.gameObject.layer = gameObject.layer;
 				
-				var maskBottomgo = new GameObject("MaskBottom", new[]
+				var maskBottomObject = new GameObject("MaskBottom", new[]
 				{
 					typeof(TextureQuad)
 				});
-				maskBottom = maskBottomgo.GetComponent<TextureQuad>();
+				maskBottom = maskBottomObject.GetComponent<TextureQuad>();
 				maskBottom.renderer.material = depthMaskMaterial;
 				maskBottom.transform.parent = transform;
 				maskBottom.transform.localScale = new Vector3(size.x, 10.0f, 1.0f);
@@ -361,7 +361,7 @@ public class UITablePanel : UIContainer
 	
 	public virtual void ScrollToEnd(bool animate)
 	{
-		wantedOffset = Mathf.Max((float)(totalContentHeight - (size.y - bottomMargin)), 0.0f);
+		wantedOffset = Mathf.Max(totalContentHeight - (size.y - bottomMargin), 0.0f);
 		animateToOffset = animate;
 	}
 	
@@ -472,7 +472,7 @@ public class UITablePanel : UIContainer
 				}
 			}
 			
-			var maxPanelOffset = Mathf.Max((float)(totalContentHeight - (size.y - bottomMargin)), 0.0f);
+			var maxPanelOffset = Mathf.Max(totalContentHeight - (size.y - bottomMargin), 0.0f);
 			
 			if (wantedOffset > maxPanelOffset)
 			{
@@ -542,11 +542,11 @@ public class UITablePanel : UIContainer
 	{
 		get
 		{
-			return ButtonLastPressedk__BackingField;
+			return buttonLastPressed;
 		}
 		set
 		{
-			ButtonLastPressedk__BackingField = value;
+			buttonLastPressed = value;
 		}
 	}
 	
@@ -554,11 +554,11 @@ public class UITablePanel : UIContainer
 	{
 		get
 		{
-			return DisableRowClickk__BackingField;
+			return disableRowClick;
 		}
 		set
 		{
-			DisableRowClickk__BackingField = value;
+			disableRowClick = value;
 		}
 	}
 	

@@ -122,16 +122,16 @@ public class UITablePanelVirtual : UIScrollablePanelBase
 		
 		// This is the scroll distance past the start section's top, with the topPadding added
 		// back, and it gives the first visible row.
-		var offsetInSection = (actualScrollOffset - - startYOffset) - size.y * 0.5f;
+		var offsetInSection = (actualScrollOffset + startYOffset) - size.y * 0.5f;
 		
 		var firstRow = Mathf.FloorToInt(offsetInSection / rowHeight);
-		var newBuff = new UITablePanel.IndexPath(startSection, firstRow);
+		var firstVisiblePath = new UITablePanel.IndexPath(startSection, firstRow);
 		
 		// Rows are laid out again only when the first visible path changes, not on every scroll
 		// step.
-		if (newBuff.row != lastVisiblePath.row || newBuff.section != lastVisiblePath.section)
+		if (firstVisiblePath.row != lastVisiblePath.row || firstVisiblePath.section != lastVisiblePath.section)
 		{
-			lastVisiblePath = newBuff;
+			lastVisiblePath = firstVisiblePath;
 			firstRow = Mathf.Max(firstRow, 0);
 			
 			// Every pooled row is released first, and the data provider is expected to reclaim
@@ -144,17 +144,17 @@ public class UITablePanelVirtual : UIScrollablePanelBase
 				}
 			}
 			
-			var offY = - size.y * 0.5f;
+			var bottomEdge = - size.y * 0.5f;
 			
 			var xpos = 0.0f;
 			var sectionWidth = size.x - sectionSidePadding - sectionInnerSidePadding;
 			
 			var panelOffset = sections[startSection].startOffset - (firstRow + 0.5f) * rowHeight;
 			
-			for (var s_ = startSection; s_ < sections.Count; s_++)
+			for (var sectionIndex = startSection; sectionIndex < sections.Count; sectionIndex++)
 			{
-				var visibleRows = false;
-				var section = sections[s_];
+				var pastBottom = false;
+				var section = sections[sectionIndex];
 				
 				panelOffset -= section.topPadding;
 				
@@ -178,14 +178,14 @@ public class UITablePanelVirtual : UIScrollablePanelBase
 					
 					// Stops adding rows once the next one would be more than two row heights below
 					// the bottom edge.
-					if (worldPos + rowHeight * 2.0f < offY)
+					if (worldPos + rowHeight * 2.0f < bottomEdge)
 					{
-						visibleRows = true;
+						pastBottom = true;
 						break;
 					}
 				}
 				
-				if (visibleRows)
+				if (pastBottom)
 				{
 					break;
 				}

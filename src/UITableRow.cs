@@ -8,8 +8,8 @@ public class UITableRow : UIContainer
 	public UILabel title;
 	public UILabel subtitle;
 	public TextureQuad image;
-	private UITablePanel.IndexPath indexPathk__BackingField;
-	private UITablePanel Tablek__BackingField;
+	private UITablePanel.IndexPath rowIndexPath;
+	private UITablePanel table;
 	
 	private void RowClicked()
 	{
@@ -21,11 +21,11 @@ public class UITableRow : UIContainer
 	{
 		get
 		{
-			return indexPathk__BackingField;
+			return rowIndexPath;
 		}
 		set
 		{
-			indexPathk__BackingField = value;
+			rowIndexPath = value;
 		}
 	}
 	
@@ -33,11 +33,11 @@ public class UITableRow : UIContainer
 	{
 		get
 		{
-			return Tablek__BackingField;
+			return table;
 		}
 		set
 		{
-			Tablek__BackingField = value;
+			table = value;
 		}
 	}
 }

@@ -42,13 +42,13 @@ public class VacuumLogic
                 diff.z = 0;
                 if (diff.sqrMagnitude < rangeSquared)
                 {
-                    var vaccObj = new VacuumedObject();
-                    vaccObj.Trait = element;
+                    var vacuumed = new VacuumedObject();
+                    vacuumed.Trait = element;
                     // If SpawnFrameID later differs from this value, ValidateCoins drops the entry
                     // and the element is no longer moved.
-                    vaccObj.sessionID = element.SpawnFrameID;
-                    vaccObj.position = element.transform.position;
-                    vacuumedObjects.Add(element, vaccObj);
+                    vacuumed.spawnFrameID = element.SpawnFrameID;
+                    vacuumed.position = element.transform.position;
+                    vacuumedObjects.Add(element, vacuumed);
                 }
             }
         }
@@ -60,18 +60,17 @@ public class VacuumLogic
 
         foreach (var keyValuePair in vacuumedObjects)
         {
-            var key = keyValuePair.Key;
-            var value = keyValuePair.Value;
+            var element = keyValuePair.Key;
+            var vacuumed = keyValuePair.Value;
             // Progress is clamped at 1 so the element stays on suckingPoint. For example, speed 2
             // reaches the point after 0.5 s.
-            value.interpolation += Time.deltaTime * speed;
-            if (value.interpolation > 1)
+            vacuumed.interpolation += Time.deltaTime * speed;
+            if (vacuumed.interpolation > 1)
             {
-                value.interpolation = 1;
+                vacuumed.interpolation = 1;
             }
 
-            var suckedPos = Vector3.Lerp(value.position, suckingPoint, value.interpolation);
-            key.transform.position = suckedPos;
+            element.transform.position = Vector3.Lerp(vacuumed.position, suckingPoint, vacuumed.interpolation);
         }
 
 
@@ -81,13 +80,13 @@ public class VacuumLogic
 
     private void ValidateCoins()
     {
-        foreach (var vaccedObj in vacuumedObjects)
+        foreach (var entry in vacuumedObjects)
         {
-            if (vaccedObj.Key.SpawnFrameID != vaccedObj.Value.sessionID)
+            if (entry.Key.SpawnFrameID != entry.Value.spawnFrameID)
             {
                 // Entries are collected first and removed afterwards, because removing from a
                 // Dictionary while enumerating it throws.
-                invalidElements.Add(vaccedObj.Key);
+                invalidElements.Add(entry.Key);
             }
         }
 
@@ -115,7 +114,7 @@ public class VacuumLogic
     private class VacuumedObject
     {
         public GameElementTraits Trait;
-        public int sessionID;
+        public int spawnFrameID;
         public Vector3 position;
         public float interpolation;
     }

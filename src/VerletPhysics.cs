@@ -264,21 +264,21 @@ public class VerletPhysics
 
             for (int i = 0; i < vertexCount; i++)
             {
-                Spring c3 = new Spring();
-                c3.Elasticity = .6f;
+                Spring rimSpring = new Spring();
+                rimSpring.Elasticity = .6f;
                 // The modulo joins the last vertex back to the first.
-                c3.SetPoints(vertices[i], vertices[(i + 1) % vertexCount]);
-                AddSpring(c3, true);
+                rimSpring.SetPoints(vertices[i], vertices[(i + 1) % vertexCount]);
+                AddSpring(rimSpring, true);
             }
 
             for (int i = 0; i < vertexCount; i++)
             {
-                Spring c4 = new Spring();
+                Spring braceSpring = new Spring();
                 // These are weak cross braces to the vertex five ahead. vertexCount must exceed 5,
                 // or a spring joins a point to itself.
-                c4.SetPoints(vertices[i], vertices[(i + 5) % vertexCount]);
-                c4.Elasticity = 0.017f;
-                AddSpring(c4, true);
+                braceSpring.SetPoints(vertices[i], vertices[(i + 5) % vertexCount]);
+                braceSpring.Elasticity = 0.017f;
+                AddSpring(braceSpring, true);
             }
         }
 

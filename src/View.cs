@@ -97,7 +97,7 @@ public class View : MonoBehaviour {
 		IViewFader[] faders = gameObject.GetComponentsInChildren<IViewFader>(true);
         // Button animations are re-enabled only after a fade in, so after a fade out they stay
         // off.
-        ButtonAnimationHandler[] buttonScales= gameObject.GetComponentsInChildren<ButtonAnimationHandler>(true) as ButtonAnimationHandler[];
+        ButtonAnimationHandler[] buttonScales= gameObject.GetComponentsInChildren<ButtonAnimationHandler>(true);
 
         if (faders.Length > 0) {
             foreach (ButtonAnimationHandler bs in buttonScales) {
@@ -153,8 +153,8 @@ public class View : MonoBehaviour {
 			return result;
 		}
 		else if (result is GameObject) {
-			var componentResult = (GameObject) result;
-			NGUITools.SetLayer(componentResult, gameObject.layer);
+			var gameObjectResult = (GameObject) result;
+			NGUITools.SetLayer(gameObjectResult, gameObject.layer);
 		}
 		return result;
 	}

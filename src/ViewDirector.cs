@@ -6,10 +6,10 @@ using UnityEngine;
 
 /// <summary>
 /// Each instance claims its own layer and camera: Initialize takes the next free value of the
-/// static LAYER_INDEX, so directors initialized in order get layers 20, 21, 22 and so on.
+/// static nextLayerIndex, so directors initialized in order get layers 20, 21, 22 and so on.
 /// </summary>
 public class ViewDirector : MonoBehaviour {
-    private static int LAYER_INDEX = 20;
+    private static int nextLayerIndex = 20;
     public GameMenu gameMenu;
     private View activeView;
     private IGameView activeGameView;
@@ -76,7 +76,7 @@ public class ViewDirector : MonoBehaviour {
     }
 
     public void Initialize(bool interactWithGUIClipping) {
-        this.cameraObject = new GameObject("Camera " + LAYER_INDEX.ToString());
+        this.cameraObject = new GameObject("Camera " + nextLayerIndex.ToString());
         this.cameraObject.transform.parent = base.transform;
         this.camera = this.cameraObject.AddComponent<Camera>();
         this.camera.orthographic = true;
@@ -87,9 +87,9 @@ public class ViewDirector : MonoBehaviour {
         this.camera.orthographicSize = 1f;
         // The layer is taken before the increment and the depth after it, so depth is always one
         // above the layer, for example layer 20 with depth 21.
-        this.LayerIndex = LAYER_INDEX;
-        LAYER_INDEX++;
-        this.camera.depth = LAYER_INDEX;
+        this.LayerIndex = nextLayerIndex;
+        nextLayerIndex++;
+        this.camera.depth = nextLayerIndex;
         this.camera.cullingMask = 1 << this.LayerIndex;
         this.uiCamera = this.cameraObject.AddComponent<UICamera>();
         this.uiCamera.useKeyboard = false;

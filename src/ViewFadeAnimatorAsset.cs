@@ -83,8 +83,7 @@ public class ViewFadeAnimatorAsset : ScriptableObject {
             enumerator.MoveNext();
             IEnumerator result;
             if (this.Delay <= 0f) {
-                IEnumerator animation = enumerator;
-                result = animation;
+                result = enumerator;
             } else {
                 // Runs in sequence: first the wait, then the animation that has already been
                 // started.
