@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Missions, characters, boards and the spin wheel (J10-J13), and the rules they rest on.
+/// Missions, characters, boards and the spin wheel, and the rules they rest on.
 /// </summary>
 public class CharacterBoardTests : GameTest
 {
@@ -14,7 +14,7 @@ public class CharacterBoardTests : GameTest
     }
 
     [Fact]
-    public void J10_ARunCompletesAMissionThenClaimAndSkipsRankUp()
+    public void ARunCompletesAMissionThenClaimAndSkipsRankUp()
     {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
@@ -52,7 +52,7 @@ public class CharacterBoardTests : GameTest
     }
 
     [Fact]
-    public void J11_BuyACharacterThenEquipAndBuyOutfits()
+    public void BuyACharacterThenEquipAndBuyOutfits()
     {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
@@ -111,7 +111,7 @@ public class CharacterBoardTests : GameTest
     }
 
     [Fact]
-    public void J12_BuyEquipUpgradeBoardsAndGetTheLoginBoardOnce()
+    public void BuyEquipUpgradeBoardsAndGetTheLoginBoardOnce()
     {
         Game game = Start();
         BoardManager boards = game.Director.UserSettings.Boards;
@@ -177,7 +177,7 @@ public class CharacterBoardTests : GameTest
     }
 
     [Fact]
-    public void J13_TheFirstSpinOfTheNewbieWheelWinsANewBoard()
+    public void TheFirstSpinOfTheNewbieWheelWinsANewBoard()
     {
         Game game = Start();
         Press("Boards");

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Playing a run (J3-J9, J23) and the rules it rests on. The playing level starts with the Start
+/// Playing a run and the rules it rests on. The playing level starts with the Start
 /// module (-2..42: a rail at 22..32), then Flat (42..62), Gap (hole at 68..71), Powerups (76..112),
 /// Letters (112..136), Ramp, CloudBridge, Enemy and Wall.
 /// </summary>
@@ -96,7 +96,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J3_TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGapAndTheNextRunPlaysToo()
+    public void TheRunScoresDistanceCoinsAndGrindsAndADoubleJumpClearsTheGapAndTheNextRunPlaysToo()
     {
         StartRun();
         RunUntil(() => X > 16);
@@ -127,7 +127,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J4_FallingIntoTheGapEndsTheRunAndTheGameOverCreditsIt()
+    public void FallingIntoTheGapEndsTheRunAndTheGameOverCreditsIt()
     {
         StartRun();
         RunUntil(() => this.game.CurrentState == Game.State.FallingDown);
@@ -156,7 +156,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J5_PayingDiamondsOnTheContinueOfferResumesTheRun()
+    public void PayingDiamondsOnTheContinueOfferResumesTheRun()
     {
         StartRun();
         Die();
@@ -173,7 +173,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J6_PauseShowsThePauseMenuAndResumeCountsDownBackToPlay()
+    public void PauseShowsThePauseMenuAndResumeCountsDownBackToPlay()
     {
         StartRun();
         HostScene.RunFrames(30);
@@ -197,7 +197,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J7_EachPowerupDoesItsPartAndTheLettersStartSuperSkate()
+    public void EachPowerupDoesItsPartAndTheLettersStartSuperSkate()
     {
         StartRun();
         JumpTheGap();
@@ -226,7 +226,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J8_BoostsOwnedBeforeTheRunAreUsedAtItsStart()
+    public void BoostsOwnedBeforeTheRunAreUsedAtItsStart()
     {
         StartRun(false, game =>
         {
@@ -260,7 +260,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J9_ANewProfilePlaysTheTutorialAndThenNormalRuns()
+    public void ANewProfilePlaysTheTutorialAndThenNormalRuns()
     {
         StartRun(tutorial: true);
         RunUntil(() => this.game.LevelSpawner.GameElementSpawner.CurrentModule.ID == "TutorialJump");
@@ -358,7 +358,7 @@ public class RunTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void J23_ModulesSpawnAheadAndAreRemovedBehind()
+    public void ModulesSpawnAheadAndAreRemovedBehind()
     {
         StartRun();
         ModuleGameElementSpawner spawner = this.game.LevelSpawner.GameElementSpawner;

@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>
-/// The score board, friends and sharing (J18).
+/// The score board, friends and sharing.
 /// </summary>
 public class ScoreBoardTests : GameTest
 {
@@ -68,7 +68,7 @@ public class ScoreBoardTests : GameTest
     }
 
     [Fact]
-    public void J18_BeatAFriendShareAndTheNewOrder()
+    public void BeatAFriendShareAndTheNewOrder()
     {
         Players("Anna=100000", "Bob=20", "Player=10");
         Game game = Start();

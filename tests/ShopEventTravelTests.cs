@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The shop, the boost menu, the daily event, the daily login bonus, the world tour and the
-/// attention hints (J8, J14-J17, J22), and the rules they rest on.
+/// attention hints, and the rules they rest on.
 /// </summary>
 public class ShopEventTravelTests : GameTest
 {
@@ -39,7 +39,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J14_ShopBoxesUpgradeStoreVideoAndLink()
+    public void ShopBoxesUpgradeStoreVideoAndLink()
     {
         ServerConfiguration(c => c["shopItems"][2]["collection"] = JsonNode.Parse("[{\"Type\": \"BuyDiamonds\", \"Amount\": 2, \"probability\": 1}]"));
         Game game = Start();
@@ -171,7 +171,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J16_DailyLoginBonusOnANewDayOnce()
+    public void DailyLoginBonusOnANewDayOnce()
     {
         // The first session stamps today, so it gets no bonus.
         Game game = Start();
@@ -201,7 +201,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J17_BuyATravelToItThenPlayThere()
+    public void BuyATravelToItThenPlayThere()
     {
         Game game = Start();
         Assert.True(Press("Travel"));
@@ -273,7 +273,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J8_BuyAHeadStartInTheBoostMenuThenTheRunUsesIt()
+    public void BuyAHeadStartInTheBoostMenuThenTheRunUsesIt()
     {
         Game game = Start();
         UserSettingsManager settings = game.Director.UserSettings;
@@ -314,7 +314,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J22_AttentionBadgeAndHandGoOnceMarked()
+    public void AttentionBadgeAndHandGoOnceMarked()
     {
         Start();
         EditSave(s => s["stats"]["totalRuns"] = 1);
@@ -401,7 +401,7 @@ public class ShopEventTravelTests : GameTest
     }
 
     [Fact]
-    public void J15_DailyEventMissionsTokensFromARunAndThePrizeOnce()
+    public void DailyEventMissionsTokensFromARunAndThePrizeOnce()
     {
         ServerConfiguration(c => c["dailyEvents"] = new JsonArray(Event(DateTime.Today, "d_spend", "Token", 2)));
         Game game = Start();

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start, the main menu and the cloud sync (J1, J2, J19).
+/// The start, the main menu and the cloud sync.
 /// </summary>
 public class StartTests : GameTest
 {
@@ -24,7 +24,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J1_FirstStartShowsTheMainMenuWithANewProfile()
+    public void FirstStartShowsTheMainMenuWithANewProfile()
     {
         Game game = Start();
 
@@ -47,7 +47,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J2_ProgressPersistsAcrossStarts()
+    public void ProgressPersistsAcrossStarts()
     {
         Game game = Start();
         List<string> missions = game.Director.UserSettings.Missions.ActiveMissions.ConvertAll(m => m.ID);
@@ -70,7 +70,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J19_CloudSyncOfflineThenSignedIn()
+    public void CloudSyncOfflineThenSignedIn()
     {
         ServerConfiguration(int.Parse(SystemInfoHelper.BundleVersion) + 1);
         Game game = Start();
@@ -108,7 +108,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J19_SyncWaitsWhileARunIsPlayed()
+    public void SyncWaitsWhileARunIsPlayed()
     {
         Game game = Start();
         DailyEventPrize before = game.Director.UserSettings.DailyEvent.CurrentEvent.Prize;

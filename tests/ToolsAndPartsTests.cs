@@ -8,8 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Credits and more games, controller input, tools, the table view and the small parts
-/// (J20, J21, J24, J25, J26).
+/// Credits and more games, controller input, tools, the table view and the small parts.
 /// </summary>
 public class ToolsAndPartsTests : GameTest
 {
@@ -73,7 +72,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J20_CreditsScrollUpAndDownAndClose()
+    public void CreditsScrollUpAndDownAndClose()
     {
         Game game = Start();
         CreditsView credits = ShowCredits(game);
@@ -100,7 +99,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J20_MoreGamesListsOpensLinksFlipsPicturesAndCloses()
+    public void MoreGamesListsOpensLinksFlipsPicturesAndCloses()
     {
         Build("MoreGames/MoreGames");
         MoreGames games = MoreGames.Instance;
@@ -166,7 +165,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J21_APadPluggedInAtTheStartMovesThroughTheMenuAndPressesTheSelection()
+    public void APadPluggedInAtTheStartMovesThroughTheMenuAndPressesTheSelection()
     {
         Game game = Start(0);
         HostScene.Pad(null);
@@ -190,7 +189,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J21_SimpleExampleFollowsItsPad()
+    public void SimpleExampleFollowsItsPad()
     {
         Transform target = Build("Examples/SimpleExample").transform.Find("Cube");
         InputDevice device = InputManager.ActiveDevice;
@@ -213,7 +212,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J24_ModuleEditorStateIsKeptInPlayerPrefs()
+    public void ModuleEditorStateIsKeptInPlayerPrefs()
     {
         EngineLoop.Reset();
         PlayerPrefs.FilePath = this.prefsFile;
@@ -238,7 +237,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J24_CharacterToolsPoseTheDatabasesCharacters()
+    public void CharacterToolsPoseTheDatabasesCharacters()
     {
         var animations = Build("Tools/CharacterAnimationsTool").GetComponent<CharacterAnimationsTool>();
         List<CharacterDefinition> characters = animations.characterDatabase.entities;
@@ -277,7 +276,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J24_ProfilersReportAndTheDebugWrapperIsSilent()
+    public void ProfilersReportAndTheDebugWrapperIsSilent()
     {
         var output = new StringWriter();
         TextWriter console = Console.Out;
@@ -306,7 +305,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J25_TablePanelScrollsFlingsAndRefreshes()
+    public void TablePanelScrollsFlingsAndRefreshes()
     {
         EngineLoop.Reset();
         TableRows rows = new GameObject("Rows").AddComponent<TableRows>();
@@ -389,7 +388,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J25_VirtualTableBuildsOnlyTheRowsInViewFromItsPool()
+    public void VirtualTableBuildsOnlyTheRowsInViewFromItsPool()
     {
         EngineLoop.Reset();
         TableRows rows = new GameObject("Rows").AddComponent<TableRows>();
@@ -425,7 +424,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J26_MenuSoundsPlayOnThePooledSourcesAndReuseThem()
+    public void MenuSoundsPlayOnThePooledSourcesAndReuseThem()
     {
         Start();
         // The pool is set up at the first sound; a press plays the click and the character's run.
@@ -452,7 +451,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J26_AudioPoolGivesUpOnlySoundsThatMatterLess()
+    public void AudioPoolGivesUpOnlySoundsThatMatterLess()
     {
         EngineLoop.Reset();
         AudioPool.InitializePool(2);
@@ -471,7 +470,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J26_TheMenuSceneFollowsDayAndNightAndItsSunTurns()
+    public void TheMenuSceneFollowsDayAndNightAndItsSunTurns()
     {
         Game game = Start();
         GameObject sun = game.StartEnvironment.transform.Find("Sun").gameObject;
@@ -492,7 +491,7 @@ public class ToolsAndPartsTests : GameTest
     }
 
     [Fact]
-    public void J26_MorphScreenSizeAndLandingDust()
+    public void MorphScreenSizeAndLandingDust()
     {
         // One morph target lifts vertex 1 by a unit; a ping-pong animation blends it in over a
         // second and out again.
