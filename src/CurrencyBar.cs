@@ -122,36 +122,36 @@ public class CurrencyBar : MonoBehaviour {
     /// lastCoins here is the event's previous value and shadows the field; the field is set
     /// separately.
     /// </summary>
-    private void HandleCurrencyCoinsChanged (CurrencyManager currency, int lastCoins, int newCoins) {
+    private void HandleCurrencyCoinsChanged (CurrencyManager currencyManager, int lastCoins, int newCoins) {
         int sourceCoins = lastCoins;
-        if (currency.Coins != lastCoins) {
-            this.lastCoins = currency.Coins;
+        if (currencyManager.Coins != lastCoins) {
+            this.lastCoins = currencyManager.Coins;
             if (!animateCurrency) {
                 sbCache.Length = 0;
-                sbCache.AppendWithThousandsSeparatorNoAlloc(currency.Coins);
+                sbCache.AppendWithThousandsSeparatorNoAlloc(currencyManager.Coins);
                 coinsLabel.MarkAsChanged();
             } else {
-                coinFiber.Start (AnimateLabel (coinsLabel, sbCache, sourceCoins, currency.Coins, 0.5f));
+                coinFiber.Start (AnimateLabel (coinsLabel, sbCache, sourceCoins, currencyManager.Coins, 0.5f));
             }
             // CoinsOwned is fired with the new total on every change, animated or not.
-            game.Director.GameEventManager.FireEvent (GameEventType.CoinsOwned, currency.Coins);
+            game.Director.GameEventManager.FireEvent (GameEventType.CoinsOwned, currencyManager.Coins);
         }
     }
 
-    private void HandleCurrencyDiamondChanged (CurrencyManager currency, int lastDiamonds, int newDiamonds) {
+    private void HandleCurrencyDiamondChanged (CurrencyManager currencyManager, int lastDiamonds, int newDiamonds) {
         int sourceDiamonds = lastDiamonds;
         // Compared against the field, which OnEnable resets to -1, so the first event after
         // enabling always passes.
-        if (currency.Diamonds != lastBucks) {
-            this.lastBucks = currency.Diamonds;
+        if (currencyManager.Diamonds != lastBucks) {
+            this.lastBucks = currencyManager.Diamonds;
             if (!animateCurrency) {
                 sbCache.Length = 0;
-                sbCache.AppendWithThousandsSeparatorNoAlloc(currency.Diamonds);
+                sbCache.AppendWithThousandsSeparatorNoAlloc(currencyManager.Diamonds);
                 diamondsLabel.MarkAsChanged();
             } else {
-                bucksFiber.Start (AnimateLabel (diamondsLabel, sbCache, sourceDiamonds, currency.Diamonds, 0.5f));
+                bucksFiber.Start (AnimateLabel (diamondsLabel, sbCache, sourceDiamonds, currencyManager.Diamonds, 0.5f));
             }
-            game.Director.GameEventManager.FireEvent (GameEventType.BucksOwned, currency.Diamonds);
+            game.Director.GameEventManager.FireEvent (GameEventType.BucksOwned, currencyManager.Diamonds);
         }
     }
 
