@@ -221,6 +221,7 @@ public class RunTests : GameTest, IDisposable
         RunUntil(() => Player.transform.position.y > 25, 200);
         RunUntil(() => this.game.Director.UserSettings.Stats.TotalSuperSkateTimes == 1, 500);
         RunUntil(() => Player.transform.position.y == 0, 100);
+        Assert.False(Player.SuperSkateModeActive);
         Assert.Equal(Game.State.Playing, this.game.CurrentState);
         Assert.Empty(EngineLoop.Exceptions);
     }

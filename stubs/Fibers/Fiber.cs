@@ -135,7 +135,7 @@ namespace Fibers
                 WaitForSeconds waitForSeconds = current as WaitForSeconds;
                 if (onExit != null)
                 {
-                    frame.onExit = onExit.handler;
+                    frame.onExit += onExit.handler;
                 }
                 else if (jump != null)
                 {
